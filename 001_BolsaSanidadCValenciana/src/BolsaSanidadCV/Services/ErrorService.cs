@@ -1,0 +1,55 @@
+using Microsoft.WindowsAzure.Storage;
+using Microsoft.WindowsAzure.Storage.Blob;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace BolsaSanidadCV.Services
+{
+    public class Error
+    {
+        public string View { get; set; }
+        public DateTime Date { get; set; }
+        public string Departamento { get; set; }
+        public string Categoria { get; set; }
+        public string Turno { get; set; }
+        public string Message { get; set; }
+    }
+
+    public static class ErrorService
+    {
+
+        public static async Task<Error[]> GetErrors()
+        {
+            try
+            {
+                HttpClient client = new HttpClient();
+                var response = await client.GetStringAsync($"https://storage.example/bolsasanidadcv/errors.txt");
+                response = response.Replace("\n", "");
+
+                return JsonConvert.DeserializeObject<Error[]>(response);
+            }
+            catch (System.Exception)
+            {
+                return new List<Error>().ToArray();
+            }
+        }
+
+        public static async void CreateError(string view, string departamento, string categoria, string turno, string message)
+        {
+            CloudStorageAccount account = CloudStorageAccount.Parse("DefaultEndpointsProtocol=https;AccountName=YOUR_STORAGE_ACCOUNT;AccountKey=YOUR_STORAGE_ACCOUNT_KEY;EndpointSuffix=core.windows.net");
+            var blobClient = account.CreateCloudBlobClient();
+            var container = blobClient.GetContainerReference("bolsasanidadcv");
+            CloudBlockBlob blockBlobErrors = container.GetBlockBlobReference("errors.txt");
+
+            var errors = (await GetErrors()).ToList();
+            Error error = new Error() { Date = DateTime.Now, View = view, Departamento = departamento, Categoria = categoria, Turno = turno, Message = message };
+            errors.Insert(0, error);
+
+            await blockBlobErrors.UploadTextAsync(Newtonsoft.Json.JsonConvert.SerializeObject(errors));
+        }
+    }
+}
