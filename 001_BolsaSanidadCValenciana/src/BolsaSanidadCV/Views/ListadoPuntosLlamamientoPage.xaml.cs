@@ -18,6 +18,7 @@ using BolsaSanidadCValenciana.Modals;
 using BolsaSanidadCV.Helpers;
 using dotMorten.Xamarin.Forms;
 using BolsaSanidadCValenciana.Helpers;
+using BolsaSanidadCValenciana.Scraper;
 using BolsaSanidadCValenciana.Views.MasterDetailPage;
 
 
@@ -68,7 +69,7 @@ namespace BolsaSanidadCV.Views
 
             // RunSync waits for Buscar to finish before the constructor continues, so the list is
             // loaded before the toolbar is built.
-            AsyncHelpers.RunSync(() => Buscar());
+            AsyncHelper.RunSync(() => Buscar());
 
             DependencyService.Get<IAnalyticsService>().LogEvent("PuntosLlamamiento");
             var help = new ToolbarItem { Text = $"Ayuda", Order = ToolbarItemOrder.Secondary, Priority = 0 };
@@ -151,7 +152,7 @@ namespace BolsaSanidadCV.Views
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
-            AsyncHelpers.RunSync(() => Navigation.PushModalAsync(new RootPage(typeof(ForoPage))));
+            AsyncHelper.RunSync(() => Navigation.PushModalAsync(new RootPage(typeof(ForoPage))));
             return true;
         }
 

@@ -17,7 +17,6 @@ using BolsaSanidadCV.Entity.Foro;
 using Xamarin.Essentials;
 using System.Collections.Concurrent;
 using System.Threading;
-using BolsaSanidadCVXamarin.View;
 using BolsaSanidadCV.Helpers;
 using BolsaSanidadCValenciana.Modals;
 using System.Threading.Tasks;

@@ -5,7 +5,6 @@
  * first table on the page. Each row's cells hold "label: value" text, and the rows become
  * Contratacion objects, with unreadable rows dropped one by one.
  */
-using BolsaSanidadCValenciana.BLL;
 using BolsaSanidadCValenciana.Entity;
 using BolsaSanidadCVXamarin.Helpers;
 using HtmlAgilityPack;

@@ -5,7 +5,6 @@
  * the employment portlet and read each item's nested divs by position. Each readable item becomes
  * an EmpleoPublico object; items that fail to parse are skipped, and any other failure gives null.
  */
-using BolsaSanidadCValenciana.BLL;
 using BolsaSanidadCValenciana.Entity;
 using BolsaSanidadCVXamarin.Helpers;
 using HtmlAgilityPack;

@@ -1,3 +1,4 @@
+using BolsaSanidadCV;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

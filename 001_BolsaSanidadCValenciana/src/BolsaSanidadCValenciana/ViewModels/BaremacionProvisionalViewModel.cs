@@ -4,6 +4,7 @@
  * and runs that call synchronously, so creating the view model waits on the network. Scores from
  * every position are flattened into one list and grouped by their own category.
  */
+using BolsaSanidadCV;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

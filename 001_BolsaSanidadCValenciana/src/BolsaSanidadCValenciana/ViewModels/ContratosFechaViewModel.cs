@@ -9,8 +9,6 @@
 using BolsaSanidadCValenciana.Constantes;
 using BolsaSanidadCValenciana.Entity;
 using BolsaSanidadCValenciana.Modals;
-using BolsaSanidadCValenciana.Pages;
-using BolsaSanidadCValenciana.Pages.ContratacionComponents;
 using BolsaSanidadCValenciana.Scraper;
 using System;
 using System.Collections.Generic;
@@ -129,7 +127,7 @@ namespace BolsaSanidadCValenciana.ViewModels
         public async Task CargarFechas()
         {
             Fechas = new ObservableCollection<string>();
-            List<CodEdicion> cods = await ContratacionScraper.GetCodEdicion();
+            CodEdicion[] cods = await ContratacionScraper.GetCodEdicion();
             foreach (CodEdicion ce in cods)
             {
                 // Labels take the form Mes + " - " + Anyo. CargarDatos rebuilds the same form to

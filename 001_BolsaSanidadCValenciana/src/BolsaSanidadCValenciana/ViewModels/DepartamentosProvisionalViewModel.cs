@@ -8,8 +8,6 @@
  */
 using BolsaSanidadCValenciana.Entity;
 using BolsaSanidadCValenciana.Helpers;
-using BolsaSanidadCValenciana.Pages;
-using BolsaSanidadCValenciana.Pages.DepartamentosComponents;
 using BolsaSanidadCValenciana.Scraper;
 using HtmlAgilityPack;
 using Newtonsoft.Json;

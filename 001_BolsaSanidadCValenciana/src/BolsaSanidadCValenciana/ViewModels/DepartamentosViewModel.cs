@@ -7,9 +7,6 @@
  */
 using BolsaSanidadCValenciana.Entity;
 using BolsaSanidadCValenciana.Helpers;
-using BolsaSanidadCValenciana.Pages;
-using BolsaSanidadCValenciana.Pages.ContratacionComponents;
-using BolsaSanidadCValenciana.Pages.DepartamentosComponents;
 using BolsaSanidadCValenciana.Scraper;
 using HtmlAgilityPack;
 using Newtonsoft.Json;

@@ -17,7 +17,6 @@ using BolsaSanidadCValenciana.Helpers;
 using BolsaSanidadCValenciana.Modals;
 using BolsaSanidadCValenciana.Scraper;
 using Newtonsoft.Json;
-using Plugin.MtAdmob;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 

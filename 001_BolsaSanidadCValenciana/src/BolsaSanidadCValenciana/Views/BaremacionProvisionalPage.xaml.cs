@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BolsaSanidadCValenciana.ViewModels;
 using BolsaSanidadCValenciana.Analytics;
-using Plugin.MtAdmob;
 using BolsaSanidadCValenciana.Views.MasterDetailPage;
 
 namespace BolsaSanidadCValenciana.Views

@@ -5,6 +5,7 @@
  */
 using System;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using BolsaSanidadCValenciana.Entity;
 using BolsaSanidadCValenciana.Scraper;

@@ -6,10 +6,8 @@
  * service, then hides the popup.
  */
 using BolsaSanidadCValenciana.Analytics;
-using BolsaSanidadCValenciana.Models;
 using BolsaSanidadCValenciana.ViewModels;
 using BolsaSanidadCVXamarin.Ad;
-using BolsaSanidadCVXamarin.User;
 using System;
 using Xamarin.Forms;
 

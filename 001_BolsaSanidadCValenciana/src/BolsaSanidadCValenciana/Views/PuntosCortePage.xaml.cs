@@ -19,7 +19,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BolsaSanidadCValenciana.Views
 {
-    [XamlFilePath("Views\\PuntosCortePage.xaml")]
     public partial class PuntosCortePage : ContentPage
     {
         /// <summary>

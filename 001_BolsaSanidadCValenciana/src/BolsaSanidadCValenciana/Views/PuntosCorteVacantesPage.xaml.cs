@@ -15,7 +15,6 @@ using BolsaSanidadCV.Helpers;
 using BolsaSanidadCValenciana.Analytics;
 using BolsaSanidadCValenciana.ViewModels;
 using BolsaSanidadCVXamarin.Ad;
-using Plugin.MtAdmob;
 
 namespace BolsaSanidadCValenciana.Views
 {

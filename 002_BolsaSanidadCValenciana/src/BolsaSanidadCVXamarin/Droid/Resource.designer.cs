@@ -1,6 +1,8 @@
 #pragma warning disable 1591
 
 namespace BolsaSanidadCVXamarin.Droid {
+	// Aapt.exe generated file (via Xamarin.Android.Build.Tasks)
+	// Target Framework: MonoAndroid,Version=v13.0
 	[global::System.CodeDom.Compiler.GeneratedCodeAttribute ("Xamarin.Android.Build.Tasks", "13.2.2.120")]
 	public partial class Resource {
 		
@@ -8,5 +10,20 @@ namespace BolsaSanidadCVXamarin.Droid {
 		{
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
+		
+		public partial class Style
+		{
+			static Style()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Style()
+			{
+			}
+			
+		}
+		
 	}
 }
+#pragma warning restore 1591

@@ -7,6 +7,7 @@
 using System;
 using BolsaSanidadCV.Scraper;
 using BolsaSanidadCValenciana.Helpers;
+using BolsaSanidadCValenciana.Scraper;
 using Microsoft.WindowsAzure.Storage.Table;
 
 namespace BolsaSanidadCV.Entity.Foro
@@ -46,7 +47,7 @@ namespace BolsaSanidadCV.Entity.Foro
             this.NumPreguntas++;
             // GetSettingsForo returns null on any failure; reading the points then throws
             // NullReferenceException, after NumPreguntas has already been incremented.
-            var settings = AsyncHelpers.RunSync(async () => await SettingsScraper.GetSettingsForo());
+            var settings = AsyncHelper.RunSync(async () => await SettingsScraper.GetSettingsForo());
             SumarExperiencia(settings.PuntosAddPregunta);
         }
 
@@ -56,13 +57,13 @@ namespace BolsaSanidadCV.Entity.Foro
         /// </summary>
         public void AddRespuesta() {
             NumRespuestas++;
-            var settings = AsyncHelpers.RunSync(async () => await SettingsScraper.GetSettingsForo());
+            var settings = AsyncHelper.RunSync(async () => await SettingsScraper.GetSettingsForo());
             SumarExperiencia(settings.PuntosAddRespuesta);
         }
 
         public void RespuestaAceptada() {
             NumRespuestasAceptadas++;
-            var settings = AsyncHelpers.RunSync(async () => await SettingsScraper.GetSettingsForo());
+            var settings = AsyncHelper.RunSync(async () => await SettingsScraper.GetSettingsForo());
             SumarExperiencia(settings.PuntosPreguntaAceptada);
         }
 

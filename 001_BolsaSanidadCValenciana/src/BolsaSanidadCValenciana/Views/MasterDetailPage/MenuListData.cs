@@ -5,6 +5,7 @@
  * to "Mis contratos", appear only when a personal record is stored in the application properties
  * under "fichaPersonal".
  */
+using BolsaSanidadCV;
 using System.Collections.Generic;
 using BolsaSanidadCV.Views;
 using BolsaSanidadCValenciana.Views;

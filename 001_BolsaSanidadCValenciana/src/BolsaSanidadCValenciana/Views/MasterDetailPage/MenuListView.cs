@@ -2,6 +2,7 @@
  * Shows the menu entries as image cells with white text on the accent background, and preselects
  * one entry depending on whether the session is a guest.
  */
+using BolsaSanidadCV;
 using Xamarin.Forms;
 
 namespace BolsaSanidadCValenciana.Views.MasterDetailPage

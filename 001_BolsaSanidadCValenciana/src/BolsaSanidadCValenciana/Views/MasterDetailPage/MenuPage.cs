@@ -4,6 +4,7 @@
  * checked in that order, so one of those properties must be set before the page is created. The
  * Menu property exposes the list so that the owning page can subscribe to taps.
  */
+using BolsaSanidadCV;
 using BolsaSanidadCValenciana.Entity;
 using Newtonsoft.Json;
 using Xamarin.Forms;

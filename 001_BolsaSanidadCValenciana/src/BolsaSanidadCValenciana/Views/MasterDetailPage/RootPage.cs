@@ -6,6 +6,7 @@
  * page type with constructor arguments. Signing out clears all stored properties and replaces the
  * whole application page with the DNI search page.
  */
+using BolsaSanidadCV;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -57,7 +58,7 @@ namespace BolsaSanidadCValenciana.Views.MasterDetailPage
             }
         }
 
-        public RootPage(Type page, object[] args)
+        public RootPage(Type page, params object[] args)
         {
             MasterBehavior = MasterBehavior.SplitOnPortrait;
             try
