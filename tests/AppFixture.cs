@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using BolsaSanidadCValenciana.Entity;
+using Newtonsoft.Json;
 using BolsaSanidadCV.Start;
 using Xunit;
 
@@ -17,5 +20,19 @@ namespace BolsaSanidadCV.Tests
         }
 
         public void Dispose() => File.Delete(Host.PropertiesFile);
+
+        /// <summary>Stores a personal file as the log-in page does, for a start that follows.</summary>
+        protected static void StoreFicha(FichaPersonal ficha)
+        {
+            var properties = new Dictionary<string, object> { ["fichaPersonal"] = JsonConvert.SerializeObject(ficha) };
+            File.WriteAllText(Host.PropertiesFile, JsonConvert.SerializeObject(properties));
+        }
+
+        protected static FichaPersonal Ficha() => new FichaPersonal
+        {
+            Dni = "12345678Z", Apellido = "GARCIA", NombreCompleto = "GARCIA LOPEZ, ANA",
+            Puestos = new List<Puesto> { new Puesto { Categoria = "ENFERMERO/A", Turno = "LIBRE",
+                Departamentos = new List<Departamento> { new Departamento { Puesto = "06", Total = "12 / 300", Categoria = "ENFERMERO/A" } } } }
+        };
     }
 }

@@ -12,5 +12,13 @@ namespace BolsaSanidadCV.Tests
             var app = Host.Start(null);
             Assert.IsType<BuscarDniPage>(app.MainPage);
         }
+
+        [Fact]
+        public void StoredFileStartsAtTheMenu()
+        {
+            StoreFicha(Ficha());
+            var app = Host.Start("");
+            Assert.IsType<BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage>(app.MainPage);
+        }
     }
 }

@@ -3,6 +3,8 @@ using BolsaSanidadCValenciana.Analytics;
 using Firebase.Analytics;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(BolsaSanidadCValenciana.Droid.Analytics.AnalyticsServiceDroid))]
+
 namespace BolsaSanidadCValenciana.Droid.Analytics
 {
     public class AnalyticsServiceDroid : IAnalyticsService
