@@ -20,7 +20,7 @@ namespace BolsaSanidadCV.DataSource
         ForoUserDataSource _foroUserDataSource;
         public ForoDataSource()
         {
-            _cloudStorageAccount = new CloudStorageAccount(new StorageCredentials("<storage-account-name>", "<storage-account-key>"), true);
+            _cloudStorageAccount = BolsaSanidadCVXamarin.Helpers.ServerSettings.Account(() => new CloudStorageAccount(new StorageCredentials("<storage-account-name>", "<storage-account-key>"), true));
             _foroUserDataSource = new ForoUserDataSource();
         }
 

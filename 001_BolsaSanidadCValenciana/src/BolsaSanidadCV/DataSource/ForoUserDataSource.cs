@@ -22,8 +22,11 @@ namespace BolsaSanidadCV.DataSource
 
         public ForoUserDataSource()
         {
+            _cloudStorageAccount = BolsaSanidadCVXamarin.Helpers.ServerSettings.Account(() =>
+            {
             var storageCredentials = new StorageCredentials(@"YOUR_STORAGE_ACCOUNT", "YOUR_STORAGE_ACCOUNT_KEY");
-            _cloudStorageAccount = new CloudStorageAccount(storageCredentials, useHttps: true);
+            return new CloudStorageAccount(storageCredentials, useHttps: true);
+            });
         }
 
         public async Task CreateUser(User user)

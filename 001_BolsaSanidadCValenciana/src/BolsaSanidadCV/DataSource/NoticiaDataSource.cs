@@ -33,8 +33,11 @@ namespace BolsaSanidadCV.DataSource
 
         public NoticiaDataSource()
         {
+            _cloudStorageAccount = BolsaSanidadCVXamarin.Helpers.ServerSettings.Account(() =>
+            {
             var storageCredentials = new StorageCredentials(@"YOUR_STORAGE_ACCOUNT", "YOUR_STORAGE_ACCOUNT_KEY");
-            _cloudStorageAccount = new CloudStorageAccount(storageCredentials, useHttps: true);
+            return new CloudStorageAccount(storageCredentials, useHttps: true);
+            });
             _foroUserDataSource = new ForoUserDataSource();
         }
 

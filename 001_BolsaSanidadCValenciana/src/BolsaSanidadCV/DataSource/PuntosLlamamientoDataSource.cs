@@ -20,8 +20,11 @@ namespace BolsaSanidadCV.DataSource
         private CloudStorageAccount _cloudStorageAccount;
         public PuntosLlamamientoDataSource()
         {
+            _cloudStorageAccount = BolsaSanidadCVXamarin.Helpers.ServerSettings.Account(() =>
+            {
             var storageCredentials = new StorageCredentials(@"YOUR_STORAGE_ACCOUNT", "YOUR_STORAGE_ACCOUNT_KEY");
-            _cloudStorageAccount = new CloudStorageAccount(storageCredentials, useHttps: true);
+            return new CloudStorageAccount(storageCredentials, useHttps: true);
+            });
         }
 
         public async Task<List<PuntosLlamamiento>> Get(string codDepartamentoSelected, string codCategoriaSelected)

@@ -21,8 +21,11 @@ namespace BolsaSanidadCV.DataSource
 
         public UsuarioDataSource()
         {
+            _cloudStorageAccount = BolsaSanidadCVXamarin.Helpers.ServerSettings.Account(() =>
+            {
             var storageCredentials = new StorageCredentials(@"YOUR_STORAGE_ACCOUNT", "YOUR_STORAGE_ACCOUNT_KEY");
-            _cloudStorageAccount = new CloudStorageAccount(storageCredentials, useHttps: true);
+            return new CloudStorageAccount(storageCredentials, useHttps: true);
+            });
         }
 
         public async Task CreateUser(Usuario user)
@@ -85,7 +88,7 @@ namespace BolsaSanidadCV.DataSource
             // empty apellido1 throws here.
             string firstPart = apellido1[0].ToString().ToUpper();
 
-            var httpClient = new HttpClient();
+            var httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
             var response = await httpClient.GetStringAsync(@"https://blobstore.example/container/ed16/ed16-" + firstPart + ".json");
 
             var result = Newtonsoft.Json.JsonConvert.DeserializeObject<List<UsuarioCategoriaDepartamentoPuntos>>(response);

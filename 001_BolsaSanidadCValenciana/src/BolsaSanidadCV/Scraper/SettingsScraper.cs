@@ -13,7 +13,7 @@ namespace BolsaSanidadCV.Scraper {
     public static class SettingsScraper {
         public static async Task<Settings> GetSettingsForo() {
             try {
-                var httpClient = new HttpClient();
+                var httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
 
                 var json = await httpClient.GetStringAsync(
                     "https://storage.example/data/SettingsForo.txt");
@@ -30,7 +30,7 @@ namespace BolsaSanidadCV.Scraper {
 
         public static async Task<string> GetInstance() {
             try {
-                var httpClient = new HttpClient();
+                var httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
 
                 var json = await httpClient.GetStringAsync(
                     "https://storage.example/data/instance.txt");

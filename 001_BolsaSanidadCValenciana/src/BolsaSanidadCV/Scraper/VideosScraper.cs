@@ -12,7 +12,7 @@ namespace BolsaSanidadCV.Scraper {
     public static class VideosScraper {
         public static async Task<Video[]> GetVideos() {
 
-            var httpClient = new HttpClient();
+            var httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
 
             var json = await httpClient.GetStringAsync(
                 "https://storage.example/data/videos.txt");

@@ -26,7 +26,7 @@ namespace BolsaSanidadCV.Services
         {
             try
             {
-                HttpClient client = new HttpClient();
+                HttpClient client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
                 var response = await client.GetStringAsync($"https://storage.example/bolsasanidadcv/errors.txt");
                 response = response.Replace("\n", "");
 
@@ -40,7 +40,7 @@ namespace BolsaSanidadCV.Services
 
         public static async void CreateError(string view, string departamento, string categoria, string turno, string message)
         {
-            CloudStorageAccount account = CloudStorageAccount.Parse("DefaultEndpointsProtocol=https;AccountName=YOUR_STORAGE_ACCOUNT;AccountKey=YOUR_STORAGE_ACCOUNT_KEY;EndpointSuffix=core.windows.net");
+            CloudStorageAccount account = BolsaSanidadCVXamarin.Helpers.ServerSettings.Account(() => CloudStorageAccount.Parse("DefaultEndpointsProtocol=https;AccountName=YOUR_STORAGE_ACCOUNT;AccountKey=YOUR_STORAGE_ACCOUNT_KEY;EndpointSuffix=core.windows.net"));
             var blobClient = account.CreateCloudBlobClient();
             var container = blobClient.GetContainerReference("bolsasanidadcv");
             CloudBlockBlob blockBlobErrors = container.GetBlockBlobReference("errors.txt");

@@ -14,7 +14,7 @@ namespace BolsaSanidadCV.Services
 
         public ForoService()
         {
-            _httpClient = new HttpClient();
+            _httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
         }
 
         public async Task<List<Category>> GetCategories()

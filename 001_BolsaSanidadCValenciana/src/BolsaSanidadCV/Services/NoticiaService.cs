@@ -15,7 +15,7 @@ namespace BolsaSanidadCV.Services
 
         public NoticiaService()
         {
-            _httpClient = new HttpClient();
+            _httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
         }
 
         public async Task<List<Noticia>> GetNoticias()

@@ -13,7 +13,7 @@ namespace BolsaSanidadCV.Services
 
         public UsuarioService()
         {
-            _httpClient = new HttpClient();
+            _httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
         }
 
         public async Task<bool> Login(string username, string key)

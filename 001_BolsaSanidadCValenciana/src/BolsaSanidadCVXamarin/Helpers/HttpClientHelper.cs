@@ -39,7 +39,7 @@ namespace BolsaSanidadCVXamarin.Helpers
 
             if (_httpClient==null)
             {
-                _httpClient = new HttpClient(new HttpClientHandler())
+                _httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler())
                 {
                     BaseAddress = new Uri("https://www.san.gva.es/")
                 };
@@ -254,7 +254,7 @@ namespace BolsaSanidadCVXamarin.Helpers
 
         public async static Task<string> GetConcursoMeritos(string categoriaDesc)
         {
-            HttpClient httpClient = new HttpClient(new HttpClientHandler())
+            HttpClient httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler())
             {
                 BaseAddress = new Uri("https://www.gva.es/")
             };
@@ -277,7 +277,7 @@ namespace BolsaSanidadCVXamarin.Helpers
          /// </summary>
          public async static Task<string> GetOposicion(string categoriaDesc)
         {
-            HttpClient httpClient = new HttpClient(new HttpClientHandler())
+            HttpClient httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler())
             {
                 BaseAddress = new Uri("https://www.gva.es/")
             };

@@ -18,7 +18,7 @@ namespace BolsaSanidadCVXamarin.Scraper
             try
             {
                 //obtengo el texto de la web
-                var client = new HttpClient();
+                var client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
                 var rawData = await client.GetStringAsync("https://storage.example/settings/SettingsAd.txt");
 
                 rawData = rawData.Replace("\n", "");

@@ -24,7 +24,7 @@ namespace BolsaSanidadCValenciana.Scraper
         {
             try
             {
-                HttpClient httpClient = new HttpClient();
+                HttpClient httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
 
                 // GetStringAsync throws on a non-success status, so an HTTP error also ends in the
                 // catch and a null result.
@@ -44,7 +44,7 @@ namespace BolsaSanidadCValenciana.Scraper
         {
             try
             {
-                HttpClient httpClient = new HttpClient();
+                HttpClient httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
 
                 string response = await httpClient.GetStringAsync("https://datos-app.example/ficheros/CodEdicionBolsa.txt");
 
@@ -62,7 +62,7 @@ namespace BolsaSanidadCValenciana.Scraper
         {
             try
             {
-                HttpClient httpClient = new HttpClient();
+                HttpClient httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
 
                 string response = await httpClient.GetStringAsync("https://datos-app.example/ficheros/EdicionBolsaProvisional.txt");
 

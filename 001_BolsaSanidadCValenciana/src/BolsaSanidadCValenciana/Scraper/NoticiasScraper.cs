@@ -14,7 +14,7 @@ namespace BolsaSanidadCValenciana.Scraper
     {
         public static async Task<Noticia[]> GetNoticias()
         {
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
             string str = await client.GetStringAsync("https://storage.example/feeds/noticias.txt");
             str = str.Replace("\n", "");
             Noticia[] notis = JsonConvert.DeserializeObject<Noticia[]>(str);

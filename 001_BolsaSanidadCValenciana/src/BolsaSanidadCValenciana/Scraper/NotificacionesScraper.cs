@@ -17,7 +17,7 @@ namespace BolsaSanidadCValenciana.Scraper
     {
         public static async Task<Entity.Notificacion[]> GetNotificaciones()
         {
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
             string str = await client.GetStringAsync("https://storage.example/feeds/notificaciones.txt");
             str = str.Replace("\n", "");
             Entity.Notificacion[] notis = JsonConvert.DeserializeObject<Entity.Notificacion[]>(str);

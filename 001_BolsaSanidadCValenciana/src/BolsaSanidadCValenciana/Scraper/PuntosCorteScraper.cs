@@ -26,7 +26,7 @@ namespace BolsaSanidadCValenciana.Scraper
         {
             try
             {
-                HttpClient client = new HttpClient();
+                HttpClient client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
                 string str = await client.GetStringAsync("https://storage.example/feeds/" + codCategoria + ".txt");
                 str = str.Replace("\n", "");
                 PuntosCorte[] notis = JsonConvert.DeserializeObject<PuntosCorte[]>(str);
@@ -52,7 +52,7 @@ namespace BolsaSanidadCValenciana.Scraper
         /// </summary>
         public static async Task<List<PuntosCorte>> GetPuntosCorteVacantesByCategoria(string codCategoria)
         {
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
             string str = await client.GetStringAsync("https://storage.example/feeds/" + codCategoria + "Vacantes.txt");
             str = str.Replace("\n", "");
             var notis = JsonConvert.DeserializeObject<List<List<PuntosCorte>>>(str).SelectMany(x => x).Distinct().ToList();
