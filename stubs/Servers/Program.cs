@@ -15,6 +15,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 
 var builder = WebApplication.CreateBuilder(args);
+builder.Logging.SetMinimumLevel(LogLevel.Warning);
 var app = builder.Build();
 var dataDir = Path.Combine(AppContext.BaseDirectory, "data");
 var site = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "site.json")));
