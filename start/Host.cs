@@ -44,6 +44,12 @@ namespace BolsaSanidadCV.Start
             DependencyService.Register<IModalPopup, ModalPopup>();
             DependencyService.Register<IAnalyticsService, Analytics>();
             DependencyService.Register<IMessaging, Messaging>();
+            // A page's DisplayAlert, shown and dismissed as a dialog's cancel button would.
+            MessagingCenter.Subscribe<Page, AlertArguments>(typeof(Host), "Xamarin.SendAlert", (page, alert) =>
+            {
+                Log($"alert: {alert.Title}: {alert.Message}");
+                alert.SetResult(false);
+            });
         }
 
         /// <summary>Runs the app's start as the Android host does and returns it.</summary>
@@ -54,6 +60,14 @@ namespace BolsaSanidadCV.Start
             Application.Current = app;
             app.SendStart();
             return app;
+        }
+
+        /// <summary>What a renderer does for a page it puts on screen: its alerts are sent, and it appears.</summary>
+        public static Page Show(Page page)
+        {
+            page.IsPlatformEnabled = true;
+            page.SendAppearing();
+            return page;
         }
 
         /// <summary>The page that is shown: a root page's detail, a navigation page's top page.</summary>

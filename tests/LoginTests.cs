@@ -24,7 +24,7 @@ namespace BolsaSanidadCV.Tests
             var ficha = Login(" 12345678z ", "garcia").BuscarFichaPersonal().Result;
             Assert.Equal("GARCIA LOPEZ, ANA", ficha.NombreCompleto);
             Assert.Equal("12345678Z", ficha.Dni);
-            Assert.Equal(new[] { "ENFERMERO", "CELADOR" }, ficha.Puestos.Select(p => p.Categoria));
+            Assert.Equal(new[] { "ENFERMERA/O", "CELADOR" }, ficha.Puestos.Select(p => p.Categoria));
             Assert.Equal("Ordinario", ficha.Puestos[0].Turno);
             Assert.Equal("25.750", ficha.Puestos[0].Puntos);
             // La Fe ranks LUIS (38.75), MARIA (28), ANA (25.75), JUAN (14.5); Peset MARIA, ANA, EVA.

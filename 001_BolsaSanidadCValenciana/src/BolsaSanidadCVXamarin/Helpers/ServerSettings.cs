@@ -1,5 +1,5 @@
 /*
- * The one setting that points the app at other servers, read once at start from the environment:
+ * The one setting that points the app at other servers, read here from the environment:
  * BOLSA_SERVERS (a base address such as http://127.0.0.1:5080) takes every web request, which is
  * sent to {BOLSA_SERVERS}/{host}/{path}; BOLSA_STORAGE (an Azure storage connection string) takes
  * the table and blob storage. Unset, the code keeps the addresses and accounts it has.
@@ -14,7 +14,7 @@ namespace BolsaSanidadCVXamarin.Helpers
 {
     public static class ServerSettings
     {
-        public static readonly string Servers = Environment.GetEnvironmentVariable("BOLSA_SERVERS")?.TrimEnd('/');
+        public static string Servers => Environment.GetEnvironmentVariable("BOLSA_SERVERS")?.TrimEnd('/');
         public static readonly string Storage = Environment.GetEnvironmentVariable("BOLSA_STORAGE");
 
         public static HttpMessageHandler Handler(HttpMessageHandler inner = null)

@@ -1,0 +1,110 @@
+using System.Linq;
+using BolsaSanidadCV.Start;
+using BolsaSanidadCValenciana.Entity;
+using BolsaSanidadCValenciana.ViewModels;
+using Xunit;
+
+namespace BolsaSanidadCV.Tests
+{
+    /// <summary>The personal menu, for ANA GARCIA LOPEZ logged in against the replacement site.</summary>
+    public class PersonalMenuTests : AppTest
+    {
+        internal static FichaPersonal LogIn()
+        {
+            Host.Start(null);
+            var ficha = new BuscarDniViewModel { Identificacion = "12345678Z", Apellido = "GARCIA" }.BuscarFichaPersonal().Result;
+            StoreFicha(ficha);
+            Host.Start("");
+            return ficha;
+        }
+
+        [Fact]
+        public void DepartamentosGroupsTheDepartmentsByCategory()
+        {
+            LogIn();
+            var vm = new DepartamentosViewModel();
+            Assert.Equal("32", vm.CodEdicion);
+            Assert.Equal(new[] { "ENFERMERA/O", "CELADOR" }, vm.DepartamentosGrouped.Select(g => g.Key));
+            Assert.Equal(new[] { "LA FE", "PESET" }, vm.DepartamentosGrouped[0].Select(d => d.PuestoCompleto));
+        }
+
+        [Fact]
+        public void BaremacionGroupsTheScoresByCategory()
+        {
+            LogIn();
+            var vm = new BaremacionViewModel();
+            Assert.Equal(new[] { "ENFERMERA/O", "CELADOR" }, vm.BaremacionesGrouped.Select(g => g.Key));
+            Assert.NotEmpty(vm.BaremacionesGrouped[0]);
+        }
+
+        [Fact]
+        public void ProvisionalPagesReadTheProvisionalEdition()
+        {
+            LogIn();
+            var departamentos = new DepartamentosProvisionalViewModel();
+            Assert.Equal(new[] { "LA FE", "PESET", "CLINICO" }, Assert.Single(departamentos.DepartamentosGrouped).Select(d => d.PuestoCompleto));
+            var baremacion = new BaremacionProvisionalViewModel();
+            Assert.Equal("ENFERMERA/O", Assert.Single(baremacion.BaremacionesGrouped).Key);
+        }
+
+        [Fact]
+        public void SituacionLaboralFindsThePersonInEachDepartment()
+        {
+            LogIn();
+            var vm = new SituacionLaboralViewModel();
+            vm.CargarDatos().Wait();
+            Assert.Equal(3, vm.SituacionLaboral.Count);
+            Assert.Contains(vm.SituacionLaboral, s => s.Situacion == "ACTIVO (CLINICO)");
+        }
+
+        [Fact]
+        public void MisContratosCollectsTheContractsOfTheChosenMonths()
+        {
+            LogIn();
+            var vm = new MisContratosViewModel { CategoriaSelected = "ENFERMERA/O", FechaDesde = "11 - 2026", FechaHasta = "12 - 2026" };
+            Assert.Equal(new[] { "12 - 2026", "11 - 2026", "10 - 2026" }, vm.FechasIni);
+            vm.CargarDatos().Wait();
+            Assert.Equal(new[] { "LA FE", "PESET" }, vm.Contratos.Select(c => c.Departamento).OrderBy(d => d));
+            Assert.All(vm.Contratos, c => Assert.Equal("GARCIA LOPEZ, ANA", c.Nombre));
+        }
+
+        [Fact]
+        public void SiteDownGivesTheErrorAlert()
+        {
+            LogIn();
+            var logs = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            var log = Host.Log;
+            Host.Log = logs.Enqueue;
+            var servers = System.Environment.GetEnvironmentVariable("BOLSA_SERVERS");
+            System.Environment.SetEnvironmentVariable("BOLSA_SERVERS", "http://127.0.0.1:9");
+            try
+            {
+                Host.Show(new BolsaSanidadCValenciana.Views.SituacionLaboralPage());
+                for (int i = 0; i < 100 && !logs.Contains("alert: Error: Se ha producido un error al cargar los datos"); i++)
+                    System.Threading.Thread.Sleep(50);
+                Assert.True(logs.Contains("alert: Error: Se ha producido un error al cargar los datos"), string.Join("|", logs));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("BOLSA_SERVERS", servers);
+                Host.Log = log;
+            }
+        }
+
+        [Fact]
+        public void PersonNotOnTheListsFindsNoStatusOrContracts()
+        {
+            Host.Start(null);
+            var ficha = new BuscarDniViewModel { Identificacion = "12345678Z", Apellido = "GARCIA" }.BuscarFichaPersonal().Result;
+            ficha.NombreCompleto = "NADIE NADIE, NADIE";
+            StoreFicha(ficha);
+            Host.Start("");
+            var situacion = new SituacionLaboralViewModel();
+            situacion.CargarDatos().Wait();
+            Assert.Empty(situacion.SituacionLaboral);
+            var contratos = new MisContratosViewModel { CategoriaSelected = "ENFERMERA/O", FechaDesde = "11 - 2026", FechaHasta = "12 - 2026" };
+            contratos.CargarDatos().Wait();
+            Assert.Empty(contratos.Contratos);
+        }
+    }
+}
