@@ -111,7 +111,8 @@ string ListaOperativa(IFormCollection f)
     return Page(html + "</table>");
 }
 
-// The contracts that started in the month and year asked for, in one category.
+// The contracts that started in the month and year asked for, in one category; shift, kind and
+// working day go as codes.
 string Contratos(IFormCollection f)
 {
     string categoria = f[Portlet("categoria")];
@@ -126,7 +127,7 @@ string Contratos(IFormCollection f)
         var persona = Personas().First(p => (string)p["dni"] == (string)c["dni"]);
         string turno = (string)c["turno"], departamento = (string)c["departamento"];
         int posicion = Lista(edicion, categoria, turno, departamento).FindIndex(x => x.persona == persona) + 1;
-        html.Append(Row("Nombre: " + Enc((string)persona["nombre"]), "Turno: " + Enc(TurnoDesc(turno)), "Categor&iacute;a: " + Enc(CategoriaDesc(categoria)),
+        html.Append(Row("Nombre: " + Enc((string)persona["nombre"]), "Turno: " + Enc(turno), "Categor&iacute;a: " + Enc(CategoriaDesc(categoria)),
             "Departamento: " + Enc(DepartamentoDesc(departamento)), "Posici&oacute;n: " + (posicion == 0 ? "(null)" : posicion.ToString()),
             "Fecha inicio: " + inicio.ToString("dd/MM/yyyy"), DateTime.Parse((string)c["fin"], inv).ToString("dd/MM/yyyy"),
             "Tipo de nombramiento: " + Enc((string)c["tipo"]), "Breve: " + Enc((string)c["breve"]), "Jornada: " + Enc((string)c["jornada"])));

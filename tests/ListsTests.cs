@@ -1,0 +1,84 @@
+using System.Linq;
+using BolsaSanidadCV.Start;
+using BolsaSanidadCValenciana.Scraper;
+using BolsaSanidadCValenciana.ViewModels;
+using BolsaSanidadCVXamarin.Helpers;
+using Xunit;
+
+namespace BolsaSanidadCV.Tests
+{
+    /// <summary>The lists and searches, computed by the replacement site from its data.</summary>
+    public class ListsTests : AppTest
+    {
+        [Fact]
+        public void DisponiblesCountsThePeopleAboveInTheChosenState()
+        {
+            PersonalMenuTests.LogIn();
+            var disponibles = new DisponibleArribaViewModel { DepartamentoSelected = "TODOS" };
+            disponibles.CargarDatos().Wait();
+            // La Fe, positions 1 to 3: LUIS (active), MARIA and ANA herself available; Peset 1 to 2: MARIA, ANA.
+            Assert.Equal(new[] { "LA FE:2", "PESET:2" }, disponibles.DisponiblesGrouped.Single().Select(d => d.Departamento + ":" + d.NumDisponibles));
+            var especial = new DisponibleArribaEspecialViewModel { DepartamentoSelected = "LA FE" };
+            especial.CargarDatos().Wait();
+            Assert.Equal("0", especial.DisponiblesGrouped.Single().Single().NumDisponibles);
+        }
+
+        [Fact]
+        public void ActivosAbajoListsTheActivePeopleBelow()
+        {
+            PersonalMenuTests.LogIn();
+            var vm = new ActivosAbajoViewModel { CategoriaSelected = "ENFERMERA/O", DepartamentoSelected = "TODOS" };
+            vm.CargarDatos().Wait();
+            Assert.Equal("ROMERO GIL, EVA", vm.Activos.Single().Nombre);
+        }
+
+        [Fact]
+        public void ContratosFechaFindsTheMonthsContractsAndTheirPoints()
+        {
+            PersonalMenuTests.LogIn();
+            var vm = new ContratosFechaViewModel { FechaSelected = "11 - 2026", CategoriaSelected = "ENFERMERA/O", DepartamentoSelected = "LA FE" };
+            vm.CargarDatos().Wait();
+            Assert.Equal(new[] { "GARCIA LOPEZ, ANA", "MARTINEZ RUIZ, LUIS" }, vm.Contratos.Select(c => c.Nombre).OrderBy(n => n));
+            var ana = vm.CargarPuntosContratoSelected(vm.Contratos.Single(c => c.Nombre.StartsWith("GARCIA"))).Result;
+            Assert.Equal("25.750", ana.Puntos);
+        }
+
+        [Fact]
+        public void OposicionesAndConcursoMeritosSearchTheCalls()
+        {
+            Host.Start(null);
+            var oposiciones = new OposicionesViewModel { Buscador = "ENFERMERO" };
+            oposiciones.CargarDatos().Wait();
+            var oposicion = Assert.Single(oposiciones.Oposiciones);
+            Assert.Equal(350, oposicion.Plazas);
+            var concursos = new ConcursoMeritosViewModel { Buscador = "ENFERMERO" };
+            concursos.CargarDatos().Wait();
+            Assert.Equal(80, Assert.Single(concursos.ConcursoMeritos).Plazas);
+            oposiciones.Buscador = "FISIOTERAPEUTA";
+            oposiciones.CargarDatos().Wait();
+            Assert.Empty(oposiciones.Oposiciones);
+        }
+
+        [Fact]
+        public void PuntosCorteOrdersByPointsAndVacantesFilterTheShift()
+        {
+            Host.Start(null);
+            var vm = new PuntosCorteViewModel { CategoriaSelected = "ENFERMERA/O", TurnoSelected = "Ordinario" };
+            vm.CargarDatos().Wait();
+            Assert.Equal(new[] { "ROMERO GIL, EVA", "MARTINEZ RUIZ, LUIS" }, vm.PuntosCorteGrouped.Single().Select(p => p.Nombre));
+            Assert.Equal("0.400", vm.PuntosCorte.Single(p => p.Nombre == "ROMERO GIL, EVA").Puntos);
+            var vacantes = new PuntosCorteVacantesViewModel { CategoriaSelected = "ENFERMERA/O", TurnoSelected = "Ordinario" };
+            vacantes.CargarDatos().Wait();
+            Assert.Equal(2, vacantes.PuntosCorte.Count);
+        }
+
+        [Fact]
+        public void SituacionLaboralAsksForThePositionRangeInOrder()
+        {
+            Host.Start(null);
+            var codEdicion = HttpClientHelper.GetCodEdicion().Result;
+            var lista = SituacionLaboralScraper.GetSituacionLaboral("O", "0285", "LFE", "Ordinario", "ENFERMERA/O", "LA FE", "2", "3", codEdicion).Result;
+            Assert.Equal(new[] { "SANCHEZ PEREZ, MARIA", "GARCIA LOPEZ, ANA" }, lista.Select(s => s.Nombre));
+        }
+    }
+}
