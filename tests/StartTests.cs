@@ -1,11 +1,18 @@
+using System;
+using System.Linq;
 using BolsaSanidadCV.Start;
 using BolsaSanidadCValenciana.Views;
+using BolsaSanidadCValenciana.Views.MasterDetailPage;
+using Xamarin.Forms;
 using Xunit;
 
 namespace BolsaSanidadCV.Tests
 {
     public class StartTests : AppTest
     {
+        static string[] MenuEntries(RootPage root) =>
+            ((MenuPage)root.Master).Menu.ItemsSource.Cast<MenuItemExtend>().Select(m => m.Text).ToArray();
+
         [Fact]
         public void FirstStartShowsLogin()
         {
@@ -14,11 +21,56 @@ namespace BolsaSanidadCV.Tests
         }
 
         [Fact]
-        public void StoredFileStartsAtTheMenu()
+        public void StoredFileStartsAtTheMenuWithThePersonalEntries()
         {
             StoreFicha(Ficha());
             var app = Host.Start("");
-            Assert.IsType<BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage>(app.MainPage);
+            var root = Assert.IsType<RootPage>(app.MainPage);
+            Assert.Contains("Mis contratos", MenuEntries(root));
+            Assert.IsType<FichaPersonalPage>(Host.ShownPage(root));
+        }
+
+        [Fact]
+        public void GuestEntersTheMenuWithoutThePersonalEntries()
+        {
+            var app = Host.Start(null);
+            ((BuscarDniPage)app.MainPage).OnInvitadoClicked(null, EventArgs.Empty);
+            Assert.True((bool)app.Properties["invitado"]);
+            var root = Assert.IsType<RootPage>(app.MainPage.Navigation.ModalStack.Single());
+            Assert.DoesNotContain("Ficha personal", MenuEntries(root));
+            Assert.IsType<NoticiasPage>(Host.ShownPage(root));
+            Assert.IsType<RootPage>(Host.Start("").MainPage);
+        }
+
+        [Fact]
+        public void SignOutClearsTheFileAndReturnsToLogin()
+        {
+            StoreFicha(Ficha());
+            var app = Host.Start("");
+            var root = (RootPage)app.MainPage;
+            int signOut = Array.IndexOf(MenuEntries(root), "Cerrar sesión");
+            ((MenuPage)root.Master).Menu.NotifyRowTapped(signOut, null);
+            Assert.IsType<BuscarDniPage>(app.MainPage);
+            Assert.Empty(app.Properties);
+            Assert.IsType<BuscarDniPage>(Host.Start("").MainPage);
+        }
+
+        [Fact]
+        public void FileNamedDashIsClearedAtStart()
+        {
+            var ficha = Ficha();
+            ficha.NombreCompleto = "-";
+            StoreFicha(ficha);
+            Assert.IsType<BuscarDniPage>(Host.Start("").MainPage);
+            Assert.Empty(Application.Current.Properties);
+        }
+
+        [Fact]
+        public void PageNamesRouteToNewsAndNotifications()
+        {
+            StoreFicha(Ficha());
+            Assert.IsType<NoticiasPage>(Host.ShownPage(Host.Start("Noticia").MainPage));
+            Assert.IsType<NotificacionesPage>(Host.ShownPage(Host.Start("Notificación").MainPage));
         }
     }
 }
