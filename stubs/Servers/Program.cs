@@ -190,4 +190,5 @@ app.MapGet("/{host}/{**path}", (string host, string path) =>
     return Results.Text(File.ReadAllText(file), "text/plain", Encoding.UTF8);
 });
 
+Functions.Map(app, dataDir);
 app.Run();

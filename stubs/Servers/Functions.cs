@@ -1,0 +1,132 @@
+/*
+ * Replacement for the forum, news and user function API (functions.example/api/...), used by
+ * ForoService, NoticiaService and UsuarioService. It starts from data/functions.json and the news
+ * feed, keeps what it is sent in memory, and answers from that. The function key is not checked.
+ */
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+
+static class Functions
+{
+    class Category { public string Name { get; set; } public bool IsWritableCategory { get; set; } public bool IsCategorySection { get; set; } public DateTime LastPostCreated { get; set; } }
+    class Post
+    {
+        public string PartitionKey { get; set; } public string RowKey { get; set; } public string Title { get; set; } public DateTime PublishDate { get; set; }
+        public string User { get; set; } public string Category { get; set; } public bool Resolved { get; set; } public bool Importante { get; set; }
+        public int MeGusta { get; set; } public string MeGustaUsuarios { get; set; } = ""; public int NumReplies { get; set; }
+    }
+    class Reply
+    {
+        public string PartitionKey { get; set; } public string RowKey { get; set; } = Guid.NewGuid().ToString(); public string Post { get; set; }
+        public string Noticia { get; set; } public string Message { get; set; } public DateTime PublishDate { get; set; } public string User { get; set; }
+        public int MeGusta { get; set; } public string MeGustaUsuarios { get; set; } = ""; public bool Accepted { get; set; }
+    }
+    class Body { public string CategoryId { get; set; } public string Title { get; set; } public string Username { get; set; } public string Message { get; set; }
+        public string ReplyId { get; set; } public string Noticia { get; set; } public string ReplyNoticiaId { get; set; } }
+
+    static readonly Regex Disallowed = new Regex(@"[\\#%+/?\u0000-\u001F\u007F-\u009F]");
+    static readonly JsonSerializerOptions Json = new JsonSerializerOptions(JsonSerializerDefaults.Web);
+
+    // The same key as the app's StringCompression: MD5 of the title with disallowed characters as "x".
+    static string Key(string title) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(Disallowed.Replace(title, "x")))).ToLowerInvariant();
+
+    static bool Destacado(Post p) => p.Importante && p.PublishDate > DateTime.UtcNow.AddHours(-24);
+
+    static void Like(ref int meGusta, ref string usuarios, string username)
+    {
+        var list = usuarios.Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
+        if (list.Contains(username)) return;
+        list.Add(username);
+        usuarios = string.Join(";", list);
+        meGusta = list.Count;
+    }
+
+    public static void Map(WebApplication app, string dataDir)
+    {
+        var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "functions.json")));
+        var categories = seed["categories"].Deserialize<List<Category>>();
+        var posts = new List<Post>();
+        var replies = new List<Reply>();
+        var users = seed["users"].AsArray().ToDictionary(u => (string)u["username"], u => (string)u["key"]);
+        var gate = new object();
+
+        Post NewPost(string title, string user, string category, DateTime date, bool importante) =>
+            new Post { PartitionKey = category, RowKey = Key(title), Title = title, User = user, Category = category, PublishDate = date, Importante = importante };
+        Reply NewReply(string title, string message, string user, DateTime date) =>
+            new Reply { PartitionKey = Key(title), Message = message, User = user, PublishDate = date };
+        foreach (var p in seed["posts"].AsArray())
+            posts.Add(NewPost((string)p["Title"], (string)p["User"], (string)p["Category"], (DateTime)p["PublishDate"], false));
+        foreach (var r in seed["replies"].AsArray())
+        {
+            var reply = NewReply((string)r["Post"], (string)r["Message"], (string)r["User"], (DateTime)r["PublishDate"]);
+            reply.Post = (string)r["Post"];
+            replies.Add(reply);
+        }
+
+        Post WithReplies(Post p) { p.NumReplies = replies.Count(r => r.Post == p.Title); return p; }
+        List<Post> Listed(IEnumerable<Post> list) =>
+            list.OrderByDescending(Destacado).ThenByDescending(p => p.PublishDate).Select(WithReplies).ToList();
+        JsonArray Noticias()
+        {
+            var feed = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "files", "storage.example", "feeds", "noticias.txt"))).AsArray();
+            foreach (var n in feed) n["NumReplies"] = replies.Count(r => r.Noticia == (string)n["Titulo"]);
+            return feed;
+        }
+        IResult Ok(object value) => Results.Json(value, Json);
+        void Get(string name, Func<HttpRequest, object> answer) =>
+            app.MapGet("/functions.example/api/" + name, (HttpRequest request) => { lock (gate) return Ok(answer(request)); });
+        void Post(string name, Action<Body> action) =>
+            app.MapPost("/functions.example/api/" + name, async (HttpRequest request) =>
+            {
+                var body = await JsonSerializer.DeserializeAsync<Body>(request.Body, Json);
+                lock (gate) action(body);
+                return Results.Ok();
+            });
+        string Q(HttpRequest r, string name) => r.Query[name].ToString();
+
+        Get("GetCategories", r => categories);
+        Get("GetCategoriesLastDateTimePostCreated", r => categories.Select(c => new Category
+        {
+            Name = c.Name, IsWritableCategory = c.IsWritableCategory, IsCategorySection = c.IsCategorySection,
+            LastPostCreated = posts.Where(p => p.Category == c.Name).Select(p => p.PublishDate).DefaultIfEmpty(DateTime.MinValue).Max()
+        }));
+        Get("GetCategoryById", r => categories.FirstOrDefault(c => c.Name == Q(r, "categoryId")));
+        Get("GetPostsByCategory", r => Listed(posts.Where(p => p.Category == Q(r, "categoryId"))));
+        Get("GetPostsByCategoryImportante", r => Listed(posts.Where(p => p.Category == Q(r, "categoryId") && Destacado(p))));
+        Get("SearchPosts", r => Listed(posts.Where(p => p.Category == Q(r, "categoryId") && p.Title.Contains(Q(r, "search"), StringComparison.OrdinalIgnoreCase))));
+        Get("GetPostByTitle", r => posts.Where(p => p.Title == Q(r, "title")).Select(WithReplies).FirstOrDefault());
+        Get("GetPostByTitleCodified", r => posts.Where(p => p.RowKey == Q(r, "titleCodified")).Select(WithReplies).FirstOrDefault());
+        Get("GetRepliesByPost", r => replies.Where(x => x.Post == Q(r, "post")).OrderBy(x => x.PublishDate));
+        Get("GetAllPostsOrRepliesByUsername", r => Listed(posts.Where(p => p.User == Q(r, "username") || replies.Any(x => x.Post == p.Title && x.User == Q(r, "username")))));
+        Post("CreatePost", b => { if (!posts.Any(p => p.Title == b.Title)) posts.Add(NewPost(b.Title, b.Username, b.CategoryId, DateTime.UtcNow, false)); });
+        Post("CreatePostPremium", b => { if (!posts.Any(p => p.Title == b.Title)) posts.Add(NewPost(b.Title, b.Username, b.CategoryId, DateTime.UtcNow, true)); });
+        Post("RemovePost", b => { posts.RemoveAll(p => p.Title == b.Title); replies.RemoveAll(x => x.Post == b.Title); });
+        Post("MeGustaPost", b => { foreach (var p in posts.Where(p => p.Title == b.Title)) { int n = p.MeGusta; string u = p.MeGustaUsuarios; Like(ref n, ref u, b.Username); p.MeGusta = n; p.MeGustaUsuarios = u; } });
+        Post("PostResolved", b => posts.Where(p => p.Title == b.Title).ToList().ForEach(p => p.Resolved = true));
+        Post("CreateReply", b => { var x = NewReply(b.Title, b.Message, b.Username, DateTime.UtcNow); x.Post = b.Title; replies.Add(x); });
+        Post("RemoveReply", b => replies.RemoveAll(x => x.RowKey == b.ReplyId));
+        Post("AcceptReply", b => replies.Where(x => x.RowKey == b.ReplyId).ToList().ForEach(x => x.Accepted = true));
+        Post("MeGustaReply", b => { foreach (var x in replies.Where(x => x.RowKey == b.ReplyId)) { int n = x.MeGusta; string u = x.MeGustaUsuarios; Like(ref n, ref u, b.Username); x.MeGusta = n; x.MeGustaUsuarios = u; } });
+
+        Get("GetNoticiasTable", r => Noticias());
+        Get("GetNoticiaByTitle", r => Noticias().FirstOrDefault(n => (string)n["Titulo"] == Q(r, "title")));
+        Get("GetRepliesByNoticia", r => replies.Where(x => x.Noticia == Q(r, "noticia")).OrderBy(x => x.PublishDate));
+        Post("CreateReplyNoticia", b => { var x = NewReply(b.Noticia, b.Message, b.Username, DateTime.UtcNow); x.Noticia = b.Noticia; replies.Add(x); });
+        Post("MeGustaReplyNoticia", b => { foreach (var x in replies.Where(x => x.RowKey == b.ReplyNoticiaId)) { int n = x.MeGusta; string u = x.MeGustaUsuarios; Like(ref n, ref u, b.Username); x.MeGusta = n; x.MeGustaUsuarios = u; } });
+
+        // The ed16 list lies in files named by the first letter of the first surname, as UsuarioDataSource reads them.
+        Get("BuscarUsuarioListadoEd16", r =>
+        {
+            string apellido1 = Q(r, "apellido1"), apellido2 = Q(r, "apellido2"), nombre = Q(r, "nombre");
+            var file = Path.Combine(dataDir, "files", "blobstore.example", "container", "ed16", "ed16-" + apellido1.Substring(0, 1).ToUpperInvariant() + ".json");
+            if (!File.Exists(file)) return new JsonArray();
+            return new JsonArray(JsonNode.Parse(File.ReadAllText(file)).AsArray().Where(u => ((string)u["Apellido1"]).Contains(apellido1)
+                && ((string)u["Apellido2"]).Contains(apellido2) && ((string)u["Nombre"]).Contains(nombre)).Select(u => u.DeepClone()).ToArray());
+        });
+        Get("Login", r => users.TryGetValue(Q(r, "username"), out var key) && key == Q(r, "key"));
+        Get("LoginFake", r => users.ContainsKey(Q(r, "username")));
+    }
+}
