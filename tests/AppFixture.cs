@@ -24,6 +24,7 @@ namespace BolsaSanidadCV.Tests
         {
             Environment.SetEnvironmentVariable("BOLSA_PROPERTIES", Path.Combine(Path.GetTempPath(), "bolsa-tests-" + Guid.NewGuid() + ".json"));
             Host.Init();
+            Host.Log = Console.WriteLine;
         }
 
         public void Dispose() => File.Delete(Host.PropertiesFile);
