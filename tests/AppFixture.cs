@@ -13,11 +13,13 @@ namespace BolsaSanidadCV.Tests
     /// <summary>Each test starts from an empty properties file, as on a first start.</summary>
     public abstract class AppTest : IDisposable
     {
-        /// <summary>The replacement servers (stubs/Servers), started by .ci/run or the README.</summary>
+        /// <summary>The replacement servers (stubs/Servers) and Azurite, started by .ci/run or the README.</summary>
         static AppTest()
         {
             if (Environment.GetEnvironmentVariable("BOLSA_SERVERS") == null)
                 Environment.SetEnvironmentVariable("BOLSA_SERVERS", "http://127.0.0.1:5080");
+            if (Environment.GetEnvironmentVariable("BOLSA_STORAGE") == null)
+                Environment.SetEnvironmentVariable("BOLSA_STORAGE", "UseDevelopmentStorage=true");
         }
 
         protected AppTest()

@@ -191,4 +191,5 @@ app.MapGet("/{host}/{**path}", (string host, string path) =>
 });
 
 Functions.Map(app, dataDir);
+Storage.Map(app);
 app.Run();

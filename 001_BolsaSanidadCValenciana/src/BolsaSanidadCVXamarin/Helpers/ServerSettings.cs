@@ -15,7 +15,7 @@ namespace BolsaSanidadCVXamarin.Helpers
     public static class ServerSettings
     {
         public static string Servers => Environment.GetEnvironmentVariable("BOLSA_SERVERS")?.TrimEnd('/');
-        public static readonly string Storage = Environment.GetEnvironmentVariable("BOLSA_STORAGE");
+        public static string Storage => Environment.GetEnvironmentVariable("BOLSA_STORAGE");
 
         public static HttpMessageHandler Handler(HttpMessageHandler inner = null)
         {

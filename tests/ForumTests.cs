@@ -1,0 +1,128 @@
+using System;
+using System.Linq;
+using BolsaSanidadCV.DataSource;
+using BolsaSanidadCV.Helpers;
+using BolsaSanidadCV.Start;
+using BolsaSanidadCV.ViewModels;
+using BolsaSanidadCV.Views;
+using Xunit;
+
+namespace BolsaSanidadCV.Tests
+{
+    /// <summary>The forum and the call points, against the replacement function API and Azurite.</summary>
+    public class ForumTests : AppTest
+    {
+        static string NewTitle() => "Pregunta " + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        [Fact]
+        public void ForoMarksCategoriesWithPostsNotRead()
+        {
+            PersonalMenuTests.LogIn();
+            var vm = new ForoViewModel();
+            vm.CargarForo().Wait();
+            Assert.True(vm.Categories.Single(c => c.Name == "General").NotRead);
+            ForoHelper.AddDateTimeCategoriaForo("General");
+            vm.CargarForo().Wait();
+            Assert.False(vm.Categories.Single(c => c.Name == "General").NotRead);
+        }
+
+        [Fact]
+        public void PostsAreCreatedFeaturedSearchedLikedAndRemoved()
+        {
+            PersonalMenuTests.LogIn();
+            var vm = new PostForoViewModel("ENFERMERA/O");
+            string title = NewTitle(), premium = NewTitle();
+            vm.Post(title).Wait();
+            vm.PostPremium(premium).Wait();
+            Assert.Equal(premium, vm.Posts[0].Title);
+            Assert.Contains(vm.GetPostsPremium().Result, p => p.Title == premium);
+            vm.Search(title.Substring(10)).Wait();
+            Assert.Equal(title, vm.Posts.Single().Title);
+            var logs = NewsTests.CaptureLog();
+            vm.MeGusta(vm.Posts[0]).Wait();
+            Assert.Equal(1, vm.Posts[0].MeGusta);
+            Assert.Contains(logs, l => l.StartsWith("send to " + StringCompression.Compress(title)));
+            vm.RemovePost(vm.Posts[0]).Wait();
+            Assert.DoesNotContain(vm.Posts, p => p.Title == title);
+        }
+
+        [Fact]
+        public void RepliesAreAddedLikedAndRemovedAndShowInMiForo()
+        {
+            PersonalMenuTests.LogIn();
+            string title = NewTitle();
+            new PostForoViewModel("General").Post(title).Wait();
+            var vm = new ReplyForoViewModel(title);
+            vm.Reply("Respuesta").Wait();
+            vm.LoadReplies().Wait();
+            var reply = vm.Replies.Single();
+            vm.MeGusta(reply).Wait();
+            Assert.Equal(1, vm.Replies.Single().MeGusta);
+            var miForo = new MiForoViewModel();
+            miForo.LoadPosts().Wait();
+            Assert.Contains(miForo.Posts, p => p.Title == title && p.NumReplies == 1);
+            vm.RemoveReply(vm.Replies.Single()).Wait();
+            vm.LoadReplies().Wait();
+            Assert.Empty(vm.Replies);
+        }
+
+        [Fact]
+        public void MiPerfilCountsTheUsersQuestions()
+        {
+            PersonalMenuTests.LogIn();
+            var vm = new MiPerfilViewModel();
+            vm.CargarDatos().Wait();
+            int preguntas = vm.NumPreguntas;
+            new ForoUserDataSource().AddPregunta(UsernameHelper.GetUsername()).Wait();
+            vm.CargarDatos().Wait();
+            Assert.Equal(preguntas + 1, vm.NumPreguntas);
+            Assert.StartsWith("GARCIA_", vm.Username);
+        }
+
+        [Fact]
+        public void SeleccionarUsuarioFindsTheEd16List()
+        {
+            Host.Start(null);
+            var vm = new SeleccionarUsuarioViewModel { Apellido1 = " garcia", Nombre = "ana" };
+            vm.BuscarUsuarios().Wait();
+            var usuario = vm.Usuarios.Single();
+            Assert.Equal("GARCIA LOPEZ ANA", usuario.NombreCompleto);
+            Assert.Equal(25.75m, usuario.PuntosTotales);
+            Assert.Equal(2, vm.UsuariosFiltrados.Count);
+        }
+
+        [Fact]
+        public void CallPointsAreCreatedAndListed()
+        {
+            PersonalMenuTests.LogIn();
+            string posicion = new Random().Next(1, 100000).ToString();
+            var crear = new CrearPuntosLlamamientoViewModel { CategoriaSelected = "CELADOR", DepartamentoSelected = "CLINICO", TipoNombramientoSelected = "Sustitución", Puntos = "10.5", Posicion = posicion };
+            crear.Registrar().Wait();
+            var listado = new ListadoPuntosLlamamientoViewModel { CategoriaSelected = "CELADOR", DepartamentoSelected = "CLINICO" };
+            listado.CargarDatos().Wait();
+            Assert.Contains(listado.PuntosLlamamiento, p => p.Posicion == posicion && p.Puntos == "10.5");
+        }
+
+        [Fact]
+        public void ForumAndCallPointPageNamesRouteToTheirPages()
+        {
+            PersonalMenuTests.LogIn();
+            string title = NewTitle();
+            new PostForoViewModel("General").Post(title).Wait();
+            var reply = Host.ShownPage(Host.Start("Foro/" + StringCompression.Compress(title)).MainPage);
+            Assert.Equal(title, ((ReplyForoViewModel)Assert.IsType<ReplyForoPage>(reply).BindingContext).Post);
+            Assert.IsType<ListadoPuntosLlamamientoPage>(Host.ShownPage(Host.Start("Puntos Llamamiento&O&0277").MainPage));
+        }
+
+        [Fact]
+        public void HelperRules()
+        {
+            Host.Start(null);
+            Assert.Equal("e2fc714c4727ee9395f324cd2e7f331f", StringCompression.Compress("abcd"));
+            Assert.Equal("ENFERMERIA Camion", "ENFERMERÍA Camión".RemoveDiacritics());
+            Assert.Equal(DateTime.MinValue, ForoHelper.GetLastDateTimeReadCategory("General"));
+            ForoHelper.AddDateTimeCategoriaForo("General");
+            Assert.True(ForoHelper.GetLastDateTimeReadCategory("General") > DateTime.Now.AddMinutes(-1));
+        }
+    }
+}
