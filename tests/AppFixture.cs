@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BolsaSanidadCValenciana.Entity;
 using Newtonsoft.Json;
 using BolsaSanidadCV.Start;
@@ -30,6 +31,22 @@ namespace BolsaSanidadCV.Tests
         }
 
         public void Dispose() => File.Delete(Host.PropertiesFile);
+
+        /// <summary>Runs an action while the replacement site can't be reached.</summary>
+        protected static void WithSiteDown(Action action)
+        {
+            var servers = Environment.GetEnvironmentVariable("BOLSA_SERVERS");
+            Environment.SetEnvironmentVariable("BOLSA_SERVERS", "http://127.0.0.1:9");
+            try { action(); }
+            finally { Environment.SetEnvironmentVariable("BOLSA_SERVERS", servers); }
+        }
+
+        /// <summary>Waits for a line that the host prints.</summary>
+        protected static void WaitFor(System.Collections.Concurrent.ConcurrentQueue<string> logs, string line)
+        {
+            for (int i = 0; i < 100 && !logs.Contains(line); i++) System.Threading.Thread.Sleep(50);
+            Assert.Contains(line, logs);
+        }
 
         /// <summary>Stores a personal file as the log-in page does, for a start that follows.</summary>
         protected static void StoreFicha(FichaPersonal ficha)

@@ -80,5 +80,24 @@ namespace BolsaSanidadCV.Tests
             var lista = SituacionLaboralScraper.GetSituacionLaboral("O", "0285", "LFE", "Ordinario", "ENFERMERA/O", "LA FE", "2", "3", codEdicion).Result;
             Assert.Equal(new[] { "SANCHEZ PEREZ, MARIA", "GARCIA LOPEZ, ANA" }, lista.Select(s => s.Nombre));
         }
+
+        [Fact]
+        public void SearchFailureIsReportedToTheErrorStorage()
+        {
+            Host.Start(null);
+            string buscador = "ENFERMERO " + System.Guid.NewGuid();
+            var page = new BolsaSanidadCValenciana.Views.OposicionesPage();
+            ((Xamarin.Forms.Entry)page.FindByName("txtBuscador")).Text = buscador;
+            var logs = NewsTests.CaptureLog();
+            WithSiteDown(() =>
+            {
+                Host.Show(page);
+                page.OnBuscarClicked(null, System.EventArgs.Empty);
+                WaitFor(logs, "popup hidden");
+            });
+            for (int i = 0; i < 100 && !BolsaSanidadCV.Services.ErrorService.GetErrors().Result.Any(e => e.Categoria == buscador); i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.Contains(BolsaSanidadCV.Services.ErrorService.GetErrors().Result, e => e.View == "ContratosFechaPage" && e.Categoria == buscador);
+        }
     }
 }

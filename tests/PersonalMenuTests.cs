@@ -72,23 +72,12 @@ namespace BolsaSanidadCV.Tests
         public void SiteDownGivesTheErrorAlert()
         {
             LogIn();
-            var logs = new System.Collections.Concurrent.ConcurrentQueue<string>();
-            var log = Host.Log;
-            Host.Log = logs.Enqueue;
-            var servers = System.Environment.GetEnvironmentVariable("BOLSA_SERVERS");
-            System.Environment.SetEnvironmentVariable("BOLSA_SERVERS", "http://127.0.0.1:9");
-            try
+            var logs = NewsTests.CaptureLog();
+            WithSiteDown(() =>
             {
                 Host.Show(new BolsaSanidadCValenciana.Views.SituacionLaboralPage());
-                for (int i = 0; i < 100 && !logs.Contains("alert: Error: Se ha producido un error al cargar los datos"); i++)
-                    System.Threading.Thread.Sleep(50);
-                Assert.True(logs.Contains("alert: Error: Se ha producido un error al cargar los datos"), string.Join("|", logs));
-            }
-            finally
-            {
-                System.Environment.SetEnvironmentVariable("BOLSA_SERVERS", servers);
-                Host.Log = log;
-            }
+                WaitFor(logs, "alert: Error: Se ha producido un error al cargar los datos");
+            });
         }
 
         [Fact]
