@@ -91,7 +91,7 @@ namespace BolsaSanidadCV.Tests
             var logs = NewsTests.CaptureLog();
             WithSiteDown(() =>
             {
-                Host.Show(page);
+                page.IsPlatformEnabled = true;
                 page.OnBuscarClicked(null, System.EventArgs.Empty);
                 WaitFor(logs, "popup hidden");
             });

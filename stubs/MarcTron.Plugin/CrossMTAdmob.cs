@@ -1,9 +1,11 @@
 /*
  * STAND-IN for the ad plug-in's CrossMTAdmob (not served by any registry here; ad services are not
  * rebuilt). It shows no ads. It raises its events in the order a served ad would: a load raises
- * loaded, showing a rewarded ad raises the earned reward, so the code behind each ad runs.
+ * loaded (an interstitial's a moment later), showing a rewarded ad raises the earned reward, so
+ * the code behind each ad runs.
  */
 using System;
+using System.Threading.Tasks;
 using MarcTron.Plugin.Extra;
 
 namespace MarcTron.Plugin
@@ -30,10 +32,14 @@ namespace MarcTron.Plugin
         {
         }
 
+        /// <summary>The load completes a moment later, as a served ad's does, after the caller's next lines.</summary>
         public void LoadInterstitial(string adUnit)
         {
-            _interstitialLoaded = true;
-            OnInterstitialLoaded?.Invoke(this, EventArgs.Empty);
+            Task.Delay(10).ContinueWith(t =>
+            {
+                _interstitialLoaded = true;
+                OnInterstitialLoaded?.Invoke(this, EventArgs.Empty);
+            });
         }
 
         public bool IsInterstitialLoaded() => _interstitialLoaded;

@@ -74,12 +74,14 @@ namespace BolsaSanidadCVXamarin.Ad
         }
 
         /// <summary>
-        /// Subscribes to the plugin's failure event before asking for the load, so a failure during
-        /// loading reaches AdLoadedError. Each call adds one more subscription.
+        /// Subscribes to the plugin's loaded, failure and reward events before asking for the load,
+        /// so a loaded ad reaches AdLoaded and a failure during loading reaches AdLoadedError. Each
+        /// call adds one more subscription.
         /// </summary>
         public void LoadAds()
         {
-            
+            CrossMTAdmob.Current.OnInterstitialLoaded += Current_OnRewardedLoaded;
+            CrossMTAdmob.Current.OnUserEarnedReward += Current_OnUserEarnedReward;
              CrossMTAdmob.Current.OnInterstitialFailedToLoad += Current_OnInterstitialFailedToLoad; ;
             CrossMTAdmob.Current.LoadInterstitial("YOUR_ADMOB_INTERSTITIAL_UNIT_ID");
             
