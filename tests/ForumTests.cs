@@ -111,7 +111,9 @@ namespace BolsaSanidadCV.Tests
             new PostForoViewModel("General").Post(title).Wait();
             var reply = Host.ShownPage(Host.Start("Foro/" + StringCompression.Compress(title)).MainPage);
             Assert.Equal(title, ((ReplyForoViewModel)Assert.IsType<ReplyForoPage>(reply).BindingContext).Post);
-            Assert.IsType<ListadoPuntosLlamamientoPage>(Host.ShownPage(Host.Start("Puntos Llamamiento&O&0277").MainPage));
+            // The push message names the category and department as MyFirebaseMessagingService puts them in the "page" extra.
+            var listado = Assert.IsType<ListadoPuntosLlamamientoPage>(Host.ShownPage(Host.Start("Puntos Llamamiento&CELADOR&CLINICO").MainPage));
+            Assert.Equal("CLINICO", ((ListadoPuntosLlamamientoViewModel)listado.BindingContext).DepartamentoSelected);
         }
 
         [Fact]
