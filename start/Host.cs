@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -31,6 +32,9 @@ namespace BolsaSanidadCV.Start
 
         public static Action<string> Log = Console.WriteLine;
 
+        /// <summary>The button that the user presses in an alert with two: true for accept.</summary>
+        public static bool AlertAnswer;
+
         /// <summary>What Forms.Init does on Android, and the services that the head registers.</summary>
         public static void Init()
         {
@@ -44,11 +48,11 @@ namespace BolsaSanidadCV.Start
             DependencyService.Register<IModalPopup, ModalPopup>();
             DependencyService.Register<IAnalyticsService, Analytics>();
             DependencyService.Register<IMessaging, Messaging>();
-            // A page's DisplayAlert, shown and dismissed as a dialog's cancel button would.
+            // A page's DisplayAlert, shown and answered at once: cancel, unless AlertAnswer says accept.
             MessagingCenter.Subscribe<Page, AlertArguments>(typeof(Host), "Xamarin.SendAlert", (page, alert) =>
             {
                 Log($"alert: {alert.Title}: {alert.Message}");
-                alert.SetResult(false);
+                alert.SetResult(AlertAnswer && alert.Accept != null);
             });
         }
 
@@ -69,6 +73,16 @@ namespace BolsaSanidadCV.Start
             page.SendAppearing();
             return page;
         }
+
+        /// <summary>What a renderer does when the user taps the button with the given image.</summary>
+        public static void Tap(Page page, string image)
+        {
+            var button = Descendants(page).OfType<Button>().First(b => b.ImageSource is FileImageSource f && f.File == image);
+            ((IButtonController)button).SendClicked();
+        }
+
+        static IEnumerable<Element> Descendants(Element element) =>
+            new[] { element }.Concat(element.LogicalChildren.SelectMany(Descendants));
 
         /// <summary>The page that is shown: a root page's detail, a navigation page's top page.</summary>
         public static Page ShownPage(Page page)

@@ -28,6 +28,7 @@ namespace BolsaSanidadCV.Tests
             Environment.SetEnvironmentVariable("BOLSA_PROPERTIES", Path.Combine(Path.GetTempPath(), "bolsa-tests-" + Guid.NewGuid() + ".json"));
             Host.Init();
             Host.Log = Console.WriteLine;
+            Host.AlertAnswer = false;
             // As in a new process, no page of an earlier test listens to the ad plug-in.
             foreach (var field in typeof(MarcTron.Plugin.MTAdmobStandIn).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
                 if (typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(MarcTron.Plugin.CrossMTAdmob.Current, null);

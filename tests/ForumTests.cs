@@ -47,6 +47,41 @@ namespace BolsaSanidadCV.Tests
         }
 
         [Fact]
+        public void FeaturedPostIsPublishedOnceTheRewardedAdIsWatched()
+        {
+            PersonalMenuTests.LogIn();
+            string title = NewTitle();
+            var page = (PostForoPage)Host.Show(new PostForoPage("General"));
+            ((Xamarin.Forms.Editor)page.FindByName("txtPost")).Text = title;
+            var logs = NewsTests.CaptureLog();
+            Host.AlertAnswer = true;
+            Host.Tap(page, "send");
+            var service = new BolsaSanidadCV.Services.ForoService();
+            for (int i = 0; i < 100 && service.GetPostByTitle(title).Result == null; i++) System.Threading.Thread.Sleep(50);
+            var post = service.GetPostByTitle(title).Result;
+            Assert.True(post.Importante);
+            Assert.Contains("subscribe: " + StringCompression.Compress(title), logs);
+            service.RemovePost(title).Wait();
+        }
+
+        [Fact]
+        public void ReplyFromThePageNotifiesThePostsAuthor()
+        {
+            PersonalMenuTests.LogIn();
+            string title = NewTitle();
+            var service = new BolsaSanidadCV.Services.ForoService();
+            service.CreatePost(title, "Invitado_7", "General").Wait();
+            var page = (ReplyForoPage)Host.Show(new ReplyForoPage(service.GetPostByTitle(title).Result));
+            ((Xamarin.Forms.Editor)page.FindByName("txtReply")).Text = "Yo también";
+            var logs = NewsTests.CaptureLog();
+            Host.Tap(page, "send");
+            string sent = "send to " + StringCompression.Compress(title) + ": " + UsernameHelper.GetUsername() + " ha comentado";
+            for (int i = 0; i < 100 && !logs.Any(l => l.StartsWith(sent)); i++) System.Threading.Thread.Sleep(50);
+            Assert.Contains(logs, l => l.StartsWith(sent));
+            Assert.Equal("Yo también", service.GetRepliesByPost(title).Result.Single().Message);
+        }
+
+        [Fact]
         public void RepliesAreAddedLikedAndRemovedAndShowInMiForo()
         {
             PersonalMenuTests.LogIn();
