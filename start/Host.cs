@@ -66,10 +66,15 @@ namespace BolsaSanidadCV.Start
             return app;
         }
 
-        /// <summary>What a renderer does for a page it puts on screen: its alerts are sent, and it appears.</summary>
+        /// <summary>The browser behind each WebView of a shown page.</summary>
+        public static readonly Dictionary<WebView, Browser> Browsers = new Dictionary<WebView, Browser>();
+
+        /// <summary>What a renderer does for a page it puts on screen: its alerts are sent, its web views browse, and it appears.</summary>
         public static Page Show(Page page)
         {
             page.IsPlatformEnabled = true;
+            foreach (var view in Descendants(page).OfType<WebView>())
+                Browsers[view] = new Browser(view);
             page.SendAppearing();
             return page;
         }

@@ -61,5 +61,48 @@ namespace BolsaSanidadCV.Tests
             Assert.Equal("29.250", puesto.Puntos);
             Assert.Equal(new[] { "LFE:1/1", "PES:1/1", "CLI:1/1" }, puesto.Departamentos.Select(d => d.Puesto + ":" + d.Total));
         }
+
+        const string Portlet = "_es_gva_san_BolsaPortlet_INSTANCE_MOrmbf5NqRpX_";
+
+        /// <summary>Opens the log-in page and waits until its web view shows the search form.</summary>
+        static (App app, Browser browser, System.Collections.Concurrent.ConcurrentQueue<string> logs) SearchForm()
+        {
+            var app = Host.Start(null);
+            var logs = NewsTests.CaptureLog();
+            var page = Host.Show(app.MainPage);
+            WaitFor(logs, "popup hidden");
+            return (app, Host.Browsers[(WebView)page.FindByName("recaptchaView")], logs);
+        }
+
+        [Fact]
+        public void LoginPageStoresTheFileFromTheSearchAndOpensThePersonalMenu()
+        {
+            var (app, browser, logs) = SearchForm();
+            browser.Fill(Portlet + "dni", "12345678Z");
+            browser.Fill(Portlet + "apellidosNombre", "GARCIA");
+            browser.Fill("g-recaptcha-response", "respuesta");
+            browser.Submit(Portlet + "formConsultaInscritos").Wait();
+            for (int i = 0; i < 100 && app.MainPage.Navigation.ModalStack.Count == 0; i++) System.Threading.Thread.Sleep(50);
+            var root = Assert.IsType<BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage>(app.MainPage.Navigation.ModalStack.Single());
+            var ficha = JsonConvert.DeserializeObject<FichaPersonal>(app.Properties["fichaPersonal"].ToString());
+            Assert.Equal("GARCIA LOPEZ, ANA", ficha.NombreCompleto);
+            Assert.Equal(new[] { "ENFERMERA/O", "CELADOR" }, ficha.Puestos.Select(p => p.Categoria));
+            Assert.Contains("Mis contratos", ((BolsaSanidadCValenciana.Views.MasterDetailPage.MenuPage)root.Master).Menu.ItemsSource
+                .Cast<BolsaSanidadCValenciana.Views.MasterDetailPage.MenuItemExtend>().Select(m => m.Text));
+        }
+
+        [Fact]
+        public void LoginPageWithAnUnknownDniGivesItsMessage()
+        {
+            var (app, browser, logs) = SearchForm();
+            browser.Fill(Portlet + "dni", "99999999R");
+            browser.Fill(Portlet + "apellidosNombre", "GARCIA");
+            browser.Submit(Portlet + "formConsultaInscritos").Wait();
+            WaitFor(logs, "alert: Atención: Has introducido tus datos incorrectamente o tienes menos de 1 punto en la bolsa. Consúltalo en la web de la conselleria.");
+            Assert.False(app.Properties.ContainsKey("fichaPersonal"));
+            // The page starts the search again and shows the form once more.
+            for (int i = 0; i < 100 && !logs.SkipWhile(l => !l.StartsWith("alert: Atención")).Contains("popup hidden"); i++) System.Threading.Thread.Sleep(50);
+            Assert.Contains("popup hidden", logs.SkipWhile(l => !l.StartsWith("alert: Atención")));
+        }
     }
 }

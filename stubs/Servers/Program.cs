@@ -2,7 +2,8 @@
  * Stand-in for the servers the app calls, which can't be reached from here. Requests arrive as
  * /{host}/{path} (the app's ServerSettings rewrites https://host/path to this address):
  * - www.san.gva.es: the consultas page (Liferay token, edition input) and its portlet actions,
- *   computed from data/site.json: personal file, situación laboral, lista operativa, contratos.
+ *   computed from data/site.json: personal file, situación laboral, lista operativa, contratos,
+ *   and the pages that a browser goes through to the search by DNI and surname.
  *   Each visit to the page starts a new session: its token replaces the one before, and a post
  *   with any other token gets 403.
  * - www.gva.es: the public-employment search; www2.san.gva.es: the check page.
@@ -152,11 +153,29 @@ string EmpleoPublico(string descripcion, string convocatorias)
     return Page(html + "</ul></div></div></div></div></section>");
 }
 
+// A form of the portlet that posts to one of its actions, with the session's token.
+string Form(string id, string action, string inputs) => "<form id=\"" + Portlet(id) + "\" method=\"post\" action=\"/es/web/recursos-humans/consultas?p_p_id=es_gva_san_BolsaPortlet_INSTANCE_"
+    + instance + "&amp;p_p_lifecycle=1&amp;p_p_state=normal&amp;p_p_mode=view&amp;" + Portlet("javax.portlet.action") + "=" + action + "&amp;p_auth=" + token + "\">" + inputs + "</form>";
+
+// The help text of the search by DNI and surname, shown above its form and above its results.
+const string Ayuda = "<p>Consulta por DNI y primer apellido</p><p>Introduzca su DNI con letra.</p>"
+    + "<p>Introduzca su primer apellido.</p><p>Marque la casilla de verificaci&oacute;n y pulse Consultar.</p>";
+
+// The search by DNI and surname as the browser reaches it: the open list, then the form, whose
+// captcha has no service behind it here.
+string BuscarPorDni() => Page(Ayuda + Form("formConsultaInscritos", "goconsultaCandidatosInscritos",
+    "<table><tr><td>DNI</td><td><input type=\"text\" name=\"" + Portlet("dni") + "\"/></td></tr>"
+    + "<tr><td>Primer apellido</td><td><input type=\"text\" name=\"" + Portlet("apellidosNombre") + "\"/></td></tr></table>"
+    + "<input type=\"hidden\" name=\"" + Portlet("codedicion") + "\" value=\"" + (string)site["codSituacion"] + "\"/>"
+    + "<div class=\"g-recaptcha\"><div><iframe title=\"reCAPTCHA\"></iframe></div><textarea name=\"g-recaptcha-response\"></textarea></div>"
+    + "<input type=\"submit\" value=\"Consultar\"/>"));
+
 app.MapGet("/www.san.gva.es/es/web/recursos-humans/consultas", () =>
 {
     token = Guid.NewGuid().ToString("N")[..8];
     return Results.Content(Page("<script>Liferay.authToken = '" + token + "';</script>"
-        + "<form><input type=\"hidden\" id=\"" + Portlet("codSituacion") + "\" value=\"" + (string)site["codSituacion"] + "\"/></form>"), "text/html");
+        + "<form><input type=\"hidden\" id=\"" + Portlet("codSituacion") + "\" value=\"" + (string)site["codSituacion"] + "\"/></form>"
+        + Form("formListaOp", "goListaOperativa", "")), "text/html");
 });
 
 app.MapPost("/www.san.gva.es/es/web/recursos-humans/consultas", async (HttpRequest request) =>
@@ -167,7 +186,11 @@ app.MapPost("/www.san.gva.es/es/web/recursos-humans/consultas", async (HttpReque
     string action = request.Query[Portlet("javax.portlet.action")];
     string html = action switch
     {
-        "goconsultaCandidatosInscritos" => Ficha(Edicion(form[Portlet("codedicion")]), form[Portlet("dni")], form[Portlet("apellidosNombre")]),
+        // Sent from the search form (it carries the captcha's answer), the results come below the form's help text.
+        "goconsultaCandidatosInscritos" => Ficha(Edicion(form[Portlet("codedicion")]), form[Portlet("dni")], form[Portlet("apellidosNombre")])
+            .Replace("<body>", form.ContainsKey("g-recaptcha-response") ? "<body>" + Ayuda : "<body>"),
+        "goListaOperativa" => Page("<p>Lista operativa</p>" + Form("formConsDniApellido", "goConsultaDniApellido", "")),
+        "goConsultaDniApellido" => BuscarPorDni(),
         "goListaSituacionCandidatos" => Situacion(form),
         "golstCandidatosListaOperativa" => ListaOperativa(form),
         "goListaContratados" => Contratos(form),
