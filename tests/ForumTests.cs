@@ -160,6 +160,12 @@ namespace BolsaSanidadCV.Tests
             Assert.Equal(DateTime.MinValue, ForoHelper.GetLastDateTimeReadCategory("General"));
             ForoHelper.AddDateTimeCategoriaForo("General");
             Assert.True(ForoHelper.GetLastDateTimeReadCategory("General") > DateTime.Now.AddMinutes(-1));
+            // A stored file names the user by surname and the sum of the DNI's characters; a guest by its own name.
+            Xamarin.Forms.Application.Current.Properties["fichaPersonal"] = Newtonsoft.Json.JsonConvert.SerializeObject(new BolsaSanidadCValenciana.Entity.FichaPersonal { Dni = "12", Apellido = "X" });
+            Assert.Equal("X_99", UsernameHelper.GetUsername());
+            Xamarin.Forms.Application.Current.Properties["invitado"] = true;
+            Xamarin.Forms.Application.Current.Properties["invitadoName"] = "Invitado_7";
+            Assert.Equal("Invitado_7", UsernameHelper.GetUsername());
         }
     }
 }
