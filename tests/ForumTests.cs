@@ -108,9 +108,11 @@ namespace BolsaSanidadCV.Tests
             var vm = new MiPerfilViewModel();
             vm.CargarDatos().Wait();
             int preguntas = vm.NumPreguntas;
+            long puntos = vm.Puntos;
             new ForoUserDataSource().AddPregunta(UsernameHelper.GetUsername()).Wait();
             vm.CargarDatos().Wait();
             Assert.Equal(preguntas + 1, vm.NumPreguntas);
+            Assert.Equal(puntos + 5, vm.Puntos); // PuntosAddPregunta in SettingsForo.txt
             Assert.StartsWith("GARCIA_", vm.Username);
         }
 
