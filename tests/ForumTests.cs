@@ -133,8 +133,16 @@ namespace BolsaSanidadCV.Tests
         {
             PersonalMenuTests.LogIn();
             string posicion = new Random().Next(1, 100000).ToString();
-            var crear = new CrearPuntosLlamamientoViewModel { CategoriaSelected = "CELADOR", DepartamentoSelected = "CLINICO", TipoNombramientoSelected = "Sustitución", Puntos = "10.5", Posicion = posicion };
-            crear.Registrar().Wait();
+            var page = (CrearPuntosLlamamientoPage)Host.Show(new CrearPuntosLlamamientoPage());
+            var crear = (CrearPuntosLlamamientoViewModel)page.BindingContext;
+            crear.CategoriaSelected = "CELADOR";
+            crear.DepartamentoSelected = "CLINICO";
+            crear.TipoNombramientoSelected = "Sustitución";
+            crear.Puntos = "10.5";
+            crear.Posicion = posicion;
+            var logs = NewsTests.CaptureLog();
+            page.OnRegistrarClicked(null, EventArgs.Empty);
+            WaitFor(logs, "send to " + StringCompression.Compress("puntosllamamientoCELADORCLINICO") + ": 10.5 puntos - CELADOR - CLINICO (CELADOR, CLINICO)");
             var listado = new ListadoPuntosLlamamientoViewModel { CategoriaSelected = "CELADOR", DepartamentoSelected = "CLINICO" };
             listado.CargarDatos().Wait();
             Assert.Contains(listado.PuntosLlamamiento, p => p.Posicion == posicion && p.Puntos == "10.5");
