@@ -4,8 +4,8 @@
  * - www.san.gva.es: the consultas page (Liferay token, edition input) and its portlet actions,
  *   computed from data/site.json: personal file, situación laboral, lista operativa, contratos,
  *   and the pages that a browser goes through to the search by DNI and surname.
- *   Each visit to the page starts a new session: its token replaces the one before, and a post
- *   with any other token gets 403.
+ *   Each client keeps a session (cookie JSESSIONID); each visit to the page gives the session a new
+ *   token that replaces the one before, and a post with any other token gets 403.
  * - www.gva.es: the public-employment search; www2.san.gva.es: the check page.
  * - Any other GET serves data/files/{host}/{path}.
  */
@@ -21,7 +21,7 @@ var app = builder.Build();
 var dataDir = Path.Combine(AppContext.BaseDirectory, "data");
 var site = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "site.json")));
 string instance = (string)site["instance"];
-string token = null;
+var tokens = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
 var inv = CultureInfo.InvariantCulture;
 
 string Enc(string s) => WebUtility.HtmlEncode(s);
@@ -154,7 +154,7 @@ string EmpleoPublico(string descripcion, string convocatorias)
 }
 
 // A form of the portlet that posts to one of its actions, with the session's token.
-string Form(string id, string action, string inputs) => "<form id=\"" + Portlet(id) + "\" method=\"post\" action=\"/es/web/recursos-humans/consultas?p_p_id=es_gva_san_BolsaPortlet_INSTANCE_"
+string Form(string token, string id, string action, string inputs) => "<form id=\"" + Portlet(id) + "\" method=\"post\" action=\"/es/web/recursos-humans/consultas?p_p_id=es_gva_san_BolsaPortlet_INSTANCE_"
     + instance + "&amp;p_p_lifecycle=1&amp;p_p_state=normal&amp;p_p_mode=view&amp;" + Portlet("javax.portlet.action") + "=" + action + "&amp;p_auth=" + token + "\">" + inputs + "</form>";
 
 // The help text of the search by DNI and surname, shown above its form and above its results.
@@ -163,34 +163,36 @@ const string Ayuda = "<p>Consulta por DNI y primer apellido</p><p>Introduzca su 
 
 // The search by DNI and surname as the browser reaches it: the open list, then the form, whose
 // captcha has no service behind it here.
-string BuscarPorDni() => Page(Ayuda + Form("formConsultaInscritos", "goconsultaCandidatosInscritos",
+string BuscarPorDni(string token) => Page(Ayuda + Form(token, "formConsultaInscritos", "goconsultaCandidatosInscritos",
     "<table><tr><td>DNI</td><td><input type=\"text\" name=\"" + Portlet("dni") + "\"/></td></tr>"
     + "<tr><td>Primer apellido</td><td><input type=\"text\" name=\"" + Portlet("apellidosNombre") + "\"/></td></tr></table>"
     + "<input type=\"hidden\" name=\"" + Portlet("codedicion") + "\" value=\"" + (string)site["codSituacion"] + "\"/>"
     + "<div class=\"g-recaptcha\"><div><iframe title=\"reCAPTCHA\"></iframe></div><textarea name=\"g-recaptcha-response\"></textarea></div>"
     + "<input type=\"submit\" value=\"Consultar\"/>"));
 
-app.MapGet("/www.san.gva.es/es/web/recursos-humans/consultas", () =>
+app.MapGet("/www.san.gva.es/es/web/recursos-humans/consultas", (HttpContext context) =>
 {
-    token = Guid.NewGuid().ToString("N")[..8];
+    string session = context.Request.Cookies["JSESSIONID"] ?? Guid.NewGuid().ToString("N");
+    context.Response.Cookies.Append("JSESSIONID", session);
+    string token = tokens[session] = Guid.NewGuid().ToString("N")[..8];
     return Results.Content(Page("<script>Liferay.authToken = '" + token + "';</script>"
         + "<form><input type=\"hidden\" id=\"" + Portlet("codSituacion") + "\" value=\"" + (string)site["codSituacion"] + "\"/></form>"
-        + Form("formListaOp", "goListaOperativa", "")), "text/html");
+        + Form(token, "formListaOp", "goListaOperativa", "")), "text/html");
 });
 
 app.MapPost("/www.san.gva.es/es/web/recursos-humans/consultas", async (HttpRequest request) =>
 {
     var form = await request.ReadFormAsync();
     string sent = request.Query["p_auth"].FirstOrDefault() ?? form["p_auth"].FirstOrDefault();
-    if (sent == null || sent != token) return Results.StatusCode(403);
+    if (sent == null || !tokens.TryGetValue(request.Cookies["JSESSIONID"] ?? "", out var token) || sent != token) return Results.StatusCode(403);
     string action = request.Query[Portlet("javax.portlet.action")];
     string html = action switch
     {
         // Sent from the search form (it carries the captcha's answer), the results come below the form's help text.
         "goconsultaCandidatosInscritos" => Ficha(Edicion(form[Portlet("codedicion")]), form[Portlet("dni")], form[Portlet("apellidosNombre")])
             .Replace("<body>", form.ContainsKey("g-recaptcha-response") ? "<body>" + Ayuda : "<body>"),
-        "goListaOperativa" => Page("<p>Lista operativa</p>" + Form("formConsDniApellido", "goConsultaDniApellido", "")),
-        "goConsultaDniApellido" => BuscarPorDni(),
+        "goListaOperativa" => Page("<p>Lista operativa</p>" + Form(token, "formConsDniApellido", "goConsultaDniApellido", "")),
+        "goConsultaDniApellido" => BuscarPorDni(token),
         "goListaSituacionCandidatos" => Situacion(form),
         "golstCandidatosListaOperativa" => ListaOperativa(form),
         "goListaContratados" => Contratos(form),
