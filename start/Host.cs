@@ -86,7 +86,8 @@ namespace BolsaSanidadCV.Start
             ((IButtonController)button).SendClicked();
         }
 
-        static IEnumerable<Element> Descendants(Element element) =>
+        /// <summary>An element and all that it holds, as a renderer walks them.</summary>
+        public static IEnumerable<Element> Descendants(Element element) =>
             new[] { element }.Concat(element.LogicalChildren.SelectMany(Descendants));
 
         /// <summary>The page that is shown: a root page's detail, a navigation page's top page.</summary>

@@ -17,16 +17,16 @@ namespace BolsaSanidadCV.Tests
         {
             AdManager.Reset();
             AdManager.Instance.LoadAds();
-            for (int i = 0; i < 100 && !CrossMTAdmob.Current.IsInterstitialLoaded(); i++) System.Threading.Thread.Sleep(10);
+            WaitUntil(CrossMTAdmob.Current.IsInterstitialLoaded);
         }
 
         [Fact]
         public void PageShowsItsAdOnceLoaded()
         {
-            PersonalMenuTests.LogIn();
-            var logs = NewsTests.CaptureLog();
+            LogIn();
+            var logs = CaptureLog();
             Host.Show(new BolsaSanidadCValenciana.Views.SituacionLaboralPage());
-            for (int i = 0; i < 100 && Shown("SituacionLaboral") == null; i++) System.Threading.Thread.Sleep(50);
+            WaitUntil(() => Shown("SituacionLaboral") != null);
             Assert.Equal(1, Shown("SituacionLaboral"));
             Assert.Contains("popup hidden", logs);
         }

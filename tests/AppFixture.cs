@@ -45,11 +45,35 @@ namespace BolsaSanidadCV.Tests
             finally { Environment.SetEnvironmentVariable("BOLSA_SERVERS", servers); }
         }
 
+        /// <summary>Keeps what the host prints from here on.</summary>
+        protected static System.Collections.Concurrent.ConcurrentQueue<string> CaptureLog()
+        {
+            var logs = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            Host.Log = logs.Enqueue;
+            return logs;
+        }
+
+        /// <summary>Waits up to five seconds for what the app does in the background.</summary>
+        protected static void WaitUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++) System.Threading.Thread.Sleep(50);
+        }
+
         /// <summary>Waits for a line that the host prints.</summary>
         protected static void WaitFor(System.Collections.Concurrent.ConcurrentQueue<string> logs, string line)
         {
-            for (int i = 0; i < 100 && !logs.Contains(line); i++) System.Threading.Thread.Sleep(50);
+            WaitUntil(() => logs.Contains(line));
             Assert.Contains(line, logs);
+        }
+
+        /// <summary>Logs ANA GARCIA LOPEZ in against the replacement site, the file changed as asked, and starts at the menu.</summary>
+        protected static void LogIn(Action<FichaPersonal> change = null)
+        {
+            Host.Start(null);
+            var ficha = new BolsaSanidadCValenciana.ViewModels.BuscarDniViewModel { Identificacion = "12345678Z", Apellido = "GARCIA" }.BuscarFichaPersonal().Result;
+            change?.Invoke(ficha);
+            StoreFicha(ficha);
+            Host.Start("");
         }
 
         /// <summary>Stores a personal file as the log-in page does, for a start that follows.</summary>

@@ -17,7 +17,7 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void ForoMarksCategoriesWithPostsNotRead()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             var vm = new ForoViewModel();
             vm.CargarForo().Wait();
             Assert.True(vm.Categories.Single(c => c.Name == "General").NotRead);
@@ -29,7 +29,7 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void PostsAreCreatedFeaturedSearchedLikedAndRemoved()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             var vm = new PostForoViewModel("ENFERMERA/O");
             string title = NewTitle(), premium = NewTitle();
             vm.Post(title).Wait();
@@ -38,7 +38,7 @@ namespace BolsaSanidadCV.Tests
             Assert.Contains(vm.GetPostsPremium().Result, p => p.Title == premium);
             vm.Search(title.Substring(10)).Wait();
             Assert.Equal(title, vm.Posts.Single().Title);
-            var logs = NewsTests.CaptureLog();
+            var logs = CaptureLog();
             vm.MeGusta(vm.Posts[0]).Wait();
             Assert.Equal(1, vm.Posts[0].MeGusta);
             Assert.Contains(logs, l => l.StartsWith("send to " + StringCompression.Compress(title)));
@@ -49,15 +49,15 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void FeaturedPostIsPublishedOnceTheRewardedAdIsWatched()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             string title = NewTitle();
             var page = (PostForoPage)Host.Show(new PostForoPage("General"));
             ((Xamarin.Forms.Editor)page.FindByName("txtPost")).Text = title;
-            var logs = NewsTests.CaptureLog();
+            var logs = CaptureLog();
             Host.AlertAnswer = true;
             Host.Tap(page, "send");
             var service = new BolsaSanidadCV.Services.ForoService();
-            for (int i = 0; i < 100 && service.GetPostByTitle(title).Result == null; i++) System.Threading.Thread.Sleep(50);
+            WaitUntil(() => service.GetPostByTitle(title).Result != null);
             var post = service.GetPostByTitle(title).Result;
             Assert.True(post.Importante);
             Assert.Contains("subscribe: " + StringCompression.Compress(title), logs);
@@ -67,16 +67,16 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void ReplyFromThePageNotifiesThePostsAuthor()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             string title = NewTitle();
             var service = new BolsaSanidadCV.Services.ForoService();
             service.CreatePost(title, "Invitado_7", "General").Wait();
             var page = (ReplyForoPage)Host.Show(new ReplyForoPage(service.GetPostByTitle(title).Result));
             ((Xamarin.Forms.Editor)page.FindByName("txtReply")).Text = "Yo también";
-            var logs = NewsTests.CaptureLog();
+            var logs = CaptureLog();
             Host.Tap(page, "send");
             string sent = "send to " + StringCompression.Compress(title) + ": " + UsernameHelper.GetUsername() + " ha comentado";
-            for (int i = 0; i < 100 && !logs.Any(l => l.StartsWith(sent)); i++) System.Threading.Thread.Sleep(50);
+            WaitUntil(() => logs.Any(l => l.StartsWith(sent)));
             Assert.Contains(logs, l => l.StartsWith(sent));
             Assert.Equal("Yo también", service.GetRepliesByPost(title).Result.Single().Message);
         }
@@ -84,7 +84,7 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void RepliesAreAddedLikedAndRemovedAndShowInMiForo()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             string title = NewTitle();
             new PostForoViewModel("General").Post(title).Wait();
             var vm = new ReplyForoViewModel(title);
@@ -104,7 +104,7 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void MiPerfilCountsTheUsersQuestions()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             var vm = new MiPerfilViewModel();
             vm.CargarDatos().Wait();
             int preguntas = vm.NumPreguntas;
@@ -131,7 +131,7 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void CallPointsAreCreatedAndListed()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             string posicion = new Random().Next(1, 100000).ToString();
             var page = (CrearPuntosLlamamientoPage)Host.Show(new CrearPuntosLlamamientoPage());
             var crear = (CrearPuntosLlamamientoViewModel)page.BindingContext;
@@ -140,7 +140,7 @@ namespace BolsaSanidadCV.Tests
             crear.TipoNombramientoSelected = "Sustitución";
             crear.Puntos = "10.5";
             crear.Posicion = posicion;
-            var logs = NewsTests.CaptureLog();
+            var logs = CaptureLog();
             page.OnRegistrarClicked(null, EventArgs.Empty);
             WaitFor(logs, "send to " + StringCompression.Compress("puntosllamamientoCELADORCLINICO") + ": 10.5 puntos - CELADOR - CLINICO (CELADOR, CLINICO)");
             var listado = new ListadoPuntosLlamamientoViewModel { CategoriaSelected = "CELADOR", DepartamentoSelected = "CLINICO" };
@@ -151,7 +151,7 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void ForumAndCallPointPageNamesRouteToTheirPages()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             string title = NewTitle();
             new PostForoViewModel("General").Post(title).Wait();
             var reply = Host.ShownPage(Host.Start("Foro/" + StringCompression.Compress(title)).MainPage);

@@ -13,7 +13,7 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void DisponiblesCountsThePeopleAboveInTheChosenState()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             var disponibles = new DisponibleArribaViewModel { DepartamentoSelected = "TODOS" };
             disponibles.CargarDatos().Wait();
             // La Fe, positions 1 to 3: LUIS (active), MARIA and ANA herself available; Peset 1 to 2: MARIA, ANA.
@@ -26,7 +26,7 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void ActivosAbajoListsTheActivePeopleBelow()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             var vm = new ActivosAbajoViewModel { CategoriaSelected = "ENFERMERA/O", DepartamentoSelected = "TODOS" };
             vm.CargarDatos().Wait();
             Assert.Equal("ROMERO GIL, EVA", vm.Activos.Single().Nombre);
@@ -35,7 +35,7 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void ContratosFechaFindsTheMonthsContractsAndTheirPoints()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             var vm = new ContratosFechaViewModel { FechaSelected = "11 - 2026", CategoriaSelected = "ENFERMERA/O", DepartamentoSelected = "LA FE" };
             vm.CargarDatos().Wait();
             Assert.Equal(new[] { "GARCIA LOPEZ, ANA", "MARTINEZ RUIZ, LUIS" }, vm.Contratos.Select(c => c.Nombre).OrderBy(n => n));
@@ -88,15 +88,14 @@ namespace BolsaSanidadCV.Tests
             string buscador = "ENFERMERO " + System.Guid.NewGuid();
             var page = new BolsaSanidadCValenciana.Views.OposicionesPage();
             ((Xamarin.Forms.Entry)page.FindByName("txtBuscador")).Text = buscador;
-            var logs = NewsTests.CaptureLog();
+            var logs = CaptureLog();
             WithSiteDown(() =>
             {
                 page.IsPlatformEnabled = true;
                 page.OnBuscarClicked(null, System.EventArgs.Empty);
                 WaitFor(logs, "popup hidden");
             });
-            for (int i = 0; i < 100 && !BolsaSanidadCV.Services.ErrorService.GetErrors().Result.Any(e => e.Categoria == buscador); i++)
-                System.Threading.Thread.Sleep(50);
+            WaitUntil(() => BolsaSanidadCV.Services.ErrorService.GetErrors().Result.Any(e => e.Categoria == buscador));
             Assert.Contains(BolsaSanidadCV.Services.ErrorService.GetErrors().Result, e => e.View == "ContratosFechaPage" && e.Categoria == buscador);
         }
     }

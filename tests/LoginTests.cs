@@ -68,7 +68,7 @@ namespace BolsaSanidadCV.Tests
         static (App app, Browser browser, System.Collections.Concurrent.ConcurrentQueue<string> logs) SearchForm()
         {
             var app = Host.Start(null);
-            var logs = NewsTests.CaptureLog();
+            var logs = CaptureLog();
             var page = Host.Show(app.MainPage);
             WaitFor(logs, "popup hidden");
             return (app, Host.Browsers[(WebView)page.FindByName("recaptchaView")], logs);
@@ -82,7 +82,7 @@ namespace BolsaSanidadCV.Tests
             browser.Fill(Portlet + "apellidosNombre", "GARCIA");
             browser.Fill("g-recaptcha-response", "respuesta");
             browser.Submit(Portlet + "formConsultaInscritos").Wait();
-            for (int i = 0; i < 100 && app.MainPage.Navigation.ModalStack.Count == 0; i++) System.Threading.Thread.Sleep(50);
+            WaitUntil(() => app.MainPage.Navigation.ModalStack.Count > 0);
             var root = Assert.IsType<BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage>(app.MainPage.Navigation.ModalStack.Single());
             var ficha = JsonConvert.DeserializeObject<FichaPersonal>(app.Properties["fichaPersonal"].ToString());
             Assert.Equal("GARCIA LOPEZ, ANA", ficha.NombreCompleto);
@@ -101,7 +101,7 @@ namespace BolsaSanidadCV.Tests
             WaitFor(logs, "alert: Atención: Has introducido tus datos incorrectamente o tienes menos de 1 punto en la bolsa. Consúltalo en la web de la conselleria.");
             Assert.False(app.Properties.ContainsKey("fichaPersonal"));
             // The page starts the search again and shows the form once more.
-            for (int i = 0; i < 100 && !logs.SkipWhile(l => !l.StartsWith("alert: Atención")).Contains("popup hidden"); i++) System.Threading.Thread.Sleep(50);
+            WaitUntil(() => logs.SkipWhile(l => !l.StartsWith("alert: Atención")).Contains("popup hidden"));
             Assert.Contains("popup hidden", logs.SkipWhile(l => !l.StartsWith("alert: Atención")));
         }
     }

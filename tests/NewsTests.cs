@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Concurrent;
 using System.Linq;
-using System.Threading;
 using BolsaSanidadCV.Start;
 using BolsaSanidadCV.ViewModels;
 using BolsaSanidadCV.Views;
@@ -15,17 +13,10 @@ namespace BolsaSanidadCV.Tests
     /// <summary>News, notifications, videos and the information pages.</summary>
     public class NewsTests : AppTest
     {
-        internal static ConcurrentQueue<string> CaptureLog()
-        {
-            var logs = new ConcurrentQueue<string>();
-            Host.Log = logs.Enqueue;
-            return logs;
-        }
-
         [Fact]
         public void NewsCountTheirRepliesAndAReplyCanBeAddedAndLiked()
         {
-            PersonalMenuTests.LogIn();
+            LogIn();
             var noticias = new NoticiasViewModel();
             noticias.CargarDatos().Wait();
             Assert.Equal(2, noticias.Noticias.Count);
@@ -62,7 +53,7 @@ namespace BolsaSanidadCV.Tests
             Host.Start(null);
             var page = (CanalYoutube)Host.Show(new CanalYoutube());
             var layout = page.FindByName<StackLayout>("layoutVideos");
-            for (int i = 0; i < 100 && layout.Children.Count < 6; i++) Thread.Sleep(50);
+            WaitUntil(() => layout.Children.Count >= 6);
             Assert.Equal(new[] { "Cómo consultar tu ficha personal", "Cómo funcionan los puntos de corte" },
                 layout.Children.OfType<Label>().Select(l => l.Text));
             Assert.Equal("https://video.example/ficha-personal", ((UrlWebViewSource)layout.Children.OfType<WebView>().First().Source).Url);
@@ -73,12 +64,9 @@ namespace BolsaSanidadCV.Tests
         public void InfoPageShowsTheLinksItsButtonsCopy()
         {
             Host.Start(null);
-            var links = new InformacionPage().LogicalChildren.OfType<Element>().SelectMany(Descendants).OfType<Label>().Select(l => l.Text).Where(t => t != null && t.StartsWith("https://"));
+            var links = Host.Descendants(new InformacionPage()).OfType<Label>().Select(l => l.Text).Where(t => t != null && t.StartsWith("https://"));
             Assert.Equal(3, links.Count());
         }
-
-        static System.Collections.Generic.IEnumerable<Element> Descendants(Element e) =>
-            new[] { e }.Concat(e.LogicalChildren.SelectMany(Descendants));
 
         [Fact]
         public void WebOficialAsksBeforeGoingBackToLogin()

@@ -9,15 +9,6 @@ namespace BolsaSanidadCV.Tests
     /// <summary>The personal menu, for ANA GARCIA LOPEZ logged in against the replacement site.</summary>
     public class PersonalMenuTests : AppTest
     {
-        internal static FichaPersonal LogIn()
-        {
-            Host.Start(null);
-            var ficha = new BuscarDniViewModel { Identificacion = "12345678Z", Apellido = "GARCIA" }.BuscarFichaPersonal().Result;
-            StoreFicha(ficha);
-            Host.Start("");
-            return ficha;
-        }
-
         [Fact]
         public void DepartamentosGroupsTheDepartmentsByCategory()
         {
@@ -72,7 +63,7 @@ namespace BolsaSanidadCV.Tests
         public void SiteDownGivesTheErrorAlert()
         {
             LogIn();
-            var logs = NewsTests.CaptureLog();
+            var logs = CaptureLog();
             WithSiteDown(() =>
             {
                 Host.Show(new BolsaSanidadCValenciana.Views.SituacionLaboralPage());
@@ -83,11 +74,7 @@ namespace BolsaSanidadCV.Tests
         [Fact]
         public void PersonNotOnTheListsFindsNoStatusOrContracts()
         {
-            Host.Start(null);
-            var ficha = new BuscarDniViewModel { Identificacion = "12345678Z", Apellido = "GARCIA" }.BuscarFichaPersonal().Result;
-            ficha.NombreCompleto = "NADIE NADIE, NADIE";
-            StoreFicha(ficha);
-            Host.Start("");
+            LogIn(ficha => ficha.NombreCompleto = "NADIE NADIE, NADIE");
             var situacion = new SituacionLaboralViewModel();
             situacion.CargarDatos().Wait();
             Assert.Empty(situacion.SituacionLaboral);

@@ -12,17 +12,31 @@ using System.Text.RegularExpressions;
 static class Functions
 {
     class Category { public string Name { get; set; } public bool IsWritableCategory { get; set; } public bool IsCategorySection { get; set; } public DateTime LastPostCreated { get; set; } }
-    class Post
+    // Posts and replies are liked the same way: once per user, the users kept joined by ";".
+    class Liked
+    {
+        public int MeGusta { get; set; } public string MeGustaUsuarios { get; set; } = "";
+
+        public void Like(string username)
+        {
+            var list = MeGustaUsuarios.Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
+            if (list.Contains(username)) return;
+            list.Add(username);
+            MeGustaUsuarios = string.Join(";", list);
+            MeGusta = list.Count;
+        }
+    }
+    class Post : Liked
     {
         public string PartitionKey { get; set; } public string RowKey { get; set; } public string Title { get; set; } public DateTime PublishDate { get; set; }
         public string User { get; set; } public string Category { get; set; } public bool Resolved { get; set; } public bool Importante { get; set; }
-        public int MeGusta { get; set; } public string MeGustaUsuarios { get; set; } = ""; public int NumReplies { get; set; }
+        public int NumReplies { get; set; }
     }
-    class Reply
+    class Reply : Liked
     {
         public string PartitionKey { get; set; } public string RowKey { get; set; } = Guid.NewGuid().ToString(); public string Post { get; set; }
         public string Noticia { get; set; } public string Message { get; set; } public DateTime PublishDate { get; set; } public string User { get; set; }
-        public int MeGusta { get; set; } public string MeGustaUsuarios { get; set; } = ""; public bool Accepted { get; set; }
+        public bool Accepted { get; set; }
     }
     class Body { public string CategoryId { get; set; } public string Title { get; set; } public string Username { get; set; } public string Message { get; set; }
         public string ReplyId { get; set; } public string Noticia { get; set; } public string ReplyNoticiaId { get; set; } }
@@ -35,15 +49,6 @@ static class Functions
 
     static bool Destacado(Post p) => p.Importante && p.PublishDate > DateTime.UtcNow.AddHours(-24);
 
-    static void Like(ref int meGusta, ref string usuarios, string username)
-    {
-        var list = usuarios.Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
-        if (list.Contains(username)) return;
-        list.Add(username);
-        usuarios = string.Join(";", list);
-        meGusta = list.Count;
-    }
-
     public static void Map(WebApplication app, string dataDir)
     {
         var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "functions.json")));
@@ -55,16 +60,13 @@ static class Functions
 
         Post NewPost(string title, string user, string category, DateTime date, bool importante) =>
             new Post { PartitionKey = category, RowKey = Key(title), Title = title, User = user, Category = category, PublishDate = date, Importante = importante };
-        Reply NewReply(string title, string message, string user, DateTime date) =>
-            new Reply { PartitionKey = Key(title), Message = message, User = user, PublishDate = date };
+        // A reply to a post or to a news item, in the partition of the title it answers.
+        Reply NewReply(string post, string noticia, string message, string user, DateTime date) =>
+            new Reply { PartitionKey = Key(post ?? noticia), Post = post, Noticia = noticia, Message = message, User = user, PublishDate = date };
         foreach (var p in seed["posts"].AsArray())
             posts.Add(NewPost((string)p["Title"], (string)p["User"], (string)p["Category"], (DateTime)p["PublishDate"], false));
         foreach (var r in seed["replies"].AsArray())
-        {
-            var reply = NewReply((string)r["Post"], (string)r["Message"], (string)r["User"], (DateTime)r["PublishDate"]);
-            reply.Post = (string)r["Post"];
-            replies.Add(reply);
-        }
+            replies.Add(NewReply((string)r["Post"], null, (string)r["Message"], (string)r["User"], (DateTime)r["PublishDate"]));
 
         Post WithReplies(Post p) { p.NumReplies = replies.Count(r => r.Post == p.Title); return p; }
         List<Post> Listed(IEnumerable<Post> list) =>
@@ -104,18 +106,18 @@ static class Functions
         Post("CreatePost", b => { if (!posts.Any(p => p.Title == b.Title)) posts.Add(NewPost(b.Title, b.Username, b.CategoryId, DateTime.UtcNow, false)); });
         Post("CreatePostPremium", b => { if (!posts.Any(p => p.Title == b.Title)) posts.Add(NewPost(b.Title, b.Username, b.CategoryId, DateTime.UtcNow, true)); });
         Post("RemovePost", b => { posts.RemoveAll(p => p.Title == b.Title); replies.RemoveAll(x => x.Post == b.Title); });
-        Post("MeGustaPost", b => { foreach (var p in posts.Where(p => p.Title == b.Title)) { int n = p.MeGusta; string u = p.MeGustaUsuarios; Like(ref n, ref u, b.Username); p.MeGusta = n; p.MeGustaUsuarios = u; } });
+        Post("MeGustaPost", b => posts.Where(p => p.Title == b.Title).ToList().ForEach(p => p.Like(b.Username)));
         Post("PostResolved", b => posts.Where(p => p.Title == b.Title).ToList().ForEach(p => p.Resolved = true));
-        Post("CreateReply", b => { var x = NewReply(b.Title, b.Message, b.Username, DateTime.UtcNow); x.Post = b.Title; replies.Add(x); });
+        Post("CreateReply", b => replies.Add(NewReply(b.Title, null, b.Message, b.Username, DateTime.UtcNow)));
         Post("RemoveReply", b => replies.RemoveAll(x => x.RowKey == b.ReplyId));
         Post("AcceptReply", b => replies.Where(x => x.RowKey == b.ReplyId).ToList().ForEach(x => x.Accepted = true));
-        Post("MeGustaReply", b => { foreach (var x in replies.Where(x => x.RowKey == b.ReplyId)) { int n = x.MeGusta; string u = x.MeGustaUsuarios; Like(ref n, ref u, b.Username); x.MeGusta = n; x.MeGustaUsuarios = u; } });
+        Post("MeGustaReply", b => replies.Where(x => x.RowKey == b.ReplyId).ToList().ForEach(x => x.Like(b.Username)));
 
         Get("GetNoticiasTable", r => Noticias());
         Get("GetNoticiaByTitle", r => Noticias().FirstOrDefault(n => (string)n["Titulo"] == Q(r, "title")));
         Get("GetRepliesByNoticia", r => replies.Where(x => x.Noticia == Q(r, "noticia")).OrderBy(x => x.PublishDate));
-        Post("CreateReplyNoticia", b => { var x = NewReply(b.Noticia, b.Message, b.Username, DateTime.UtcNow); x.Noticia = b.Noticia; replies.Add(x); });
-        Post("MeGustaReplyNoticia", b => { foreach (var x in replies.Where(x => x.RowKey == b.ReplyNoticiaId)) { int n = x.MeGusta; string u = x.MeGustaUsuarios; Like(ref n, ref u, b.Username); x.MeGusta = n; x.MeGustaUsuarios = u; } });
+        Post("CreateReplyNoticia", b => replies.Add(NewReply(null, b.Noticia, b.Message, b.Username, DateTime.UtcNow)));
+        Post("MeGustaReplyNoticia", b => replies.Where(x => x.RowKey == b.ReplyNoticiaId).ToList().ForEach(x => x.Like(b.Username)));
 
         // The ed16 list lies in files named by the first letter of the first surname, as UsuarioDataSource reads them.
         Get("BuscarUsuarioListadoEd16", r =>
