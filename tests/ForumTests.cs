@@ -82,6 +82,33 @@ namespace BolsaSanidadCV.Tests
         }
 
         [Fact]
+        public void ForoToolbarOpensMiForoAndMiPerfil()
+        {
+            LogIn();
+            var root = (BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage)Xamarin.Forms.Application.Current.MainPage;
+            ((BolsaSanidadCValenciana.Views.MasterDetailPage.MenuPage)root.Master).Menu.NotifyRowTapped(0, null);
+            var foro = Assert.IsType<ForoPage>(Host.ShownPage(root));
+            ((Xamarin.Forms.IMenuItemController)foro.ToolbarItems.Single(t => t.Text == "Mi foro")).Activate();
+            Assert.IsType<MiForoPage>(Host.ShownPage(root));
+            ((Xamarin.Forms.IMenuItemController)foro.ToolbarItems.Single(t => t.Text == "Mi perfil")).Activate();
+            Assert.IsType<MiPerfilPage>(Host.ShownPage(root));
+        }
+
+        [Fact]
+        public void ReplyPageButtonsSubscribeToThePost()
+        {
+            LogIn();
+            string title = NewTitle();
+            var service = new BolsaSanidadCV.Services.ForoService();
+            service.CreatePost(title, "Invitado_7", "General").Wait();
+            var page = (ReplyForoPage)Host.Show(new ReplyForoPage(service.GetPostByTitle(title).Result));
+            var logs = CaptureLog();
+            Host.Tap(page, "subscription");
+            Host.Tap(page, "unsubscription");
+            Assert.Equal(new[] { "subscribe: " + StringCompression.Compress(title), "unsubscribe: " + StringCompression.Compress(title) }, logs.Where(l => l.Contains("subscribe: ")));
+        }
+
+        [Fact]
         public void RepliesAreAddedLikedAndRemovedAndShowInMiForo()
         {
             LogIn();

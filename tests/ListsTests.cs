@@ -33,6 +33,20 @@ namespace BolsaSanidadCV.Tests
         }
 
         [Fact]
+        public void ChosenCategoryOffersItsOwnDepartments()
+        {
+            LogIn();
+            var page = Host.Show(new BolsaSanidadCValenciana.Views.ActivosAbajoPage());
+            var categorias = (dotMorten.Xamarin.Forms.AutoSuggestBox)page.FindByName("cmbCategorias");
+            categorias.Text = "cel";
+            Host.Descendants(categorias).OfType<Xamarin.Forms.ListView>().Single().SelectedItem = "CELADOR";
+            var vm = (ActivosAbajoViewModel)page.BindingContext;
+            Assert.Equal("CELADOR", vm.CategoriaSelected);
+            Assert.Contains("CLINICO", vm.Departamentos);
+            Assert.DoesNotContain("LA FE", vm.Departamentos);
+        }
+
+        [Fact]
         public void ContratosFechaFindsTheMonthsContractsAndTheirPoints()
         {
             LogIn();
@@ -70,6 +84,10 @@ namespace BolsaSanidadCV.Tests
             var vacantes = new PuntosCorteVacantesViewModel { CategoriaSelected = "ENFERMERA/O", TurnoSelected = "Ordinario" };
             vacantes.CargarDatos().Wait();
             Assert.Equal(2, vacantes.PuntosCorte.Count);
+            // A category with no cut-off file clears the grouped list that the page shows.
+            vm.CategoriaSelected = "CELADOR";
+            vm.CargarDatos().Wait();
+            Assert.Empty(vm.PuntosCorteGrouped);
         }
 
         [Fact]

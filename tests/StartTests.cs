@@ -38,6 +38,7 @@ namespace BolsaSanidadCV.Tests
             Assert.True((bool)app.Properties["invitado"]);
             var root = Assert.IsType<RootPage>(app.MainPage.Navigation.ModalStack.Single());
             Assert.DoesNotContain("Ficha personal", MenuEntries(root));
+            Assert.DoesNotContain("Ficha provisional", MenuEntries(root));
             Assert.IsType<NoticiasPage>(Host.ShownPage(root));
             Assert.IsType<RootPage>(Host.Start("").MainPage);
         }
@@ -53,6 +54,19 @@ namespace BolsaSanidadCV.Tests
             Assert.IsType<BuscarDniPage>(app.MainPage);
             Assert.Empty(app.Properties);
             Assert.IsType<BuscarDniPage>(Host.Start("").MainPage);
+        }
+
+        [Fact]
+        public void MenuOpensTheProvisionalSpecialAndForecastPages()
+        {
+            LogIn();
+            var root = (RootPage)Application.Current.MainPage;
+            string[] entries = MenuEntries(root);
+            Assert.Equal("Cerrar sesión", entries.Last());
+            var opened = new[] { "Ficha provisional", "Departamentos provisional", "Baremación provisional", "Disponibles especiales", "Previsión de trabajo", "Previsión de puntos" }
+                .Select(text => { ((MenuPage)root.Master).Menu.NotifyRowTapped(Array.IndexOf(entries, text), null); return Host.ShownPage(root).GetType(); });
+            Assert.Equal(new[] { typeof(FichaPersonalProvisionalPage), typeof(DepartamentosProvisionalPage), typeof(BaremacionProvisionalPage), typeof(DisponibleArribaEspecialPage),
+                typeof(BolsaSanidadCV.Views.PrevisionTrabajoDepartamentosPage), typeof(BolsaSanidadCV.Views.PrevisionTrabajoPuntosDepartamentosPage) }, opened);
         }
 
         [Fact]

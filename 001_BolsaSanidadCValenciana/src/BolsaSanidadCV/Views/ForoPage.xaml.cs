@@ -39,6 +39,12 @@ namespace BolsaSanidadCV.Views
             ToolbarItem tbi = new ToolbarItem { Text = "Ayuda", Order = ToolbarItemOrder.Secondary, Priority = 0 };
             tbi.Clicked += OnAyudaClicked;
             ToolbarItems.Add(tbi);
+            ToolbarItem miForo = new ToolbarItem { Text = "Mi foro", Order = ToolbarItemOrder.Secondary, Priority = 1 };
+            miForo.Clicked += BtnMiForo_Clicked;
+            ToolbarItems.Add(miForo);
+            ToolbarItem miPerfil = new ToolbarItem { Text = "Mi perfil", Order = ToolbarItemOrder.Secondary, Priority = 2 };
+            miPerfil.Clicked += BtnMiPerfil_Clicked;
+            ToolbarItems.Add(miPerfil);
               
         }
 

@@ -111,9 +111,9 @@ namespace BolsaSanidadCValenciana.ViewModels
 
         public async Task CargarDatos()
         {
-            // Cleared up front so a null fetch below leaves the flat list empty.
-            // PuntosCorteGrouped is not reset here and keeps its previous groups in that case.
+            // Cleared up front so a null fetch below leaves both lists empty.
             PuntosCorte = new ObservableCollection<PuntosCorte>();
+            PuntosCorteGrouped = new ObservableCollection<Grouping<string, PuntosCorte>>();
 
             var codCategoria = CategoriasConstantes.Get().FirstOrDefault(x => x.Value.Equals(CategoriaSelected)).Key;
             var listPuntosCorte =

@@ -128,6 +128,7 @@ namespace BolsaSanidadCValenciana.Views
                 return;
 
             _activosAbajoViewModel.CategoriaSelected = e.ChosenSuggestion.ToString();
+            OnSelectedCategoriaIndexChanged(sender, e);
         }
 
         private void CmbDepartamentos_TextChanged(object sender, dotMorten.Xamarin.Forms.AutoSuggestBoxTextChangedEventArgs e)

@@ -3,7 +3,7 @@
  * when the entry is tapped. Entries are added in a fixed order, so positions in the list are
  * stable and other code selects entries by index. The five personal entries, from "Ficha personal"
  * to "Mis contratos", appear only when a personal record is stored in the application properties
- * under "fichaPersonal".
+ * under "fichaPersonal", and so do the provisional and forecast entries before sign-out.
  */
 using BolsaSanidadCV;
 using System.Collections.Generic;
@@ -45,6 +45,15 @@ namespace BolsaSanidadCValenciana.Views.MasterDetailPage
             Add(new MenuItemExtend { Text = "Info de interés", Icon = "help", TargetType = typeof(InformacionPage) });
             Add(new MenuItemExtend { Text = "Videos tutoriales", Icon = "video", TargetType = typeof(CanalYoutube) });
             Add(new MenuItemExtend { Text = "Notificaciones", Icon = "bell", TargetType = typeof(NotificacionesPage) });
+            if (App.Current.Properties.ContainsKey("fichaPersonal"))
+            {
+                Add(new MenuItemExtend { Text = "Ficha provisional", Icon = "user", TargetType = typeof(FichaPersonalProvisionalPage) });
+                Add(new MenuItemExtend { Text = "Departamentos provisional", Icon = "hospital", TargetType = typeof(DepartamentosProvisionalPage) });
+                Add(new MenuItemExtend { Text = "Baremación provisional", Icon = "chart", TargetType = typeof(BaremacionProvisionalPage) });
+                Add(new MenuItemExtend { Text = "Disponibles especiales", Icon = "users", TargetType = typeof(DisponibleArribaEspecialPage) });
+                Add(new MenuItemExtend { Text = "Previsión de trabajo", Icon = "chart", TargetType = typeof(PrevisionTrabajoDepartamentosPage) });
+                Add(new MenuItemExtend { Text = "Previsión de puntos", Icon = "chart", TargetType = typeof(PrevisionTrabajoPuntosDepartamentosPage) });
+            }
             // Sign-out is added last. When it is tapped, RootPage recognises it by its target
             // type, not by its position.
             Add(new MenuItemExtend { Text = "Cerrar sesión", Icon = "sign_out", TargetType = typeof(SignOutPage) });
