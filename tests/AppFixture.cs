@@ -83,6 +83,13 @@ namespace BolsaSanidadCV.Tests
             File.WriteAllText(Host.PropertiesFile, JsonConvert.SerializeObject(properties));
         }
 
+        /// <summary>An edition's label as the pickers show it, months from the current one: "DICIEMBRE - 2026".</summary>
+        protected static string Mes(int months)
+        {
+            var date = DateTime.Now.AddMonths(months);
+            return BolsaSanidadCValenciana.Constantes.MesesContantes.Get()[date.Month] + " - " + date.Year;
+        }
+
         protected static FichaPersonal Ficha() => new FichaPersonal
         {
             Dni = "12345678Z", Apellido = "GARCIA", NombreCompleto = "GARCIA LOPEZ, ANA",

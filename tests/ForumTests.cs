@@ -129,18 +129,26 @@ namespace BolsaSanidadCV.Tests
         }
 
         [Fact]
-        public void MiPerfilCountsTheUsersQuestions()
+        public void MiPerfilCountsTheUsersQuestionsAndReplies()
         {
             LogIn();
             var vm = new MiPerfilViewModel();
             vm.CargarDatos().Wait();
-            int preguntas = vm.NumPreguntas;
+            int preguntas = vm.NumPreguntas, respuestas = vm.NumRespuestas;
             long puntos = vm.Puntos;
-            new ForoUserDataSource().AddPregunta(UsernameHelper.GetUsername()).Wait();
+            string title = NewTitle();
+            new PostForoViewModel("General").Post(title).Wait();
+            var replies = new ReplyForoViewModel(title);
+            replies.Reply("Respuesta").Wait();
             vm.CargarDatos().Wait();
             Assert.Equal(preguntas + 1, vm.NumPreguntas);
-            Assert.Equal(puntos + 5, vm.Puntos); // PuntosAddPregunta in SettingsForo.txt
+            Assert.Equal(respuestas + 1, vm.NumRespuestas);
+            Assert.Equal(puntos + 5 + 2, vm.Puntos); // PuntosAddPregunta and PuntosAddRespuesta in SettingsForo.txt
             Assert.StartsWith("GARCIA_", vm.Username);
+            // The reply shows its author's level.
+            replies.LoadReplies().Wait();
+            Assert.Equal("Nivel " + BolsaSanidadCV.Entity.Foro.Nivel.GetNivelByExperiencia(vm.Puntos), replies.Replies.Single().Nivel);
+            Assert.NotEqual("Nivel 0", replies.Replies.Single().Nivel);
         }
 
         [Fact]

@@ -50,7 +50,7 @@ namespace BolsaSanidadCV.Tests
         public void ContratosFechaFindsTheMonthsContractsAndTheirPoints()
         {
             LogIn();
-            var vm = new ContratosFechaViewModel { FechaSelected = "11 - 2026", CategoriaSelected = "ENFERMERA/O", DepartamentoSelected = "LA FE" };
+            var vm = new ContratosFechaViewModel { FechaSelected = Mes(-1), CategoriaSelected = "ENFERMERA/O", DepartamentoSelected = "LA FE" };
             vm.CargarDatos().Wait();
             Assert.Equal(new[] { "GARCIA LOPEZ, ANA", "MARTINEZ RUIZ, LUIS" }, vm.Contratos.Select(c => c.Nombre).OrderBy(n => n));
             var ana = vm.CargarPuntosContratoSelected(vm.Contratos.Single(c => c.Nombre.StartsWith("GARCIA"))).Result;

@@ -52,11 +52,42 @@ namespace BolsaSanidadCV.Tests
         public void MisContratosCollectsTheContractsOfTheChosenMonths()
         {
             LogIn();
-            var vm = new MisContratosViewModel { CategoriaSelected = "ENFERMERA/O", FechaDesde = "11 - 2026", FechaHasta = "12 - 2026" };
-            Assert.Equal(new[] { "12 - 2026", "11 - 2026", "10 - 2026" }, vm.FechasIni);
+            var vm = new MisContratosViewModel { CategoriaSelected = "ENFERMERA/O", FechaDesde = Mes(-1), FechaHasta = Mes(0) };
+            Assert.Equal(new[] { Mes(0), Mes(-1), Mes(-2) }, vm.FechasIni.Take(3));
             vm.CargarDatos().Wait();
             Assert.Equal(new[] { "LA FE", "PESET" }, vm.Contratos.Select(c => c.Departamento).OrderBy(d => d));
             Assert.All(vm.Contratos, c => Assert.Equal("GARCIA LOPEZ, ANA", c.Nombre));
+        }
+
+        [Fact]
+        public void ContractFieldsKeepTheirAccents()
+        {
+            LogIn();
+            var vm = new MisContratosViewModel { CategoriaSelected = "ENFERMERA/O", FechaDesde = Mes(0), FechaHasta = Mes(0) };
+            vm.CargarDatos().Wait();
+            Assert.Equal("Sí", vm.Contratos.Single().Breve);
+        }
+
+        [Fact]
+        public void PrevisionPagesGiveAForecastFromLastYearsContracts()
+        {
+            LogIn();
+            var tiempo = (BolsaSanidadCV.Views.PrevisionTrabajoDepartamentosPage)Host.Show(new BolsaSanidadCV.Views.PrevisionTrabajoDepartamentosPage());
+            var tiempoVm = (BolsaSanidadCV.ViewModels.PrevisionTrabajoDepartamentosViewModel)tiempo.BindingContext;
+            tiempoVm.CategoriaSelected = "ENFERMERA/O";
+            tiempoVm.DepartamentoSelected = "MIS DEPARTAMENTOS";
+            tiempo.OnBuscarClicked(null, System.EventArgs.Empty);
+            WaitUntil(() => tiempoVm.PrevisionTrabajo?.Count > 0);
+            // La Fe: two available from position 1 to hers, one contract in each of two months.
+            Assert.Equal("La previsión es de 1 a 2 mes/es", tiempoVm.PrevisionTrabajo.Single(p => p.Departamento == "LA FE").Mensaje);
+
+            var puntos = (BolsaSanidadCV.Views.PrevisionTrabajoPuntosDepartamentosPage)Host.Show(new BolsaSanidadCV.Views.PrevisionTrabajoPuntosDepartamentosPage());
+            var puntosVm = (BolsaSanidadCV.ViewModels.PrevisionTrabajoPuntosDepartamentosViewModel)puntos.BindingContext;
+            puntosVm.CategoriaSelected = "ENFERMERA/O";
+            puntosVm.DepartamentoSelected = "MIS DEPARTAMENTOS";
+            puntos.OnBuscarClicked(null, System.EventArgs.Empty);
+            WaitUntil(() => puntosVm.PrevisionTrabajo?.Count > 0);
+            Assert.Equal(new[] { "LA FE", "PESET" }, puntosVm.PrevisionTrabajo.Select(p => p.Departamento).OrderBy(d => d));
         }
 
         [Fact]
@@ -78,7 +109,7 @@ namespace BolsaSanidadCV.Tests
             var situacion = new SituacionLaboralViewModel();
             situacion.CargarDatos().Wait();
             Assert.Empty(situacion.SituacionLaboral);
-            var contratos = new MisContratosViewModel { CategoriaSelected = "ENFERMERA/O", FechaDesde = "11 - 2026", FechaHasta = "12 - 2026" };
+            var contratos = new MisContratosViewModel { CategoriaSelected = "ENFERMERA/O", FechaDesde = Mes(-1), FechaHasta = Mes(0) };
             contratos.CargarDatos().Wait();
             Assert.Empty(contratos.Contratos);
         }

@@ -2,6 +2,9 @@
  * Replacement for the forum, news and user function API (functions.example/api/...), used by
  * ForoService, NoticiaService and UsuarioService. It starts from data/functions.json and the news
  * feed, keeps what it is sent in memory, and answers from that. The function key is not checked.
+ * It also does the server's part in the "User" table, through the app's own ForoUserDataSource:
+ * each question, reply, accepted reply and like counts for its author, and replies carry the
+ * author's level.
  */
 using System.Security.Cryptography;
 using System.Text;
@@ -17,26 +20,30 @@ static class Functions
     {
         public int MeGusta { get; set; } public string MeGustaUsuarios { get; set; } = "";
 
-        public void Like(string username)
+        public string User { get; set; }
+
+        // Returns the author when the like counts, null when the user had liked it already.
+        public string Like(string username)
         {
             var list = MeGustaUsuarios.Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
-            if (list.Contains(username)) return;
+            if (list.Contains(username)) return null;
             list.Add(username);
             MeGustaUsuarios = string.Join(";", list);
             MeGusta = list.Count;
+            return User;
         }
     }
     class Post : Liked
     {
         public string PartitionKey { get; set; } public string RowKey { get; set; } public string Title { get; set; } public DateTime PublishDate { get; set; }
-        public string User { get; set; } public string Category { get; set; } public bool Resolved { get; set; } public bool Importante { get; set; }
+        public string Category { get; set; } public bool Resolved { get; set; } public bool Importante { get; set; }
         public int NumReplies { get; set; }
     }
     class Reply : Liked
     {
         public string PartitionKey { get; set; } public string RowKey { get; set; } = Guid.NewGuid().ToString(); public string Post { get; set; }
-        public string Noticia { get; set; } public string Message { get; set; } public DateTime PublishDate { get; set; } public string User { get; set; }
-        public bool Accepted { get; set; }
+        public string Noticia { get; set; } public string Message { get; set; } public DateTime PublishDate { get; set; }
+        public bool Accepted { get; set; } public string Nivel { get; set; } = "Nivel 0";
     }
     class Body { public string CategoryId { get; set; } public string Title { get; set; } public string Username { get; set; } public string Message { get; set; }
         public string ReplyId { get; set; } public string Noticia { get; set; } public string ReplyNoticiaId { get; set; } }
@@ -57,6 +64,7 @@ static class Functions
         var replies = new List<Reply>();
         var users = seed["users"].AsArray().ToDictionary(u => (string)u["username"], u => (string)u["key"]);
         var gate = new object();
+        var foroUsers = new BolsaSanidadCV.DataSource.ForoUserDataSource();
 
         Post NewPost(string title, string user, string category, DateTime date, bool importante) =>
             new Post { PartitionKey = category, RowKey = Key(title), Title = title, User = user, Category = category, PublishDate = date, Importante = importante };
@@ -87,7 +95,37 @@ static class Functions
                 lock (gate) action(body);
                 return Results.Ok();
             });
+        // A post whose action names the user it counts for (null for none), then the bookkeeping for that user.
+        void Count(string name, Func<Body, string> action, Func<string, Task> bookkeeping) =>
+            app.MapPost("/functions.example/api/" + name, async (HttpRequest request) =>
+            {
+                var body = await JsonSerializer.DeserializeAsync<Body>(request.Body, Json);
+                string user;
+                lock (gate) user = action(body);
+                if (user != null) await bookkeeping(user);
+                return Results.Ok();
+            });
+        // Replies with their authors' level, as ForoDataSource.GetRepliesByPost gives it.
+        void GetReplies(string name, Func<HttpRequest, IEnumerable<Reply>> answer) =>
+            app.MapGet("/functions.example/api/" + name, async (HttpRequest request) =>
+            {
+                List<Reply> list;
+                lock (gate) list = answer(request).ToList();
+                foreach (var reply in list)
+                {
+                    var user = await foroUsers.GetUser(reply.User.ToUpper());
+                    if (user != null) reply.Nivel = "Nivel " + BolsaSanidadCV.Entity.Foro.Nivel.GetNivelByExperiencia(user.Experiencia);
+                }
+                return Ok(list);
+            });
         string Q(HttpRequest r, string name) => r.Query[name].ToString();
+        string Created(Body b, bool importante)
+        {
+            if (posts.Any(p => p.Title == b.Title)) return null;
+            posts.Add(NewPost(b.Title, b.Username, b.CategoryId, DateTime.UtcNow, importante));
+            return b.Username;
+        }
+        string LikedReply(Body b, string id) => replies.FirstOrDefault(x => x.RowKey == id)?.Like(b.Username);
 
         Get("GetCategories", r => categories);
         Get("GetCategoriesLastDateTimePostCreated", r => categories.Select(c => new Category
@@ -101,23 +139,23 @@ static class Functions
         Get("SearchPosts", r => Listed(posts.Where(p => p.Category == Q(r, "categoryId") && p.Title.Contains(Q(r, "search"), StringComparison.OrdinalIgnoreCase))));
         Get("GetPostByTitle", r => posts.Where(p => p.Title == Q(r, "title")).Select(WithReplies).FirstOrDefault());
         Get("GetPostByTitleCodified", r => posts.Where(p => p.RowKey == Q(r, "titleCodified")).Select(WithReplies).FirstOrDefault());
-        Get("GetRepliesByPost", r => replies.Where(x => x.Post == Q(r, "post")).OrderBy(x => x.PublishDate));
+        GetReplies("GetRepliesByPost", r => replies.Where(x => x.Post == Q(r, "post")).OrderBy(x => x.PublishDate));
         Get("GetAllPostsOrRepliesByUsername", r => Listed(posts.Where(p => p.User == Q(r, "username") || replies.Any(x => x.Post == p.Title && x.User == Q(r, "username")))));
-        Post("CreatePost", b => { if (!posts.Any(p => p.Title == b.Title)) posts.Add(NewPost(b.Title, b.Username, b.CategoryId, DateTime.UtcNow, false)); });
-        Post("CreatePostPremium", b => { if (!posts.Any(p => p.Title == b.Title)) posts.Add(NewPost(b.Title, b.Username, b.CategoryId, DateTime.UtcNow, true)); });
+        Count("CreatePost", b => Created(b, false), foroUsers.AddPregunta);
+        Count("CreatePostPremium", b => Created(b, true), foroUsers.AddPregunta);
         Post("RemovePost", b => { posts.RemoveAll(p => p.Title == b.Title); replies.RemoveAll(x => x.Post == b.Title); });
-        Post("MeGustaPost", b => posts.Where(p => p.Title == b.Title).ToList().ForEach(p => p.Like(b.Username)));
+        Count("MeGustaPost", b => posts.FirstOrDefault(p => p.Title == b.Title)?.Like(b.Username), foroUsers.PreguntaMeGusta);
         Post("PostResolved", b => posts.Where(p => p.Title == b.Title).ToList().ForEach(p => p.Resolved = true));
-        Post("CreateReply", b => replies.Add(NewReply(b.Title, null, b.Message, b.Username, DateTime.UtcNow)));
+        Count("CreateReply", b => { replies.Add(NewReply(b.Title, null, b.Message, b.Username, DateTime.UtcNow)); return b.Username; }, foroUsers.AddRespuesta);
         Post("RemoveReply", b => replies.RemoveAll(x => x.RowKey == b.ReplyId));
-        Post("AcceptReply", b => replies.Where(x => x.RowKey == b.ReplyId).ToList().ForEach(x => x.Accepted = true));
-        Post("MeGustaReply", b => replies.Where(x => x.RowKey == b.ReplyId).ToList().ForEach(x => x.Like(b.Username)));
+        Count("AcceptReply", b => replies.Where(x => x.RowKey == b.ReplyId && !x.Accepted).Select(x => { x.Accepted = true; return x.User; }).FirstOrDefault(), foroUsers.RespuestaAceptada);
+        Count("MeGustaReply", b => LikedReply(b, b.ReplyId), foroUsers.RespuestaMeGusta);
 
         Get("GetNoticiasTable", r => Noticias());
         Get("GetNoticiaByTitle", r => Noticias().FirstOrDefault(n => (string)n["Titulo"] == Q(r, "title")));
-        Get("GetRepliesByNoticia", r => replies.Where(x => x.Noticia == Q(r, "noticia")).OrderBy(x => x.PublishDate));
+        GetReplies("GetRepliesByNoticia", r => replies.Where(x => x.Noticia == Q(r, "noticia")).OrderBy(x => x.PublishDate));
         Post("CreateReplyNoticia", b => replies.Add(NewReply(null, b.Noticia, b.Message, b.Username, DateTime.UtcNow)));
-        Post("MeGustaReplyNoticia", b => replies.Where(x => x.RowKey == b.ReplyNoticiaId).ToList().ForEach(x => x.Like(b.Username)));
+        Post("MeGustaReplyNoticia", b => LikedReply(b, b.ReplyNoticiaId));
 
         // The ed16 list lies in files named by the first letter of the first surname, as UsuarioDataSource reads them.
         Get("BuscarUsuarioListadoEd16", r =>

@@ -24,7 +24,8 @@ string instance = (string)site["instance"];
 var tokens = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
 var inv = CultureInfo.InvariantCulture;
 
-string Enc(string s) => WebUtility.HtmlEncode(s);
+// Letters go as they are (UTF-8); only what HTML needs is escaped.
+string Enc(string s) => s?.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;").Replace("'", "&#39;");
 string Portlet(string field) => "_es_gva_san_BolsaPortlet_INSTANCE_" + instance + "_" + field;
 IEnumerable<JsonNode> Personas() => site["personas"].AsArray();
 IEnumerable<JsonNode> Puestos(JsonNode p) => p["puestos"].AsArray();
@@ -45,6 +46,11 @@ List<(JsonNode persona, JsonNode puesto)> Lista(string edicion, string categoria
 
 // The edition the site lists as current: an edition code such as "32.0" is edition 32.
 string Edicion(string cod) => (cod ?? "").Split('.')[0];
+
+// Month names as the site and the app write them: upper-case Spanish ("DICIEMBRE").
+var es = CultureInfo.GetCultureInfo("es-ES");
+string MesNombre(int mes) => es.DateTimeFormat.GetMonthName(mes).ToUpper(es);
+var mesActual = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
 
 string Page(string body) => "<!DOCTYPE html><html><head><title>Consultas</title></head><body>" + body + "</body></html>";
 string Row(params string[] cells) => "<tr>" + string.Concat(cells.Select(c => "<td>" + c + "</td>")) + "</tr>";
@@ -112,25 +118,26 @@ string ListaOperativa(IFormCollection f)
     return Page(html + "</table>");
 }
 
-// The contracts that started in the month and year asked for, in one category; shift, kind and
-// working day go as codes.
+// The contracts that started in the month (by name) and year asked for, in one category; shift,
+// kind and working day go as codes. A contract's "mes" counts months from the current one, so the
+// data stays as recent on whatever day it runs.
 string Contratos(IFormCollection f)
 {
     string categoria = f[Portlet("categoria")];
-    int.TryParse(f[Portlet("mes")], out int mes);
+    int mes = Enumerable.Range(1, 12).FirstOrDefault(m => MesNombre(m) == f[Portlet("mes")]);
     int.TryParse(f[Portlet("any")], out int anyo);
     string edicion = Edicion(f[Portlet("codedicion")]);
     var html = new StringBuilder("<table>" + Row("Nombre:", "Turno:", "Categor&iacute;a:", "Departamento:", "Posici&oacute;n:", "Fecha inicio:", "Fecha fin", "Tipo de nombramiento:", "Breve:", "Jornada:"));
     foreach (var c in site["contratos"].AsArray())
     {
-        var inicio = DateTime.Parse((string)c["inicio"], inv);
+        var inicio = mesActual.AddMonths((int)c["mes"]).AddDays((int)c["dia"] - 1);
         if ((string)c["categoria"] != categoria || inicio.Month != mes || inicio.Year != anyo) continue;
         var persona = Personas().First(p => (string)p["dni"] == (string)c["dni"]);
         string turno = (string)c["turno"], departamento = (string)c["departamento"];
         int posicion = Lista(edicion, categoria, turno, departamento).FindIndex(x => x.persona == persona) + 1;
         html.Append(Row("Nombre: " + Enc((string)persona["nombre"]), "Turno: " + Enc(turno), "Categor&iacute;a: " + Enc(CategoriaDesc(categoria)),
             "Departamento: " + Enc(DepartamentoDesc(departamento)), "Posici&oacute;n: " + (posicion == 0 ? "(null)" : posicion.ToString()),
-            "Fecha inicio: " + inicio.ToString("dd/MM/yyyy"), DateTime.Parse((string)c["fin"], inv).ToString("dd/MM/yyyy"),
+            "Fecha inicio: " + inicio.ToString("dd/MM/yyyy"), inicio.AddDays((int)c["dias"] - 1).ToString("dd/MM/yyyy"),
             "Tipo de nombramiento: " + Enc((string)c["tipo"]), "Breve: " + Enc((string)c["breve"]), "Jornada: " + Enc((string)c["jornada"])));
     }
     return Page(html + "</table>");
@@ -207,6 +214,11 @@ app.MapGet("/www.gva.es/es/inicio/atencion_ciudadano/buscadores/busc_empleo_publ
 
 app.MapPost("/www2.san.gva.es/bolsa/bolsadetrabajoiiss.jsp", () =>
     Results.Content(Page("<p>Bolsa de trabajo de instituciones sanitarias</p>"), "text/html"));
+
+// The editions by month, newest first, from the current month back two years, all of the site's
+// current edition.
+app.MapGet("/datos-app.example/ficheros/CodEdicion.txt", () => Results.Json(Enumerable.Range(0, 24).Select(i => mesActual.AddMonths(-i))
+    .Select(d => new { Mes = MesNombre(d.Month), Anyo = d.Year.ToString(), Valor = (string)site["codSituacion"] }), new JsonSerializerOptions()));
 
 app.MapGet("/{host}/{**path}", (string host, string path) =>
 {
