@@ -50,7 +50,7 @@ string Edicion(string cod) => (cod ?? "").Split('.')[0];
 // Month names as the site and the app write them: upper-case Spanish ("DICIEMBRE").
 var es = CultureInfo.GetCultureInfo("es-ES");
 string MesNombre(int mes) => es.DateTimeFormat.GetMonthName(mes).ToUpper(es);
-var mesActual = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+DateTime MesActual() => new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
 
 string Page(string body) => "<!DOCTYPE html><html><head><title>Consultas</title></head><body>" + body + "</body></html>";
 string Row(params string[] cells) => "<tr>" + string.Concat(cells.Select(c => "<td>" + c + "</td>")) + "</tr>";
@@ -130,7 +130,7 @@ string Contratos(IFormCollection f)
     var html = new StringBuilder("<table>" + Row("Nombre:", "Turno:", "Categor&iacute;a:", "Departamento:", "Posici&oacute;n:", "Fecha inicio:", "Fecha fin", "Tipo de nombramiento:", "Breve:", "Jornada:"));
     foreach (var c in site["contratos"].AsArray())
     {
-        var inicio = mesActual.AddMonths((int)c["mes"]).AddDays((int)c["dia"] - 1);
+        var inicio = MesActual().AddMonths((int)c["mes"]).AddDays((int)c["dia"] - 1);
         if ((string)c["categoria"] != categoria || inicio.Month != mes || inicio.Year != anyo) continue;
         var persona = Personas().First(p => (string)p["dni"] == (string)c["dni"]);
         string turno = (string)c["turno"], departamento = (string)c["departamento"];
@@ -217,7 +217,7 @@ app.MapPost("/www2.san.gva.es/bolsa/bolsadetrabajoiiss.jsp", () =>
 
 // The editions by month, newest first, from the current month back two years, all of the site's
 // current edition.
-app.MapGet("/datos-app.example/ficheros/CodEdicion.txt", () => Results.Json(Enumerable.Range(0, 24).Select(i => mesActual.AddMonths(-i))
+app.MapGet("/datos-app.example/ficheros/CodEdicion.txt", () => Results.Json(Enumerable.Range(0, 24).Select(i => MesActual().AddMonths(-i))
     .Select(d => new { Mes = MesNombre(d.Month), Anyo = d.Year.ToString(), Valor = (string)site["codSituacion"] }), new JsonSerializerOptions()));
 
 app.MapGet("/{host}/{**path}", (string host, string path) =>
