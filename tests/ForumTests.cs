@@ -14,6 +14,14 @@ namespace BolsaSanidadCV.Tests
     {
         static string NewTitle() => "Pregunta " + Guid.NewGuid().ToString("N").Substring(0, 8);
 
+        /// <summary>Opens the replies page of a new post by another user.</summary>
+        static ReplyForoPage ShowReplyPage(string title)
+        {
+            var service = new BolsaSanidadCV.Services.ForoService();
+            service.CreatePost(title, "Invitado_7", "General").Wait();
+            return (ReplyForoPage)Host.Show(new ReplyForoPage(service.GetPostByTitle(title).Result));
+        }
+
         [Fact]
         public void ForoMarksCategoriesWithPostsNotRead()
         {
@@ -69,16 +77,14 @@ namespace BolsaSanidadCV.Tests
         {
             LogIn();
             string title = NewTitle();
-            var service = new BolsaSanidadCV.Services.ForoService();
-            service.CreatePost(title, "Invitado_7", "General").Wait();
-            var page = (ReplyForoPage)Host.Show(new ReplyForoPage(service.GetPostByTitle(title).Result));
+            var page = ShowReplyPage(title);
             ((Xamarin.Forms.Editor)page.FindByName("txtReply")).Text = "Yo también";
             var logs = CaptureLog();
             Host.Tap(page, "send");
             string sent = "send to " + StringCompression.Compress(title) + ": " + UsernameHelper.GetUsername() + " ha comentado";
             WaitUntil(() => logs.Any(l => l.StartsWith(sent)));
             Assert.Contains(logs, l => l.StartsWith(sent));
-            Assert.Equal("Yo también", service.GetRepliesByPost(title).Result.Single().Message);
+            Assert.Equal("Yo también", new BolsaSanidadCV.Services.ForoService().GetRepliesByPost(title).Result.Single().Message);
         }
 
         [Fact]
@@ -99,9 +105,7 @@ namespace BolsaSanidadCV.Tests
         {
             LogIn();
             string title = NewTitle();
-            var service = new BolsaSanidadCV.Services.ForoService();
-            service.CreatePost(title, "Invitado_7", "General").Wait();
-            var page = (ReplyForoPage)Host.Show(new ReplyForoPage(service.GetPostByTitle(title).Result));
+            var page = ShowReplyPage(title);
             var logs = CaptureLog();
             Host.Tap(page, "subscription");
             Host.Tap(page, "unsubscription");

@@ -88,13 +88,6 @@ static class Functions
         IResult Ok(object value) => Results.Json(value, Json);
         void Get(string name, Func<HttpRequest, object> answer) =>
             app.MapGet("/functions.example/api/" + name, (HttpRequest request) => { lock (gate) return Ok(answer(request)); });
-        void Post(string name, Action<Body> action) =>
-            app.MapPost("/functions.example/api/" + name, async (HttpRequest request) =>
-            {
-                var body = await JsonSerializer.DeserializeAsync<Body>(request.Body, Json);
-                lock (gate) action(body);
-                return Results.Ok();
-            });
         // A post whose action names the user it counts for (null for none), then the bookkeeping for that user.
         void Count(string name, Func<Body, string> action, Func<string, Task> bookkeeping) =>
             app.MapPost("/functions.example/api/" + name, async (HttpRequest request) =>
@@ -118,6 +111,7 @@ static class Functions
                 }
                 return Ok(list);
             });
+        void Post(string name, Action<Body> action) => Count(name, b => { action(b); return null; }, null);
         string Q(HttpRequest r, string name) => r.Query[name].ToString();
         string Created(Body b, bool importante)
         {
@@ -126,6 +120,13 @@ static class Functions
             return b.Username;
         }
         string LikedReply(Body b, string id) => replies.FirstOrDefault(x => x.RowKey == id)?.Like(b.Username);
+        string Accept(string id)
+        {
+            var reply = replies.FirstOrDefault(x => x.RowKey == id && !x.Accepted);
+            if (reply == null) return null;
+            reply.Accepted = true;
+            return reply.User;
+        }
 
         Get("GetCategories", r => categories);
         Get("GetCategoriesLastDateTimePostCreated", r => categories.Select(c => new Category
@@ -148,7 +149,7 @@ static class Functions
         Post("PostResolved", b => posts.Where(p => p.Title == b.Title).ToList().ForEach(p => p.Resolved = true));
         Count("CreateReply", b => { replies.Add(NewReply(b.Title, null, b.Message, b.Username, DateTime.UtcNow)); return b.Username; }, foroUsers.AddRespuesta);
         Post("RemoveReply", b => replies.RemoveAll(x => x.RowKey == b.ReplyId));
-        Count("AcceptReply", b => replies.Where(x => x.RowKey == b.ReplyId && !x.Accepted).Select(x => { x.Accepted = true; return x.User; }).FirstOrDefault(), foroUsers.RespuestaAceptada);
+        Count("AcceptReply", b => Accept(b.ReplyId), foroUsers.RespuestaAceptada);
         Count("MeGustaReply", b => LikedReply(b, b.ReplyId), foroUsers.RespuestaMeGusta);
 
         Get("GetNoticiasTable", r => Noticias());
