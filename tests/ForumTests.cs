@@ -101,6 +101,27 @@ namespace BolsaSanidadCV.Tests
         }
 
         [Fact]
+        public void MiForoLikeShowsTheNewCountAndNotifiesTheAuthorOnce()
+        {
+            LogIn();
+            string title = NewTitle();
+            new PostForoViewModel("General").Post(title).Wait();
+            var root = (BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage)Xamarin.Forms.Application.Current.MainPage;
+            ((BolsaSanidadCValenciana.Views.MasterDetailPage.MenuPage)root.Master).Menu.NotifyRowTapped(0, null);
+            ((Xamarin.Forms.IMenuItemController)Host.ShownPage(root).ToolbarItems.Single(t => t.Text == "Mi foro")).Activate();
+            var page = (MiForoPage)Host.Show(Host.ShownPage(root));
+            var list = (Xamarin.Forms.ListView)page.FindByName("lstPosts");
+            Xamarin.Forms.Button LikeButton() => Host.Descendants(((Xamarin.Forms.ViewCell)list.TemplatedItems
+                .Single(c => ((Entity.Foro.Post)c.BindingContext).Title == title)).View).OfType<Xamarin.Forms.Button>().Single();
+            WaitUntil(() => list.TemplatedItems.Any(c => ((Entity.Foro.Post)c.BindingContext).Title == title));
+            var logs = CaptureLog();
+            ((Xamarin.Forms.IButtonController)LikeButton()).SendClicked();
+            WaitUntil(() => LikeButton().Text == "1");
+            Assert.Equal("1", LikeButton().Text);
+            Assert.Single(logs, l => l.StartsWith("send to " + StringCompression.Compress(title) + ": " + UsernameHelper.GetUsername() + " ha dado me gusta"));
+        }
+
+        [Fact]
         public void ReplyPageButtonsSubscribeToThePost()
         {
             LogIn();

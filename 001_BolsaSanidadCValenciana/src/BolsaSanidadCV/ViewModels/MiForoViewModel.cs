@@ -57,8 +57,9 @@ namespace BolsaSanidadCV.ViewModels
             var username = UsernameHelper.GetUsername();
 
             await _foroService.MeGustaPost(post.Title, username);
-            // Reassigns the same object at its own index; ObservableCollection raises a Replace
-            // change for this, which makes the bound list redraw that row.
+            // Fetches the post again by title so the replacement carries the updated like data;
+            // IndexOf then locates it using Post's equality.
+            post = await _foroService.GetPostByTitle(post.Title);
             var index = Posts.IndexOf(post);
             Posts[index] = post;
 

@@ -2,7 +2,7 @@
  * Shows the user's forum posts from one MiForoViewModel that is created in the constructor and set
  * as the binding context, so the list binds to its Posts. Each time the page appears, the posts
  * are reloaded behind a loading popup. Tapping a row opens a reply page for that post. Liking a
- * post goes through the view model and then sends a message naming the post's author. Both back
+ * post goes through the view model, which also sends the message naming the post's author. Both back
  * actions open the forum root page modally.
  */
 using BolsaSanidadCV.Entity.Foro;
@@ -110,15 +110,6 @@ namespace BolsaSanidadCV.Views
 
                 DependencyService.Get<BolsaSanidadCValenciana.Modals.IModalPopup>().Show("Cargando..");
                 await _miForoViewModel.MeGusta(post);
-
-                // This runs only after MeGusta succeeds; an exception in either step skips it. The
-                // key is the title with disallowed characters replaced by "x", then compressed.
-                DependencyService.Get<BolsaSanidadCV.FirebaseService.IMessaging>().Send(
-                    $"{UsernameHelper.GetUsername()} ha dado me gusta a la pregunta.\nPost: {post.Title}",
-                    StringCompression.Compress(Post.DisallowedCharsInTableKeys.Replace(post.Title, "x")),
-                    UsernameHelper.GetUsername(),
-                    post.User
-                    );
 
                 DependencyService.Get<BolsaSanidadCValenciana.Modals.IModalPopup>().Hidden();
             }
