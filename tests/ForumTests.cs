@@ -22,6 +22,21 @@ namespace BolsaSanidadCV.Tests
             return (ReplyForoPage)Host.Show(new ReplyForoPage(service.GetPostByTitle(title).Result));
         }
 
+        /// <summary>Opens Foro from the side menu, as the user does.</summary>
+        static ForoPage OpenForo(out BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage root)
+        {
+            root = (BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage)Xamarin.Forms.Application.Current.MainPage;
+            ((BolsaSanidadCValenciana.Views.MasterDetailPage.MenuPage)root.Master).Menu.NotifyRowTapped(0, null);
+            return Assert.IsType<ForoPage>(Host.ShownPage(root));
+        }
+
+        /// <summary>Taps a page's toolbar item and gives the page that is shown then.</summary>
+        static Xamarin.Forms.Page TapToolbar(Xamarin.Forms.Page root, Xamarin.Forms.Page page, string text)
+        {
+            ((Xamarin.Forms.IMenuItemController)page.ToolbarItems.Single(t => t.Text == text)).Activate();
+            return Host.ShownPage(root);
+        }
+
         [Fact]
         public void ForoMarksCategoriesWithPostsNotRead()
         {
@@ -91,13 +106,9 @@ namespace BolsaSanidadCV.Tests
         public void ForoToolbarOpensMiForoAndMiPerfil()
         {
             LogIn();
-            var root = (BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage)Xamarin.Forms.Application.Current.MainPage;
-            ((BolsaSanidadCValenciana.Views.MasterDetailPage.MenuPage)root.Master).Menu.NotifyRowTapped(0, null);
-            var foro = Assert.IsType<ForoPage>(Host.ShownPage(root));
-            ((Xamarin.Forms.IMenuItemController)foro.ToolbarItems.Single(t => t.Text == "Mi foro")).Activate();
-            Assert.IsType<MiForoPage>(Host.ShownPage(root));
-            ((Xamarin.Forms.IMenuItemController)foro.ToolbarItems.Single(t => t.Text == "Mi perfil")).Activate();
-            Assert.IsType<MiPerfilPage>(Host.ShownPage(root));
+            var foro = OpenForo(out var root);
+            Assert.IsType<MiForoPage>(TapToolbar(root, foro, "Mi foro"));
+            Assert.IsType<MiPerfilPage>(TapToolbar(root, foro, "Mi perfil"));
         }
 
         [Fact]
@@ -106,10 +117,8 @@ namespace BolsaSanidadCV.Tests
             LogIn();
             string title = NewTitle();
             new PostForoViewModel("General").Post(title).Wait();
-            var root = (BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage)Xamarin.Forms.Application.Current.MainPage;
-            ((BolsaSanidadCValenciana.Views.MasterDetailPage.MenuPage)root.Master).Menu.NotifyRowTapped(0, null);
-            ((Xamarin.Forms.IMenuItemController)Host.ShownPage(root).ToolbarItems.Single(t => t.Text == "Mi foro")).Activate();
-            var page = (MiForoPage)Host.Show(Host.ShownPage(root));
+            var foro = OpenForo(out var root);
+            var page = (MiForoPage)Host.Show(TapToolbar(root, foro, "Mi foro"));
             var list = (Xamarin.Forms.ListView)page.FindByName("lstPosts");
             Xamarin.Forms.Button LikeButton() => Host.Descendants(((Xamarin.Forms.ViewCell)list.TemplatedItems
                 .Single(c => ((Entity.Foro.Post)c.BindingContext).Title == title)).View).OfType<Xamarin.Forms.Button>().Single();
