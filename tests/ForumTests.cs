@@ -186,6 +186,54 @@ namespace BolsaSanidadCV.Tests
         }
 
         [Fact]
+        public void ActivityCountsWhenTheForumSettingsCantBeRead()
+        {
+            Host.Start(null);
+            string name = "SINAJUSTES_" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            var users = new ForoUserDataSource();
+            WithSiteDown(() =>
+            {
+                users.AddPregunta(name).Wait();
+                users.AddRespuesta(name).Wait();
+                users.RespuestaAceptada(name).Wait();
+            });
+            var user = users.GetUser(name).Result;
+            Assert.Equal(new[] { 1, 1, 1 }, new[] { user.NumPreguntas, user.NumRespuestas, user.NumRespuestasAceptadas });
+            Assert.Equal(0, user.Experiencia);
+        }
+
+        [Fact]
+        public void MiPerfilThatCantLoadGivesTheErrorAlert()
+        {
+            LogIn();
+            var storage = Environment.GetEnvironmentVariable("BOLSA_STORAGE");
+            // The table storage refuses a wrong key.
+            Environment.SetEnvironmentVariable("BOLSA_STORAGE", "DefaultEndpointsProtocol=http;AccountName=devstoreaccount1;AccountKey=AAAA;TableEndpoint=http://127.0.0.1:10002/devstoreaccount1");
+            var logs = CaptureLog();
+            try { Host.Show(new MiPerfilPage()); }
+            finally { Environment.SetEnvironmentVariable("BOLSA_STORAGE", storage); }
+            WaitUntil(() => logs.Contains("popup hidden"));
+            Assert.Equal(new[] { "alert: Error: Se ha producido un error al cargar los datos", "popup hidden" }, logs.Skip(logs.Count - 2));
+        }
+
+        [Fact]
+        public void TitlesWithReservedCharactersFindTheirPostAndReplies()
+        {
+            LogIn();
+            string title = NewTitle() + " & 1+1 #2";
+            new PostForoViewModel("General").Post(title).Wait();
+            new ReplyForoViewModel(title).Reply("Respuesta").Wait();
+            var service = new BolsaSanidadCV.Services.ForoService();
+            Assert.Equal(title, service.GetPostByTitle(title).Result.Title);
+            Assert.Equal("Respuesta", Assert.Single(service.GetRepliesByPost(title).Result).Message);
+            // A post that the API refuses is an error, not a success.
+            var servers = Environment.GetEnvironmentVariable("BOLSA_SERVERS");
+            Environment.SetEnvironmentVariable("BOLSA_SERVERS", servers + "/ninguno");
+            try { Assert.ThrowsAny<Exception>(() => service.CreatePost(NewTitle(), "Invitado_7", "General").Wait()); }
+            finally { Environment.SetEnvironmentVariable("BOLSA_SERVERS", servers); }
+        }
+
+        [Fact]
         public void SeleccionarUsuarioFindsTheEd16List()
         {
             Host.Start(null);
@@ -245,6 +293,8 @@ namespace BolsaSanidadCV.Tests
             Xamarin.Forms.Application.Current.Properties["invitado"] = true;
             Xamarin.Forms.Application.Current.Properties["invitadoName"] = "Invitado_7";
             Assert.Equal("Invitado_7", UsernameHelper.GetUsername());
+            // A category's name keys its row, set after construction as well.
+            Assert.Equal("General", new BolsaSanidadCV.Entity.Foro.Category { Name = "General" }.RowKey);
         }
     }
 }

@@ -97,6 +97,9 @@ namespace BolsaSanidadCV.Tests
             var codEdicion = HttpClientHelper.GetCodEdicion().Result;
             var lista = SituacionLaboralScraper.GetSituacionLaboral("O", "0285", "LFE", "Ordinario", "ENFERMERA/O", "LA FE", "2", "3", codEdicion).Result;
             Assert.Equal(new[] { "SANCHEZ PEREZ, MARIA", "GARCIA LOPEZ, ANA" }, lista.Select(s => s.Nombre));
+            // Counted within the range alone: at position 3, ANA.
+            Assert.Equal("1", SituacionLaboralScraper.GetSituacionLaboralDisponiblesArriba("O", "0285", "LFE", "Ordinario", "ENFERMERA/O", "LA FE", "3", "3", "DISPONIBLE").Result);
+            Assert.Equal(1, SituacionLaboralScraper.GetSituacionLaboralDisponiblesArribaSinContador("O", "0285", "LFE", "Ordinario", "ENFERMERA/O", "LA FE", "3", "3", "DISPONIBLE").Result);
         }
 
         [Fact]
@@ -107,14 +110,57 @@ namespace BolsaSanidadCV.Tests
             var page = new BolsaSanidadCValenciana.Views.OposicionesPage();
             ((Xamarin.Forms.Entry)page.FindByName("txtBuscador")).Text = buscador;
             var logs = CaptureLog();
+            // The search is sent while the site is down; the error storage is up for the report.
             WithSiteDown(() =>
             {
                 page.IsPlatformEnabled = true;
                 page.OnBuscarClicked(null, System.EventArgs.Empty);
-                WaitFor(logs, "popup hidden");
             });
+            WaitFor(logs, "popup hidden");
             WaitUntil(() => BolsaSanidadCV.Services.ErrorService.GetErrors().Result.Any(e => e.Categoria == buscador));
-            Assert.Contains(BolsaSanidadCV.Services.ErrorService.GetErrors().Result, e => e.View == "ContratosFechaPage" && e.Categoria == buscador);
+            Assert.Contains(BolsaSanidadCV.Services.ErrorService.GetErrors().Result, e => e.View == "OposicionesPage" && e.Categoria == buscador);
+        }
+
+        [Fact]
+        public void ErrorStorageKeepsEveryReportedError()
+        {
+            Host.Start(null);
+            string first = System.Guid.NewGuid().ToString(), second = System.Guid.NewGuid().ToString();
+            BolsaSanidadCV.Services.ErrorService.CreateError("Test", "", first, "", "uno");
+            BolsaSanidadCV.Services.ErrorService.CreateError("Test", "", second, "", "dos");
+            WaitUntil(() => BolsaSanidadCV.Services.ErrorService.GetErrors().Result.Count(e => e.Categoria == first || e.Categoria == second) == 2);
+            Assert.Equal(2, BolsaSanidadCV.Services.ErrorService.GetErrors().Result.Count(e => e.Categoria == first || e.Categoria == second));
+            // A list that can't be read is not overwritten by the next report.
+            WithSiteDown(() => BolsaSanidadCV.Services.ErrorService.CreateError("Test", "", "", "", "tres"));
+            System.Threading.Thread.Sleep(500);
+            Assert.Contains(BolsaSanidadCV.Services.ErrorService.GetErrors().Result, e => e.Categoria == first);
+        }
+
+        [Fact]
+        public void ScoresReadTheirDecimalPointInAnyCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("en-US");
+            try { Assert.Equal(12.5f, new BolsaSanidadCValenciana.Entity.PuntosCorte { Puntos = "12.5" }.PuntosFormateado); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            // A position whose merit lines have no total has no points.
+            Assert.Null(new BolsaSanidadCValenciana.Entity.Puesto { Baremaciones = { new BolsaSanidadCValenciana.Entity.Baremacion { Texto = "Experiencia", Valor = "1.000" } } }.Puntos);
+        }
+
+        [Fact]
+        public void ContratoTappedAfterThePageAppearsAgainLoadsItsPointsOnce()
+        {
+            LogIn();
+            var page = Host.Show(new BolsaSanidadCValenciana.Views.ContratosFechaPage());
+            page.SendDisappearing();
+            page.SendAppearing();
+            var vm = (ContratosFechaViewModel)page.BindingContext;
+            vm.FechaSelected = Mes(-1); vm.CategoriaSelected = "ENFERMERA/O"; vm.DepartamentoSelected = "LA FE";
+            vm.CargarDatos().Wait();
+            var logs = CaptureLog();
+            ((Xamarin.Forms.ListView)page.FindByName("lstContratos")).SelectedItem = vm.Contratos.First();
+            WaitFor(logs, "popup hidden");
+            Assert.Single(logs, "popup: Cargando datos..");
         }
     }
 }

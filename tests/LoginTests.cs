@@ -92,6 +92,24 @@ namespace BolsaSanidadCV.Tests
         }
 
         [Fact]
+        public void ReturningToTheShownSearchFormLeavesNoLoadingPopup()
+        {
+            var (app, browser, logs) = SearchForm();
+            // Back from the official web page, opened modally over the form.
+            app.MainPage.SendDisappearing();
+            app.MainPage.SendAppearing();
+            Assert.Equal("popup hidden", logs.Last());
+        }
+
+        [Fact]
+        public void FileWithManyCategoriesKeepsThemAll()
+        {
+            var ficha = Login("67890123N", "NAVARRO").BuscarFichaPersonal().Result;
+            Assert.Equal(8, ficha.Puestos.Count);
+            Assert.Equal("FISIOTERAPEUTA", ficha.Puestos.Last().Categoria);
+        }
+
+        [Fact]
         public void LoginPageWithAnUnknownDniGivesItsMessage()
         {
             var (app, browser, logs) = SearchForm();

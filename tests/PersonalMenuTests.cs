@@ -36,6 +36,13 @@ namespace BolsaSanidadCV.Tests
             Assert.Equal(new[] { "LA FE", "PESET", "CLINICO" }, Assert.Single(departamentos.DepartamentosGrouped).Select(d => d.PuestoCompleto));
             var baremacion = new BaremacionProvisionalViewModel();
             Assert.Equal("ENFERMERA/O", Assert.Single(baremacion.BaremacionesGrouped).Key);
+            // Offline, the provisional pages open empty.
+            WithSiteDown(() =>
+            {
+                Assert.Empty(new DepartamentosProvisionalViewModel().DepartamentosGrouped);
+                Assert.Empty(new BaremacionProvisionalViewModel().BaremacionesGrouped);
+                Assert.Empty(((FichaPersonalProvisionalViewModel)new BolsaSanidadCValenciana.Views.FichaPersonalProvisionalPage().BindingContext).Puestos);
+            });
         }
 
         [Fact]
@@ -78,8 +85,11 @@ namespace BolsaSanidadCV.Tests
             tiempoVm.DepartamentoSelected = "MIS DEPARTAMENTOS";
             tiempo.OnBuscarClicked(null, System.EventArgs.Empty);
             WaitUntil(() => tiempoVm.PrevisionTrabajo?.Count > 0);
-            // La Fe: two available from position 1 to hers, one contract in each of two months.
-            Assert.Equal("La previsión es de 1 a 2 mes/es", tiempoVm.PrevisionTrabajo.Single(p => p.Departamento == "LA FE").Mensaje);
+            // La Fe: two available from position 1 to hers, and in last year's next six months one
+            // contract in each of the fifth and sixth; Peset: one contract for two, so longer than
+            // the window, listed last.
+            Assert.Equal("La previsión es de 5 a 6 mes/es", tiempoVm.PrevisionTrabajo.Single(p => p.Departamento == "LA FE").Mensaje);
+            Assert.Equal(new[] { "LA FE", "PESET" }, tiempoVm.PrevisionTrabajo.Select(p => p.Departamento));
 
             var puntos = (BolsaSanidadCV.Views.PrevisionTrabajoPuntosDepartamentosPage)Host.Show(new BolsaSanidadCV.Views.PrevisionTrabajoPuntosDepartamentosPage());
             var puntosVm = (BolsaSanidadCV.ViewModels.PrevisionTrabajoPuntosDepartamentosViewModel)puntos.BindingContext;

@@ -85,6 +85,20 @@ namespace BolsaSanidadCV.Tests
             StoreFicha(Ficha());
             Assert.IsType<NoticiasPage>(Host.ShownPage(Host.Start("Noticia").MainPage));
             Assert.IsType<NotificacionesPage>(Host.ShownPage(Host.Start("Notificación").MainPage));
+            // A page name that no route takes starts at the menu.
+            Assert.IsType<FichaPersonalPage>(Host.ShownPage(Host.Start("Otra").MainPage));
+        }
+
+        [Fact]
+        public void MenuPageThatFailsToOpenGivesTheErrorAlert()
+        {
+            LogIn();
+            var root = (RootPage)Host.Show(Application.Current.MainPage);
+            var logs = CaptureLog();
+            // Offline, the departments page can't read the edition and fails as it is built.
+            WithSiteDown(() => ((MenuPage)root.Master).Menu.NotifyRowTapped(Array.IndexOf(MenuEntries(root), "Departamentos"), null));
+            WaitFor(logs, "alert: Error: Se ha producido un error al cargar los datos");
+            Assert.IsType<FichaPersonalPage>(Host.ShownPage(root));
         }
     }
 }

@@ -95,7 +95,7 @@ string Situacion(IFormCollection f)
     int.TryParse(f[Portlet("posicionInicial")], out int inicial);
     int.TryParse(f[Portlet("posicionFinal")], out int final);
     var lista = Lista(Edicion(f[Portlet("codSituacion")]), categoria, turno, departamento);
-    var html = new StringBuilder("<table>" + Row("Baremaci&oacute;n"));
+    var html = new StringBuilder("<table><tr><th>Situaci&oacute;n laboral</th></tr>" + Row("Baremaci&oacute;n"));
     for (int i = Math.Max(inicial, 1); i <= Math.Min(final, lista.Count); i++)
     {
         var (persona, puesto) = lista[i - 1];

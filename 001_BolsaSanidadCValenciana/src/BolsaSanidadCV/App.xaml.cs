@@ -36,7 +36,8 @@ namespace BolsaSanidadCV
                 if ((Application.Current.Properties.ContainsKey("fichaPersonal") && Application.Current.Properties["fichaPersonal"] != null) || (Application.Current.Properties.ContainsKey("invitado") && (bool)Application.Current.Properties["invitado"]))
                 {
                     // A null or empty route keeps the default RootPage. The route checks below are
-                    // separate ifs, and any match replaces MainPage.
+                    // separate ifs, and any match replaces MainPage; a route that matches none
+                    // also gets the default RootPage at the end.
                     if (string.IsNullOrEmpty(pageName))
                     {
                         MainPage = new BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage();
@@ -101,6 +102,11 @@ namespace BolsaSanidadCV
                         rootPage.Detail = BolsaSanidadCValenciana.Helpers.NavigationPageHelper.CreateInstance(typeof(BolsaSanidadCV.Views.ListadoPuntosLlamamientoPage), new object[] { boltype, bolCode });
 
                         MainPage = rootPage;
+                    }
+
+                    if (MainPage == null)
+                    {
+                        MainPage = new BolsaSanidadCValenciana.Views.MasterDetailPage.RootPage();
                     }
                 }
                 else

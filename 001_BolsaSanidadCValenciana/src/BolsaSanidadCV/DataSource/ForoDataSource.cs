@@ -75,10 +75,14 @@ namespace BolsaSanidadCV.DataSource
                            TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.Equal, replyId));
 
             TableContinuationToken token = null;
-            
-            TableQuerySegment<Entity.Foro.Reply> segment = await replyTable.ExecuteQuerySegmentedAsync(query, token);
-            token = segment.ContinuationToken;
-            resp = segment.FirstOrDefault();
+            // Without a PartitionKey the query may come back in pages, the first ones empty, so
+            // it goes on while nothing is found and a continuation token is given.
+            do
+            {
+                TableQuerySegment<Entity.Foro.Reply> segment = await replyTable.ExecuteQuerySegmentedAsync(query, token);
+                token = segment.ContinuationToken;
+                resp = segment.FirstOrDefault();
+            } while (resp == null && token != null);
 
             
             return resp;
@@ -183,9 +187,13 @@ namespace BolsaSanidadCV.DataSource
                            TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.Equal, titleCodified));
             TableContinuationToken token = null;
 
-            TableQuerySegment<Post> segment = await postTable.ExecuteQuerySegmentedAsync(query, token);
-            token = segment.ContinuationToken;
-            resp = segment.FirstOrDefault();
+            // As in GetReplyById, later pages are read while nothing is found.
+            do
+            {
+                TableQuerySegment<Post> segment = await postTable.ExecuteQuerySegmentedAsync(query, token);
+                token = segment.ContinuationToken;
+                resp = segment.FirstOrDefault();
+            } while (resp == null && token != null);
 
             return resp;
         }

@@ -67,15 +67,21 @@ namespace BolsaSanidadCV.DataSource
             var noticiaReplyTable = tableClient.GetTableReference("User");
 
             // The filter is an equality test on RowKey alone, with no PartitionKey, so the query
-            // can look across every partition; only the first result page is read.
+            // can look across every partition; its pages, the first ones possibly empty, are read
+            // until the row is found or no continuation token is left.
             TableQuery<User> query = new TableQuery<User>()
             .Where(TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.Equal, username));
 
             TableContinuationToken token = null;
-            var segment = await noticiaReplyTable.ExecuteQuerySegmentedAsync(query, token);
-            token = segment.ContinuationToken;
+            User user;
+            do
+            {
+                var segment = await noticiaReplyTable.ExecuteQuerySegmentedAsync(query, token);
+                token = segment.ContinuationToken;
+                user = segment.FirstOrDefault();
+            } while (user == null && token != null);
             // Returns null when no row matches.
-            return segment.FirstOrDefault();
+            return user;
         }
 
         public async Task<User> AddPregunta(String username)

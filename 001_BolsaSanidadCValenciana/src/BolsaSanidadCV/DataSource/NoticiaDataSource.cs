@@ -101,10 +101,13 @@ namespace BolsaSanidadCV.DataSource
             .Where(TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.Equal, titleCodified));
 
             TableContinuationToken token = null;
-            var segment = await noticiaReplyTable.ExecuteQuerySegmentedAsync(query, token);
-            token = segment.ContinuationToken;
-            // Null when no news item has that RowKey.
-            noticia = segment.FirstOrDefault();
+            // Null when no news item has that RowKey; later pages are read while nothing is found.
+            do
+            {
+                var segment = await noticiaReplyTable.ExecuteQuerySegmentedAsync(query, token);
+                token = segment.ContinuationToken;
+                noticia = segment.FirstOrDefault();
+            } while (noticia == null && token != null);
 
             return noticia;
         }

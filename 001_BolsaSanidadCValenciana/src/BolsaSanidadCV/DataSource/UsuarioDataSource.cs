@@ -88,8 +88,9 @@ namespace BolsaSanidadCV.DataSource
             // empty apellido1 throws here.
             string firstPart = apellido1[0].ToString().ToUpper();
 
-            var httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
-            var response = await httpClient.GetStringAsync(@"https://blobstore.example/container/ed16/ed16-" + firstPart + ".json");
+            string response;
+            using (var httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler()))
+                response = await httpClient.GetStringAsync(@"https://blobstore.example/container/ed16/ed16-" + firstPart + ".json");
 
             var result = Newtonsoft.Json.JsonConvert.DeserializeObject<List<UsuarioCategoriaDepartamentoPuntos>>(response);
 

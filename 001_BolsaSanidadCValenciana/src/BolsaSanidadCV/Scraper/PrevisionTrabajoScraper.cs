@@ -51,10 +51,10 @@ namespace BolsaSanidadCV.Scraper
             // throws ArgumentOutOfRangeException to the caller.
             var edicion = ediciones.FirstOrDefault(x => x.Mes == month && x.Anyo == anyoAnterior.ToString());
             var indexEdicion = ediciones.ToList().IndexOf(edicion);
-            // The start is two places before the match. With the match at index 20 and meses 6,
-            // this takes indices 13 to 18. A start below zero throws.
-            var edicionesActuales = ediciones.ToList().GetRange(indexEdicion - meses - 1, meses);
-            // After the reverse, index 18 comes first. The month counters in PrevisionTrabajo
+            // The range ends just before the match. With the match at index 20 and meses 6, this
+            // takes indices 14 to 19. A start below zero throws.
+            var edicionesActuales = ediciones.ToList().GetRange(indexEdicion - meses, meses);
+            // After the reverse, index 19 comes first. The month counters in PrevisionTrabajo
             // methods follow this order.
             edicionesActuales.Reverse();
             return edicionesActuales;
@@ -123,10 +123,10 @@ namespace BolsaSanidadCV.Scraper
                 {
                 }
             }
-            // Swaps the dot for a comma before float.Parse, which uses the current culture. So
-            // "45.5" is read as 45.5 under a comma-decimal culture. A score that cannot be parsed
-            // throws here, outside the try.
-            result = result.OrderBy(x => float.Parse(x.Puntos.Replace('.', ','))).ToList();
+            // Swaps the dot for a comma before float.Parse with the Spanish culture, whose decimal
+            // separator is the comma, so "45.5" is read as 45.5 on any device. A score that cannot
+            // be parsed throws here, outside the try.
+            result = result.OrderBy(x => float.Parse(x.Puntos.Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("es-ES"))).ToList();
             return result;
         }
 
@@ -183,7 +183,7 @@ namespace BolsaSanidadCV.Scraper
                 {
                 }
             }
-            result = result.OrderBy(x => float.Parse(x.Puntos.Replace('.', ','))).ToList();
+            result = result.OrderBy(x => float.Parse(x.Puntos.Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("es-ES"))).ToList();
             return result;
         }
 
@@ -225,10 +225,9 @@ namespace BolsaSanidadCV.Scraper
                             // The int returned here is the starting count that each edition's
                             // hires are subtracted from below.
                             var puntosMios = await SituacionLaboralScraper.GetSituacionLaboralDisponiblesArribaSinContador(TurnosConstantes.Get().FirstOrDefault(x => x.Value == puesto.Turno).Key, codCategoria, codDepartamento, turno, categoria, departamento.PuestoCompleto, "1", puntos, "DISPONIBLE");
-                            // GroupBy keeps the order in which editions first appear, which is
-                            // nearest first. An edition with no hires in this department forms no
-                            // group and so adds no month.
-                            var edicionesGrouped = item.GroupBy(x => x.CodEdicion).ToList();
+                            // One entry per edition of the window, nearest first, with its hires in
+                            // this department; an edition with no hires still adds a month.
+                            var edicionesGrouped = edicionesActuales.Select(edicion => item.Where(x => x.CodEdicion == edicion)).ToList();
                             int i = 1;
                             int tmpPuntos = puntosMios;
                             foreach (var edicionItem in edicionesGrouped)
@@ -269,8 +268,8 @@ namespace BolsaSanidadCV.Scraper
                 {
                 }
             }
-            // Ascending order puts -1 entries before every counted month.
-            result = result.OrderBy(x => x.Meses).ToList();
+            // Ascending by months, with the -1 entries (longer than the window) last.
+            result = result.OrderBy(x => x.Meses == -1).ThenBy(x => x.Meses).ToList();
             return result;
         }
 
@@ -306,14 +305,14 @@ namespace BolsaSanidadCV.Scraper
                     // Fetches positions 1 to 100000. The two comparisons together keep only rows
                     // whose score equals the worker's score exactly. After the descending sort,
                     // the last of those is chosen. If none match, the department is skipped.
-                    var puestoPuntuacion = AsyncHelper.RunSync(async () => await PuntosCorteScraper.GetPuntosCorte(codTurno, codCategoria, codDepartamento, turno, categoria, item.Key, "1", "100000")).OrderByDescending(x => x.PuntosFormateado).ToList().Where(x => float.Parse(puntos.Replace('.', ',')) >= x.PuntosFormateado && float.Parse(puntos.Replace('.', ',')) <= x.PuntosFormateado).LastOrDefault();
+                    var puestoPuntuacion = AsyncHelper.RunSync(async () => await PuntosCorteScraper.GetPuntosCorte(codTurno, codCategoria, codDepartamento, turno, categoria, item.Key, "1", "100000")).OrderByDescending(x => x.PuntosFormateado).ToList().Where(x => float.Parse(puntos.Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("es-ES")) >= x.PuntosFormateado && float.Parse(puntos.Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("es-ES")) <= x.PuntosFormateado).LastOrDefault();
                     if (puestoPuntuacion == null)
                         continue;
                     var posicion = puestoPuntuacion.Posicion;
                     // The matched position is passed where PrevisionTrabajo passes the score. The
                     // returned int is then used up edition by edition in the same way.
                     var puntosMios = await SituacionLaboralScraper.GetSituacionLaboralDisponiblesArribaSinContador(codTurno, codCategoria, codDepartamento, turno, categoria, item.Key, "1", posicion, "DISPONIBLE");
-                    var edicionesGrouped = item.GroupBy(x => x.CodEdicion).ToList();
+                    var edicionesGrouped = edicionesActuales.Select(edicion => item.Where(x => x.CodEdicion == edicion)).ToList();
                     int i = 1;
                     int tmpPuntos = puntosMios;
                     foreach (var edicionItem in edicionesGrouped)
@@ -347,8 +346,8 @@ namespace BolsaSanidadCV.Scraper
                 {
                 }
             }
-            // Sorted by Meses, so departments marked -1 come first.
-            result = result.OrderBy(x => x.Meses).ToList();
+            // Sorted by Meses, with the departments marked -1 last.
+            result = result.OrderBy(x => x.Meses == -1).ThenBy(x => x.Meses).ToList();
             return result;
         }
     }

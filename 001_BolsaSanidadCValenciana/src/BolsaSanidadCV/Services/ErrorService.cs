@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace BolsaSanidadCV.Services
@@ -21,6 +22,9 @@ namespace BolsaSanidadCV.Services
 
     public static class ErrorService
     {
+        // One report at a time, so errors reported close together each read the list that the
+        // one before wrote, and none is dropped.
+        private static readonly SemaphoreSlim _lock = new SemaphoreSlim(1, 1);
 
         public static async Task<Error[]> GetErrors()
         {
@@ -40,16 +44,32 @@ namespace BolsaSanidadCV.Services
 
         public static async void CreateError(string view, string departamento, string categoria, string turno, string message)
         {
-            CloudStorageAccount account = BolsaSanidadCVXamarin.Helpers.ServerSettings.Account(() => CloudStorageAccount.Parse("DefaultEndpointsProtocol=https;AccountName=YOUR_STORAGE_ACCOUNT;AccountKey=YOUR_STORAGE_ACCOUNT_KEY;EndpointSuffix=core.windows.net"));
-            var blobClient = account.CreateCloudBlobClient();
-            var container = blobClient.GetContainerReference("bolsasanidadcv");
-            CloudBlockBlob blockBlobErrors = container.GetBlockBlobReference("errors.txt");
+            await _lock.WaitAsync();
+            try
+            {
+                CloudStorageAccount account = BolsaSanidadCVXamarin.Helpers.ServerSettings.Account(() => CloudStorageAccount.Parse("DefaultEndpointsProtocol=https;AccountName=YOUR_STORAGE_ACCOUNT;AccountKey=YOUR_STORAGE_ACCOUNT_KEY;EndpointSuffix=core.windows.net"));
+                var blobClient = account.CreateCloudBlobClient();
+                var container = blobClient.GetContainerReference("bolsasanidadcv");
+                CloudBlockBlob blockBlobErrors = container.GetBlockBlobReference("errors.txt");
 
-            var errors = (await GetErrors()).ToList();
-            Error error = new Error() { Date = DateTime.Now, View = view, Departamento = departamento, Categoria = categoria, Turno = turno, Message = message };
-            errors.Insert(0, error);
+                var errors = (await GetErrors()).ToList();
+                // GetErrors gives an empty list when the download fails too: with the blob there,
+                // uploading would overwrite the errors logged before, so this one is not kept.
+                if (!errors.Any() && await blockBlobErrors.ExistsAsync())
+                    return;
+                Error error = new Error() { Date = DateTime.Now, View = view, Departamento = departamento, Categoria = categoria, Turno = turno, Message = message };
+                errors.Insert(0, error);
 
-            await blockBlobErrors.UploadTextAsync(Newtonsoft.Json.JsonConvert.SerializeObject(errors));
+                await blockBlobErrors.UploadTextAsync(Newtonsoft.Json.JsonConvert.SerializeObject(errors));
+            }
+            catch (System.Exception)
+            {
+                // Reporting an error must not crash the app: a failed report is dropped.
+            }
+            finally
+            {
+                _lock.Release();
+            }
         }
     }
 }

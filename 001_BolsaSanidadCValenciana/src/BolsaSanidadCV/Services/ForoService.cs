@@ -55,7 +55,7 @@ namespace BolsaSanidadCV.Services
             };
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(post), Encoding.UTF8, "application/json");
-            await _httpClient.PostAsync($"https://functions.example/api/CreatePost?code=YOUR_FUNCTION_KEY", stringContent);
+            (await _httpClient.PostAsync($"https://functions.example/api/CreatePost?code=YOUR_FUNCTION_KEY", stringContent)).EnsureSuccessStatusCode();
 
         }
 
@@ -69,7 +69,7 @@ namespace BolsaSanidadCV.Services
             };
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(post), Encoding.UTF8, "application/json");
-            await _httpClient.PostAsync($"https://functions.example/api/CreatePostPremium?code=YOUR_FUNCTION_KEY", stringContent);
+            (await _httpClient.PostAsync($"https://functions.example/api/CreatePostPremium?code=YOUR_FUNCTION_KEY", stringContent)).EnsureSuccessStatusCode();
 
         }
 
@@ -82,7 +82,7 @@ namespace BolsaSanidadCV.Services
 
         public async Task<List<Post>> SearchPosts(string search, string categoryId)
         {
-            var response = await _httpClient.GetStringAsync($"https://functions.example/api/SearchPosts?code=YOUR_FUNCTION_KEY&categoryId={categoryId}&search={search}");
+            var response = await _httpClient.GetStringAsync($"https://functions.example/api/SearchPosts?code=YOUR_FUNCTION_KEY&categoryId={categoryId}&search={Uri.EscapeDataString(search)}");
 
             return JsonConvert.DeserializeObject<List<Post>>(response);
         }
@@ -95,7 +95,7 @@ namespace BolsaSanidadCV.Services
             };
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(post), Encoding.UTF8, "application/json");
-            await _httpClient.PostAsync($"https://functions.example/api/RemovePost?code=YOUR_FUNCTION_KEY", stringContent);
+            (await _httpClient.PostAsync($"https://functions.example/api/RemovePost?code=YOUR_FUNCTION_KEY", stringContent)).EnsureSuccessStatusCode();
         }
 
         public async Task MeGustaPost(string title, string username)
@@ -107,12 +107,12 @@ namespace BolsaSanidadCV.Services
             };
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(post), Encoding.UTF8, "application/json");
-            await _httpClient.PostAsync($"https://functions.example/api/MeGustaPost?code=YOUR_FUNCTION_KEY", stringContent);
+            (await _httpClient.PostAsync($"https://functions.example/api/MeGustaPost?code=YOUR_FUNCTION_KEY", stringContent)).EnsureSuccessStatusCode();
         }
 
         public async Task<Post> GetPostByTitle(string title)
         {
-            var response = await _httpClient.GetStringAsync($"https://functions.example/api/GetPostByTitle?code=YOUR_FUNCTION_KEY&title={title}");
+            var response = await _httpClient.GetStringAsync($"https://functions.example/api/GetPostByTitle?code=YOUR_FUNCTION_KEY&title={Uri.EscapeDataString(title)}");
             return JsonConvert.DeserializeObject<Post>(response);
         }
 
@@ -124,7 +124,7 @@ namespace BolsaSanidadCV.Services
 
         public async Task<List<Reply>> GetRepliesByPost(string post)
         {
-            var response = await _httpClient.GetStringAsync($"https://functions.example/api/GetRepliesByPost?code=YOUR_FUNCTION_KEY&post={post}");
+            var response = await _httpClient.GetStringAsync($"https://functions.example/api/GetRepliesByPost?code=YOUR_FUNCTION_KEY&post={Uri.EscapeDataString(post)}");
 
             return JsonConvert.DeserializeObject<List<Reply>>(response);
         }
@@ -139,7 +139,7 @@ namespace BolsaSanidadCV.Services
             };
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(reply), Encoding.UTF8, "application/json");
-            await _httpClient.PostAsync($"https://functions.example/api/CreateReply?code=YOUR_FUNCTION_KEY", stringContent);
+            (await _httpClient.PostAsync($"https://functions.example/api/CreateReply?code=YOUR_FUNCTION_KEY", stringContent)).EnsureSuccessStatusCode();
 
         }
 
@@ -151,7 +151,7 @@ namespace BolsaSanidadCV.Services
             };
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(reply), Encoding.UTF8, "application/json");
-            await _httpClient.PostAsync($"https://functions.example/api/RemoveReply?code=YOUR_FUNCTION_KEY", stringContent);
+            (await _httpClient.PostAsync($"https://functions.example/api/RemoveReply?code=YOUR_FUNCTION_KEY", stringContent)).EnsureSuccessStatusCode();
         }
 
         public async Task PostResolved(string title)
@@ -162,7 +162,7 @@ namespace BolsaSanidadCV.Services
             };
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(post), Encoding.UTF8, "application/json");
-            await _httpClient.PostAsync($"https://functions.example/api/PostResolved?code=YOUR_FUNCTION_KEY", stringContent);
+            (await _httpClient.PostAsync($"https://functions.example/api/PostResolved?code=YOUR_FUNCTION_KEY", stringContent)).EnsureSuccessStatusCode();
         }
 
         public async Task AcceptReply(string replyId)
@@ -173,7 +173,7 @@ namespace BolsaSanidadCV.Services
             };
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(reply), Encoding.UTF8, "application/json");
-            await _httpClient.PostAsync($"https://functions.example/api/AcceptReply?code=YOUR_FUNCTION_KEY", stringContent);
+            (await _httpClient.PostAsync($"https://functions.example/api/AcceptReply?code=YOUR_FUNCTION_KEY", stringContent)).EnsureSuccessStatusCode();
         }
 
         public async Task MeGustaReply(string replyId, string username)
@@ -185,7 +185,7 @@ namespace BolsaSanidadCV.Services
             };
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(reply), Encoding.UTF8, "application/json");
-            await _httpClient.PostAsync($"https://functions.example/api/MeGustaReply?code=YOUR_FUNCTION_KEY", stringContent);
+            (await _httpClient.PostAsync($"https://functions.example/api/MeGustaReply?code=YOUR_FUNCTION_KEY", stringContent)).EnsureSuccessStatusCode();
         }
 
 

@@ -27,7 +27,7 @@ namespace BolsaSanidadCV.Services
 
         public async Task<List<NoticiaReply>> GetRepliesByNoticia(string noticia)
         {
-            var response = await _httpClient.GetStringAsync($"https://functions.example/api/GetRepliesByNoticia?code=YOUR_FUNCTION_KEY&noticia={noticia}");
+            var response = await _httpClient.GetStringAsync($"https://functions.example/api/GetRepliesByNoticia?code=YOUR_FUNCTION_KEY&noticia={Uri.EscapeDataString(noticia)}");
 
             return JsonConvert.DeserializeObject<List<NoticiaReply>>(response);
         }
@@ -43,7 +43,7 @@ namespace BolsaSanidadCV.Services
             };
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(reply), Encoding.UTF8, "application/json");
-            await _httpClient.PostAsync($"https://functions.example/api/CreateReplyNoticia?code=YOUR_FUNCTION_KEY", stringContent);
+            (await _httpClient.PostAsync($"https://functions.example/api/CreateReplyNoticia?code=YOUR_FUNCTION_KEY", stringContent)).EnsureSuccessStatusCode();
         }
 
 
@@ -56,12 +56,12 @@ namespace BolsaSanidadCV.Services
             };
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(reply), Encoding.UTF8, "application/json");
-            await _httpClient.PostAsync($"https://functions.example/api/MeGustaReplyNoticia?code=YOUR_FUNCTION_KEY", stringContent);
+            (await _httpClient.PostAsync($"https://functions.example/api/MeGustaReplyNoticia?code=YOUR_FUNCTION_KEY", stringContent)).EnsureSuccessStatusCode();
         }
 
         public async Task<Noticia> GetNoticiaByTitle(string title)
         {
-            var response = await _httpClient.GetStringAsync($"https://functions.example/api/GetNoticiaByTitle?code=YOUR_FUNCTION_KEY&title={title}");
+            var response = await _httpClient.GetStringAsync($"https://functions.example/api/GetNoticiaByTitle?code=YOUR_FUNCTION_KEY&title={Uri.EscapeDataString(title)}");
             return JsonConvert.DeserializeObject<Noticia>(response);
         }
 

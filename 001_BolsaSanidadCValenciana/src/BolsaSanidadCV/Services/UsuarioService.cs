@@ -18,12 +18,12 @@ namespace BolsaSanidadCV.Services
 
         public async Task<bool> Login(string username, string key)
         {
-            return bool.Parse(await _httpClient.GetStringAsync($"https://functions.example/api/Login?code=YOUR_FUNCTION_KEY&username={username}&key={key}"));
+            return bool.Parse(await _httpClient.GetStringAsync($"https://functions.example/api/Login?code=YOUR_FUNCTION_KEY&username={Uri.EscapeDataString(username)}&key={Uri.EscapeDataString(key)}"));
         }
 
         public async Task<bool> LoginFake(string username)
         {
-            var response = await _httpClient.GetStringAsync($"https://functions.example/api/LoginFake?code=YOUR_FUNCTION_KEY&username={username}");
+            var response = await _httpClient.GetStringAsync($"https://functions.example/api/LoginFake?code=YOUR_FUNCTION_KEY&username={Uri.EscapeDataString(username)}");
 
             return bool.Parse(response);
         }

@@ -33,6 +33,8 @@ namespace BolsaSanidadCV.Views
             // Controls are added only after the fetch completes. An empty array leaves the layout
             // empty but still requests the ad.
             Video[] videos = await Scraper.VideosScraper.GetVideos();
+            // A page that appears again shows the fetched videos once, not after the earlier ones.
+            layoutVideos.Children.Clear();
             foreach (var item in videos)
             {
                 Label label = new Label

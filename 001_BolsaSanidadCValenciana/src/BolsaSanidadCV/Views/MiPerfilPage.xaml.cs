@@ -44,11 +44,18 @@ namespace BolsaSanidadCV.Views
         {
             base.OnAppearing();
 
-            // The popup stays up until CargarDatos finishes, and the load repeats on every
-            // appearance.
+            // The popup stays up until CargarDatos finishes or fails, and the load repeats on
+            // every appearance.
             DependencyService.Get<IModalPopup>().Show("Cargando..");
 
-            await _miPerfilViewModel.CargarDatos();
+            try
+            {
+                await _miPerfilViewModel.CargarDatos();
+            }
+            catch
+            {
+                await DisplayAlert("Error", "Se ha producido un error al cargar los datos", "Ok");
+            }
 
             DependencyService.Get<IModalPopup>().Hidden();
         }

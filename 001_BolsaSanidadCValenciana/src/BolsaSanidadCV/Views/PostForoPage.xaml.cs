@@ -159,10 +159,9 @@ namespace BolsaSanidadCV.Views
 
                     // Ad
 
-                    CrossMTAdmob.Current.OnRewardedLoaded += (sender1, e1) =>
-                    {
-                        CrossMTAdmob.Current.ShowRewarded();
-                    };
+                    // As with the reward handler below, one subscription however many presses.
+                    CrossMTAdmob.Current.OnRewardedLoaded -= Current_OnRewardedLoaded;
+                    CrossMTAdmob.Current.OnRewardedLoaded += Current_OnRewardedLoaded;
 
                     // Removing before adding keeps exactly one subscription of the reward handler,
                     // however many times the button is pressed.
@@ -196,10 +195,16 @@ namespace BolsaSanidadCV.Views
 
         }
 
+        private void Current_OnRewardedLoaded(object sender, EventArgs e)
+        {
+            CrossMTAdmob.Current.ShowRewarded();
+            CrossMTAdmob.Current.OnRewardedLoaded -= Current_OnRewardedLoaded;
+        }
+
         /// <summary>
         /// Publishes the editor's current text as a featured question once the user earns the
-        /// reward, then unsubscribes so a later reward cannot post again. Any failure is swallowed
-        /// without a message.
+        /// reward, then unsubscribes so a later reward cannot post again. A failure is shown, and
+        /// unsubscribes too.
         /// </summary>
         private async void Current_OnUserEarnedReward(object sender, MTEventArgs e)
         {
@@ -215,7 +220,10 @@ namespace BolsaSanidadCV.Views
             }
             catch 
             {
+                CrossMTAdmob.Current.OnUserEarnedReward -= Current_OnUserEarnedReward;
+                DependencyService.Get<IModalPopup>().Hidden();
 
+                await DisplayAlert("Error", "Se ha producido un error al publicar la pregunta", "Ok");
             }
         }
 
@@ -245,35 +253,45 @@ namespace BolsaSanidadCV.Views
             var mi = ((MenuItem)sender);
             Post post = mi.CommandParameter as Post;
 
-            String userName = UsernameHelper.GetUsername();
-
-            ForoUserDataSource userDataSource = new ForoUserDataSource();
-
-            // The user record is looked up by the upper-cased username; a missing record is
-            // treated as a non-admin.
-            Entity.Foro.User user = await userDataSource.GetUser(userName.ToUpper());
-
-            if(user != null && user.IsAdminForo)
+            try
             {
+                String userName = UsernameHelper.GetUsername();
+
+                ForoUserDataSource userDataSource = new ForoUserDataSource();
+
+                // The user record is looked up by the upper-cased username; a missing record is
+                // treated as a non-admin.
+                Entity.Foro.User user = await userDataSource.GetUser(userName.ToUpper());
+
+                if(user != null && user.IsAdminForo)
+                {
+                    DependencyService.Get<IModalPopup>().Show("Eliminando..");
+                    await _postForoViewModel.RemovePost(post);
+                    await _postForoViewModel.LoadPosts();
+                    DependencyService.Get<IModalPopup>().Hidden();
+
+                    return;
+                }
+
+
+                if (userName.ToLower() != post.User.ToLower())
+                {
+                    await DisplayAlert("Información", "No puedes eliminar la pregunta porque no eres el autor/a", "Ok");
+                    return;
+                }
+            
                 DependencyService.Get<IModalPopup>().Show("Eliminando..");
                 await _postForoViewModel.RemovePost(post);
                 await _postForoViewModel.LoadPosts();
                 DependencyService.Get<IModalPopup>().Hidden();
-
-                return;
             }
-
-
-            if (userName.ToLower() != post.User.ToLower())
+            catch
             {
-                await DisplayAlert("Información", "No puedes eliminar la pregunta porque no eres el autor/a", "Ok");
-                return;
+                // A failed removal or reload hides the popup and tells the user.
+                DependencyService.Get<IModalPopup>().Hidden();
+
+                await DisplayAlert("Error", "Se ha producido un error al eliminar la pregunta", "Ok");
             }
-            
-            DependencyService.Get<IModalPopup>().Show("Eliminando..");
-            await _postForoViewModel.RemovePost(post);
-            await _postForoViewModel.LoadPosts();
-            DependencyService.Get<IModalPopup>().Hidden();
         }
 
         private async void CopyPost_Clicked(object sender, EventArgs e)

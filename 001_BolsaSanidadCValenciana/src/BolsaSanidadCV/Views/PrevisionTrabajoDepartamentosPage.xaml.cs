@@ -95,6 +95,8 @@ namespace BolsaSanidadCV.Views
         private void Current_OnRewardedLoaded(object sender, EventArgs e)
         {
             CrossMTAdmob.Current.ShowRewarded();
+            // Detached once shown, so an ad that another page loads later is not shown from here.
+            CrossMTAdmob.Current.OnRewardedLoaded -= Current_OnRewardedLoaded;
         }
 
         private async void Current_OnUserEarnedReward(object sender, MTEventArgs e)

@@ -62,24 +62,27 @@ namespace BolsaSanidadCVXamarin.Ad
         #endregion
 
         /// <summary>
-        /// Drops the shared instance so that the next read of Instance builds a new one. Handlers
-        /// attached to the old instance's events stay on that old object.
+        /// Drops the shared instance so that the next read of Instance builds a new one. The old
+        /// instance stops listening to the plugin, so the handlers attached to its events no
+        /// longer run.
         /// </summary>
         public static void Reset()
         {
             lock (lockObject)
             {
+                instance?.Unsubscribe();
                 instance = null;
             }
         }
 
         /// <summary>
         /// Subscribes to the plugin's loaded, failure and reward events before asking for the load,
-        /// so a loaded ad reaches AdLoaded and a failure during loading reaches AdLoadedError. Each
-        /// call adds one more subscription.
+        /// so a loaded ad reaches AdLoaded and a failure during loading reaches AdLoadedError. The
+        /// earlier subscriptions are dropped first, so each event is raised once.
         /// </summary>
         public void LoadAds()
         {
+            Unsubscribe();
             CrossMTAdmob.Current.OnInterstitialLoaded += Current_OnRewardedLoaded;
             CrossMTAdmob.Current.OnUserEarnedReward += Current_OnUserEarnedReward;
              CrossMTAdmob.Current.OnInterstitialFailedToLoad += Current_OnInterstitialFailedToLoad; ;
@@ -87,7 +90,12 @@ namespace BolsaSanidadCVXamarin.Ad
             
         }
 
-    
+        private void Unsubscribe()
+        {
+            CrossMTAdmob.Current.OnInterstitialLoaded -= Current_OnRewardedLoaded;
+            CrossMTAdmob.Current.OnUserEarnedReward -= Current_OnUserEarnedReward;
+            CrossMTAdmob.Current.OnInterstitialFailedToLoad -= Current_OnInterstitialFailedToLoad;
+        }
 
         private void Current_OnInterstitialFailedToLoad(object sender, MarcTron.Plugin.Extra.MTEventArgs e)
         {
@@ -111,10 +119,12 @@ namespace BolsaSanidadCVXamarin.Ad
         public async Task ShowAd(string page)
         {
             this._page = page;
+            // The page argument, not the field, is read below: another call may set the field
+            // while this one awaits the settings.
             var settings = await SettingsAdScrapper.GetSettingsAd();
             // The limit for the page is found case-insensitively. A page with no entry never shows
             // an ad.
-            var pageNumTimes = settings.PageNumTimes.FirstOrDefault(x => x.Page.ToLower() == this._page.ToLower());
+            var pageNumTimes = settings.PageNumTimes.FirstOrDefault(x => x.Page.ToLower() == page.ToLower());
 
             if (pageNumTimes == null)
             {
@@ -124,11 +134,11 @@ namespace BolsaSanidadCVXamarin.Ad
             // The key joins "rewardedToday", the page name and the current day and hour, so the
             // count starts again every clock hour. With NumTimes 2, a stored count of 2 makes the
             // method return, while a stored count of 1 lets one more ad through.
-            if (Application.Current.Properties.ContainsKey("rewardedToday" + this._page + DateTime.Now.ToString("dd/MM/yyyy HH")))
+            if (Application.Current.Properties.ContainsKey("rewardedToday" + page + DateTime.Now.ToString("dd/MM/yyyy HH")))
             {
                 // Properties stores objects, so the count is turned into text with ToString before
                 // it is parsed.
-                if (int.Parse(Application.Current.Properties["rewardedToday" + this._page + DateTime.Now.ToString("dd/MM/yyyy HH")].ToString()) >= pageNumTimes.NumTimes)
+                if (int.Parse(Application.Current.Properties["rewardedToday" + page + DateTime.Now.ToString("dd/MM/yyyy HH")].ToString()) >= pageNumTimes.NumTimes)
                 {
                     return;
                 }
@@ -141,15 +151,15 @@ namespace BolsaSanidadCVXamarin.Ad
                 CrossMTAdmob.Current.ShowInterstitial();
                 // The first ad in an hour stores 1. Later ads in the same hour read the count, add
                 // one and write it back.
-                if (!Application.Current.Properties.ContainsKey("rewardedToday" + this._page + DateTime.Now.ToString("dd/MM/yyyy HH")))
+                if (!Application.Current.Properties.ContainsKey("rewardedToday" + page + DateTime.Now.ToString("dd/MM/yyyy HH")))
                 {
-                    Application.Current.Properties.Add("rewardedToday" + this._page + DateTime.Now.ToString("dd/MM/yyyy HH"), 1);
+                    Application.Current.Properties.Add("rewardedToday" + page + DateTime.Now.ToString("dd/MM/yyyy HH"), 1);
                 }
                 else
                 {
-                    var valueRewarded = int.Parse(Application.Current.Properties["rewardedToday" + this._page + DateTime.Now.ToString("dd/MM/yyyy HH")].ToString());
+                    var valueRewarded = int.Parse(Application.Current.Properties["rewardedToday" + page + DateTime.Now.ToString("dd/MM/yyyy HH")].ToString());
                     valueRewarded++;
-                    Application.Current.Properties["rewardedToday" + this._page + DateTime.Now.ToString("dd/MM/yyyy HH")] = valueRewarded;
+                    Application.Current.Properties["rewardedToday" + page + DateTime.Now.ToString("dd/MM/yyyy HH")] = valueRewarded;
 
                 }
             }

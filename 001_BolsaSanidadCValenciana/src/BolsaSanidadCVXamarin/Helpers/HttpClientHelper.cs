@@ -265,9 +265,12 @@ namespace BolsaSanidadCVXamarin.Helpers
                 , WebUtility.UrlEncode(categoriaDesc));
 
 
-            var response = await httpClient.GetAsync(Uri.EscapeUriString(url));
-            string content = await response.Content.ReadAsStringAsync();
-            return content;
+            using (httpClient)
+            {
+                var response = await httpClient.GetAsync(Uri.EscapeUriString(url));
+                string content = await response.Content.ReadAsStringAsync();
+                return content;
+            }
         
         }
          /// <summary>
@@ -286,9 +289,12 @@ namespace BolsaSanidadCVXamarin.Helpers
                 , WebUtility.UrlEncode(categoriaDesc));
 
 
-            var response = await httpClient.GetAsync(Uri.EscapeUriString(url));
-            string content = await response.Content.ReadAsStringAsync();
-            return content;
+            using (httpClient)
+            {
+                var response = await httpClient.GetAsync(Uri.EscapeUriString(url));
+                string content = await response.Content.ReadAsStringAsync();
+                return content;
+            }
         
         }
     }

@@ -18,8 +18,9 @@ namespace BolsaSanidadCVXamarin.Scraper
             try
             {
                 //obtengo el texto de la web
-                var client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
-                var rawData = await client.GetStringAsync("https://storage.example/settings/SettingsAd.txt");
+                string rawData;
+                using (var client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler()))
+                    rawData = await client.GetStringAsync("https://storage.example/settings/SettingsAd.txt");
 
                 rawData = rawData.Replace("\n", "");
 

@@ -34,8 +34,8 @@ namespace BolsaSanidadCValenciana.Entity
                     return null;
                 }
                 // Picks the first line whose upper-cased Texto is "TOTAL", so "Total" also
-                // matches, and returns its Valor.
-                return this.Baremaciones.Where(x => x.Texto.ToUpper().Equals("TOTAL")).FirstOrDefault().Valor;
+                // matches, and returns its Valor; null when no line is the total.
+                return this.Baremaciones.Where(x => x.Texto.ToUpper().Equals("TOTAL")).FirstOrDefault()?.Valor;
             }
         }
     }

@@ -37,9 +37,9 @@ namespace BolsaSanidadCValenciana.Entity
                     return 0.0f;
                 }
                 // Empty scores were handled above. Otherwise dots become commas before parsing
-                // with the current culture, so "12.5" becomes "12,5", which reads as 12.5 where
-                // the decimal separator is a comma.
-                return float.Parse(Puntos.Replace('.', ','));
+                // with the Spanish culture, so "12.5" becomes "12,5", which reads as 12.5 there,
+                // whatever the device's culture.
+                return float.Parse(Puntos.Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("es-ES"));
             }
         }
     }

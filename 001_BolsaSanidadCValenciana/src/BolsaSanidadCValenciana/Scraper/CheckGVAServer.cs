@@ -16,7 +16,7 @@ namespace BolsaSanidadCValenciana.Scraper
             try
             {
                 HttpClientHandler handler = new HttpClientHandler();
-                using (var httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler(handler), false))
+                using (var httpClient = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler(handler), true))
                 {
                     httpClient.BaseAddress = new System.Uri("http://www2.san.gva.es/");
                     var values = new List<KeyValuePair<string, string>>();

@@ -179,10 +179,9 @@ namespace BolsaSanidadCValenciana.Scraper
                     catch
                     { }
                 }
-                // The first collected entry is always discarded. If no row was parsed, this
-                // throws, and the outer catch makes the method return null instead of an empty
-                // list.
-                contrataciones.RemoveAt(0);
+                // The first collected entry is always discarded. If no row was parsed, the list
+                // stays empty and is returned as it is.
+                if (contrataciones.Any()) contrataciones.RemoveAt(0);
                 return contrataciones;
             }
             catch

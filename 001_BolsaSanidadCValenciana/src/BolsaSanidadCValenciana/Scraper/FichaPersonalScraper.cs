@@ -61,10 +61,10 @@ namespace BolsaSanidadCValenciana.Scraper
                 // paragraph subtracts 2, so after one position and one exclusion the next position
                 // reads tables 2 and 3.
                 int contador = -2;
-                // Paragraph j+2 is the candidate category line. The loop stops once j reaches the
-                // last paragraph index, and an index past the end throws and is skipped by the
-                // catch below.
-                for (var j = 0; j <= body.Descendants("p").ToArray()[2].Descendants().Count(); j++)
+                // Paragraph j+2 is the candidate category line. The loop walks every paragraph
+                // and stops once j reaches the last paragraph index, and an index past the end
+                // throws and is skipped by the catch below.
+                for (var j = 0; j <= body.Descendants("p").Count(); j++)
                 {
                     Puesto puesto = new Puesto();
                     try

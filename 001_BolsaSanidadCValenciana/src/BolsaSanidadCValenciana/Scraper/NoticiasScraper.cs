@@ -14,8 +14,9 @@ namespace BolsaSanidadCValenciana.Scraper
     {
         public static async Task<Noticia[]> GetNoticias()
         {
-            HttpClient client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
-            string str = await client.GetStringAsync("https://storage.example/feeds/noticias.txt");
+            string str;
+            using (HttpClient client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler()))
+                str = await client.GetStringAsync("https://storage.example/feeds/noticias.txt");
             str = str.Replace("\n", "");
             Noticia[] notis = JsonConvert.DeserializeObject<Noticia[]>(str);
             return notis;

@@ -36,10 +36,10 @@ namespace BolsaSanidadCValenciana.Scraper
                 foreach (var tr in table.Descendants("tr"))
                 {
                     SituacionLaboral situacionLaboral = new SituacionLaboral();
-                    // This check runs outside the inner try, so a row without any td cell throws
-                    // into the outer catch and the whole call returns null.
-                    if (tr.Descendants("td").ToList()[0].InnerText.Contains("Baremaci" +
-                        ""))
+                    // A row without any td cell, such as a row of heading cells, passes this check
+                    // and is skipped by the inner try below.
+                    if (tr.Descendants("td").FirstOrDefault()?.InnerText.Contains("Baremaci" +
+                        "") == true)
                     {
                         continue;
                     }
@@ -97,16 +97,16 @@ namespace BolsaSanidadCValenciana.Scraper
             {
                 var codEdicion = await HttpClientHelper.GetCodEdicion();
                 int disponiblesArriba = 0;
-                // Each window runs from i-1500 to i. With posicionFinal 4000 and posicionInicial
-                // 1000, the requests cover 2500–4000, 1000–2500 and -500–1000, after which i is
-                // -500 and the loop ends.
+                // Each window runs from i-1500 to i, but not below posicionInicial. With
+                // posicionFinal 4000 and posicionInicial 1000, the requests cover 2500–4000,
+                // 1000–2500 and 1000–1000, after which i is -500 and the loop ends.
                 int i = int.Parse(posicionFinal);
                 for (; i >= int.Parse(posicionInicial); i = i - 1500)
                 {
                     // GetSituacionLaboral returns null on failure, which makes the foreach below
                     // throw, so this method returns null. A non-numeric position does the same
                     // through int.Parse.
-                    var tasks = await GetSituacionLaboral(turnoCod, categoriaCod, departamentoCod, turnoDesc, categoriaDesc, departamentoDesc, (i - 1500).ToString(), i.ToString(), codEdicion);
+                    var tasks = await GetSituacionLaboral(turnoCod, categoriaCod, departamentoCod, turnoDesc, categoriaDesc, departamentoDesc, System.Math.Max(i - 1500, int.Parse(posicionInicial)).ToString(), i.ToString(), codEdicion);
                     foreach (var p in tasks)
                     {
                         // Situacion is compared with estado exactly, including case and spacing.
@@ -126,11 +126,9 @@ namespace BolsaSanidadCValenciana.Scraper
                         break;
                     }
                 }
-                // A positive i means the walk stopped before reaching zero, usually because of the
-                // cap, and the count is shown as "más de N". For example, posicionInicial 2000 and
-                // posicionFinal 4000 end with i at 1000, so that count is also returned with "más
-                // de". When the walk passes zero, the plain count is returned.
-                if (i > 0)
+                // Reaching the cap stops the walk early, so the count is shown as "más de N".
+                // Otherwise every window was read and the plain count is returned.
+                if (disponiblesArriba >= 500)
                 {
                     return "más de " + disponiblesArriba.ToString();
                 }
@@ -154,7 +152,7 @@ namespace BolsaSanidadCValenciana.Scraper
                 int disponiblesArriba = 0;
                 for (int i = int.Parse(posicionFinal); i >= int.Parse(posicionInicial); i = i - 1500)
                 {
-                    var tasks = await GetSituacionLaboral(turnoCod, categoriaCod, departamentoCod, turnoDesc, categoriaDesc, departamentoDesc, (i - 1500).ToString(), i.ToString(), codEdicion);
+                    var tasks = await GetSituacionLaboral(turnoCod, categoriaCod, departamentoCod, turnoDesc, categoriaDesc, departamentoDesc, System.Math.Max(i - 1500, int.Parse(posicionInicial)).ToString(), i.ToString(), codEdicion);
                     foreach (var p in tasks)
                     {
                         if (p.Situacion == estado)

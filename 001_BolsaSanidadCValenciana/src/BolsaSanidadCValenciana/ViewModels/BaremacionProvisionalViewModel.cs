@@ -62,8 +62,8 @@ namespace BolsaSanidadCValenciana.ViewModels
             var fichaPersonalGuardada = JsonConvert.DeserializeObject<FichaPersonal>(App.Current.Properties["fichaPersonal"].ToString());
             // The DNI and surname are upper-cased and trimmed before the lookup. The fetched
             // record, not the saved one, supplies the scores, so they reflect the site at
-            // construction time.
-            var fichaPersonal = AsyncHelper.RunSync(() => FichaPersonalScraper.GetFichaPersonal(fichaPersonalGuardada.Dni.ToUpper().Trim(), fichaPersonalGuardada.Apellido.ToUpper().Trim(), false));
+            // construction time. A failed lookup (null) leaves the page empty.
+            var fichaPersonal = AsyncHelper.RunSync(() => FichaPersonalScraper.GetFichaPersonal(fichaPersonalGuardada.Dni.ToUpper().Trim(), fichaPersonalGuardada.Apellido.ToUpper().Trim(), false)) ?? new FichaPersonal();
 
             List<Baremacion> baremaciones = new List<Baremacion>();
 

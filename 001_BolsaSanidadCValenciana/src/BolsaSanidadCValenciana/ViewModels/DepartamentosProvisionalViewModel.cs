@@ -67,7 +67,7 @@ namespace BolsaSanidadCValenciana.ViewModels
             var fichaPersonalValenciano = AsyncHelper.RunSync(() => FichaPersonalScraper.GetFichaPersonal(
                                                                                                 fichaPersonal.Dni.ToUpper().Trim(),
                                                                                                 fichaPersonal.Apellido.ToUpper().Trim(),
-                                                                                                false));
+                                                                                                false)) ?? new FichaPersonal();
             List<Departamento> trinolist = new List<Departamento>();
             // Each Puesto adds all its Departamento entries in order, so the flat list keeps the
             // positions in the order the scraper returned them.

@@ -128,11 +128,11 @@ namespace BolsaSanidadCValenciana.ViewModels
             listPuntosCorteAux = listPuntosCorteAux.Where(x => x.Turno.Equals(TurnoSelected)).ToList();
             PuntosCorte = new ObservableCollection<PuntosCorte>(listPuntosCorteAux);
             
-            // Scores are text, and float.Parse uses the current culture. Swapping '.' for ','
-            // makes "7.25" read as 7.25 under a culture whose decimal separator is a comma. Every
+            // Scores are text, parsed with the Spanish culture. Swapping '.' for ',' makes "7.25"
+            // read as 7.25, as that culture's decimal separator is a comma, on any device. Every
             // row already has the selected shift, so this yields at most one group, and GroupBy
             // keeps the ascending order inside it.
-            var groupedPuntosCorte = PuntosCorte.OrderBy(x => float.Parse(x.Puntos.Replace('.',','))).GroupBy(x => x.Turno).Select(x => new Grouping<string, PuntosCorte>(x.Key, x));
+            var groupedPuntosCorte = PuntosCorte.OrderBy(x => float.Parse(x.Puntos.Replace('.',','), System.Globalization.CultureInfo.GetCultureInfo("es-ES"))).GroupBy(x => x.Turno).Select(x => new Grouping<string, PuntosCorte>(x.Key, x));
             PuntosCorteGrouped = new ObservableCollection<Grouping<string, PuntosCorte>>(groupedPuntosCorte);
         }
     }

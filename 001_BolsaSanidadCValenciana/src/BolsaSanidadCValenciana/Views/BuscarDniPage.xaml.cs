@@ -64,8 +64,10 @@ namespace BolsaSanidadCValenciana.Views
         {
             base.OnAppearing();
             // The loading popup stays up until step 3 reveals the captcha or step 4 reaches an
-            // outcome.
-            DependencyService.Get<IModalPopup>().Show("Cargando..");
+            // outcome. Once the captcha is shown, as on returning from the official web page,
+            // nothing would hide it, so it is not shown.
+            if (!recaptchaView.IsVisible)
+                DependencyService.Get<IModalPopup>().Show("Cargando..");
         }
 
         public async void OnInvitadoClicked(object sender, EventArgs e)
@@ -199,14 +201,15 @@ namespace BolsaSanidadCValenciana.Views
 
                 var jscript = "document.documentElement.outerHTML.toString()";
                 // Step 4 runs on the page loaded after the user submitted the form and the
-                // captcha.
-                var pageSource = await ((WebView)sender).EvaluateJavaScriptAsync(jscript);
-                var resultado = ConvertUnicodeToString(pageSource);
-                resultado = Regex.Unescape(resultado);
-                resultado = resultado.Replace("\"", "'");
-
+                // captcha. Reading and unescaping the page fails into the same catch as the
+                // scraping.
                 try
                 {
+                    var pageSource = await ((WebView)sender).EvaluateJavaScriptAsync(jscript);
+                    var resultado = ConvertUnicodeToString(pageSource);
+                    resultado = Regex.Unescape(resultado);
+                    resultado = resultado.Replace("\"", "'");
+
                     DependencyService.Get<IModalPopup>().Show("Cargando..");
                     FichaPersonal ficha = await FichaPersonalScraper.GetFichaPersonal(resultado);
 

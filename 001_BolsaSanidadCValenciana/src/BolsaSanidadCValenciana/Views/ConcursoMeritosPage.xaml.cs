@@ -30,6 +30,15 @@ namespace BolsaSanidadCValenciana.Views
 
             _concursoMeritosViewModel = new ConcursoMeritosViewModel();
             this.BindingContext = _concursoMeritosViewModel;
+
+            // Subscribed once here, not on each appearance, so one tap opens the page once.
+            lstConcursoMeritos.ItemSelected += async (sender, e) =>
+            {
+                var item = (EmpleoPublico)e.SelectedItem;
+
+                // The item's Id is appended as a path to the fixed host and opened by the system.
+                await Launcher.OpenAsync(new Uri("https://www.gva.es" + item.Id));
+            };
             DependencyService.Get<IAnalyticsService>().LogEvent("ConcursoMeritos");
 
 
@@ -46,14 +55,6 @@ namespace BolsaSanidadCValenciana.Views
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-
-            lstConcursoMeritos.ItemSelected += async (sender, e) =>
-            {
-                var item = (EmpleoPublico)e.SelectedItem;
-
-                // The item's Id is appended as a path to the fixed host and opened by the system.
-                await Launcher.OpenAsync(new Uri("https://www.gva.es" + item.Id));
-            };
 
             AdManager.Reset();
 
@@ -84,7 +85,7 @@ namespace BolsaSanidadCValenciana.Views
             catch (Exception ex)
             {
                 await DisplayAlert("Error", "Se ha producido un error al cargar los datos", "Ok");
-                ErrorService.CreateError("ContratosFechaPage", string.Empty, _concursoMeritosViewModel.Buscador, string.Empty, ex.Message + " - " + (ex.InnerException != null ? ex.InnerException.Message : string.Empty));
+                ErrorService.CreateError("ConcursoMeritosPage", string.Empty, _concursoMeritosViewModel.Buscador, string.Empty, ex.Message + " - " + (ex.InnerException != null ? ex.InnerException.Message : string.Empty));
 
 
             }

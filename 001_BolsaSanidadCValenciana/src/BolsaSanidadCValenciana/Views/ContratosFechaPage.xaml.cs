@@ -36,25 +36,10 @@ namespace BolsaSanidadCValenciana.Views
             Title = " BUSCADOR CONTRATOS";
             _contratosFechaViewModel = new ContratosFechaViewModel();
             BindingContext = _contratosFechaViewModel;
-            // Logged once per page instance, not on each appearance.
-            DependencyService.Get<IAnalyticsService>().LogEvent("ContratosFecha");
-        }
-
-        /// <summary>
-        /// Returning true marks the back press as handled, so the hardware back button does not pop
-        /// this page.
-        /// </summary>
-        protected override bool OnBackButtonPressed()
-        {
-            return true;
-        }
-        protected override async void OnAppearing()
-        {
-            base.OnAppearing();
-            BindingContext = _contratosFechaViewModel;
-            // On a tap, the selected item is cast to Contratacion and its points are loaded
-            // through the view model. The returned object replaces ContratoSelected. The loading
-            // popup shown first stays up until the advert either loads or fails.
+            // Subscribed once here, not on each appearance, so one tap loads once. On a tap, the
+            // selected item is cast to Contratacion and its points are loaded through the view
+            // model. The returned object replaces ContratoSelected. The loading popup shown first
+            // stays up until the advert either loads or fails.
             lstContratos.ItemSelected += async (sender, e) =>
             {
                 DependencyService.Get<IModalPopup>().Show("Cargando..");
@@ -74,6 +59,22 @@ namespace BolsaSanidadCValenciana.Views
                 Ad.AdManager.Instance.AdLoadedError += (sender2, e2) => { DependencyService.Get<IModalPopup>().Hidden(); };
                 
             };
+            // Logged once per page instance, not on each appearance.
+            DependencyService.Get<IAnalyticsService>().LogEvent("ContratosFecha");
+        }
+
+        /// <summary>
+        /// Returning true marks the back press as handled, so the hardware back button does not pop
+        /// this page.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            return true;
+        }
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            BindingContext = _contratosFechaViewModel;
         }
 
         public async void OnBuscarClicked(object sender, EventArgs e)

@@ -25,9 +25,10 @@ namespace BolsaSanidadCValenciana.Views
 			InitializeComponent ();
 
             // The properties indexer throws if no entry is stored under this key. A null ID number
-            // or surname in the saved search fails at the ToUpper call on the next line.
+            // or surname in the saved search fails at the ToUpper call on the next line. A failed
+            // lookup (offline, or no record) gives null and the page shows an empty record.
             FichaPersonal fichaPersonalSearch = JsonConvert.DeserializeObject<FichaPersonal>(Application.Current.Properties["fichaPersonal"].ToString());
-            FichaPersonal fichaPersonal = AsyncHelper.RunSync(() => FichaPersonalScraper.GetFichaPersonal(fichaPersonalSearch.Dni.ToUpper().Trim(), fichaPersonalSearch.Apellido.ToUpper().Trim(), false));
+            FichaPersonal fichaPersonal = AsyncHelper.RunSync(() => FichaPersonalScraper.GetFichaPersonal(fichaPersonalSearch.Dni.ToUpper().Trim(), fichaPersonalSearch.Apellido.ToUpper().Trim(), false)) ?? new FichaPersonal();
 
             _fichaPersonalViewModel = new FichaPersonalProvisionalViewModel(fichaPersonal);
             BindingContext = _fichaPersonalViewModel;

@@ -35,6 +35,14 @@ namespace BolsaSanidadCValenciana.Views
 
             BindingContext = _oposicionesViewModel;
 
+            // Subscribed once here, not on each appearance, so one tap opens the page once.
+            lstOposiciones.ItemSelected += async (s, e) =>
+            {
+                var item = (BolsaSanidadCValenciana.Entity.EmpleoPublico)e.SelectedItem;
+
+                await Launcher.OpenAsync(new Uri("https://www.gva.es"+item.Id));
+            };
+
             Xamarin.Forms.DependencyService.Get<IAnalyticsService>().LogEvent("Oposiciones");
         }
 
@@ -47,14 +55,6 @@ namespace BolsaSanidadCValenciana.Views
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-
-
-            lstOposiciones.ItemSelected += async (s, e) =>
-            {
-                var item = (BolsaSanidadCValenciana.Entity.EmpleoPublico)e.SelectedItem;
-
-                await Launcher.OpenAsync(new Uri("https://www.gva.es"+item.Id));
-            };
 
             AdManager.Reset();
             AdManager.Instance.LoadAds();
@@ -90,7 +90,7 @@ namespace BolsaSanidadCValenciana.Views
             {
                 await DisplayAlert("Error", "Se ha producido un error al cargar los datos", "Ok");
 
-                ErrorService.CreateError("ContratosFechaPage", string.Empty, _oposicionesViewModel.Buscador, string.Empty, ex.Message +" - "+(ex.InnerException !=null ? ex.InnerException.Message : string.Empty));
+                ErrorService.CreateError("OposicionesPage", string.Empty, _oposicionesViewModel.Buscador, string.Empty, ex.Message +" - "+(ex.InnerException !=null ? ex.InnerException.Message : string.Empty));
 
             }
 

@@ -192,7 +192,7 @@ namespace BolsaSanidadCValenciana.Droid
             catch (Exception ex)
             {
                 // Errors are logged and startup continues without consent handling.
-                Console.WriteLine("ERROR: MainActivity.OnCreate: Exception thrown during consent management flow: ", ex);
+                Console.WriteLine("ERROR: MainActivity.OnCreate: Exception thrown during consent management flow: {0}", ex);
             }
         }
 
@@ -224,7 +224,7 @@ namespace BolsaSanidadCValenciana.Droid
                 }
             } catch (Exception ex)
             {
-                Console.WriteLine("ERROR: MainActivity.DisplayAdvertisingConsentFormIfNecessary: Exception thrown: ", ex);
+                Console.WriteLine("ERROR: MainActivity.DisplayAdvertisingConsentFormIfNecessary: Exception thrown: {0}", ex);
             }
         }
 
@@ -235,14 +235,22 @@ namespace BolsaSanidadCValenciana.Droid
                 if (this.googleUMPConsentForm != null && this.googleUMPConsentInformation != null)
                 {
                     Console.WriteLine("DEBUG: MainActivity.DisplayAdvertisingConsentForm: Consent form is being displayed.");
-                    // On dismissal the status is read again. While it is still REQUIRED the form
-                    // is shown again, so it keeps reappearing until the user makes a choice.
+                    // On dismissal the status is read again. While it is still REQUIRED a new form is
+                    // loaded and shown, as a shown form can't be shown twice, so it keeps
+                    // reappearing until the user makes a choice.
                     this.googleUMPConsentForm.Show(this.GetActivity(), new GoogleUMPConsentFormDismissedListener((f) =>
                     {
                         if (this.googleUMPConsentInformation.ConsentStatus == ConsentStatusRequired)
                         {
                             Console.WriteLine("ERROR: MainActivity.DisplayAdvertisingConsentForm: Consent was dismissed; showing it again because consent is still required.");
-                            this.DisplayAdvertisingConsentForm();
+                            UserMessagingPlatform.LoadConsentForm(ApplicationContext, new GoogleUMPFormLoadSuccessListener((newForm) =>
+                            {
+                                this.googleUMPConsentForm = newForm;
+                                this.DisplayAdvertisingConsentForm();
+                            }), new GoogleUMPFormLoadFailureListener((e) =>
+                            {
+                                Console.WriteLine($"ERROR: MainActivity.DisplayAdvertisingConsentForm: failed in LoadConsentForm with error {e.Message}");
+                            }));
                         }
                     }));
                 }
@@ -252,7 +260,7 @@ namespace BolsaSanidadCValenciana.Droid
                 }
             } catch (Exception ex)
             {
-                Console.WriteLine("ERROR: MainActivity.DisplayAdvertisingConsentForm: Exception thrown: ", ex);
+                Console.WriteLine("ERROR: MainActivity.DisplayAdvertisingConsentForm: Exception thrown: {0}", ex);
             }
         }
 

@@ -15,7 +15,16 @@ namespace BolsaSanidadCV.Entity.Foro
             RowKey = Name;
         }
 
-        public string Name { get; set; }
+        private string _name;
+
+        /// <summary>
+        /// The category's name is its RowKey too, so a name set after construction keys the row.
+        /// </summary>
+        public string Name
+        {
+            get { return _name; }
+            set { _name = value; RowKey = value; }
+        }
         public bool IsWritableCategory { get; set; }
         public bool IsCategorySection { get; set; }
 

@@ -45,10 +45,10 @@ namespace BolsaSanidadCV.Entity.Foro
 
         public void AddPregunta() {
             this.NumPreguntas++;
-            // GetSettingsForo returns null on any failure; reading the points then throws
-            // NullReferenceException, after NumPreguntas has already been incremented.
+            // GetSettingsForo returns null on any failure; the question still counts, but it
+            // adds no experience then.
             var settings = AsyncHelper.RunSync(async () => await SettingsScraper.GetSettingsForo());
-            SumarExperiencia(settings.PuntosAddPregunta);
+            SumarExperiencia(settings?.PuntosAddPregunta ?? 0);
         }
 
         /// <summary>
@@ -58,13 +58,13 @@ namespace BolsaSanidadCV.Entity.Foro
         public void AddRespuesta() {
             NumRespuestas++;
             var settings = AsyncHelper.RunSync(async () => await SettingsScraper.GetSettingsForo());
-            SumarExperiencia(settings.PuntosAddRespuesta);
+            SumarExperiencia(settings?.PuntosAddRespuesta ?? 0);
         }
 
         public void RespuestaAceptada() {
             NumRespuestasAceptadas++;
             var settings = AsyncHelper.RunSync(async () => await SettingsScraper.GetSettingsForo());
-            SumarExperiencia(settings.PuntosPreguntaAceptada);
+            SumarExperiencia(settings?.PuntosPreguntaAceptada ?? 0);
         }
 
 

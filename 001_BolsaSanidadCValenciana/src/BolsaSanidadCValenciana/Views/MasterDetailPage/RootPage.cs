@@ -7,6 +7,7 @@
  * whole application page with the DNI search page.
  */
 using BolsaSanidadCV;
+using BolsaSanidadCV.Services;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -55,6 +56,8 @@ namespace BolsaSanidadCValenciana.Views.MasterDetailPage
             }
             catch (Exception ex)
             {
+                // The page is left without its content; the failure goes to the error storage.
+                ErrorService.CreateError("RootPage", string.Empty, string.Empty, string.Empty, ex.Message + " - " + (ex.InnerException != null ? ex.InnerException.Message : string.Empty));
             }
         }
 
@@ -82,6 +85,8 @@ namespace BolsaSanidadCValenciana.Views.MasterDetailPage
             }
             catch (Exception ex)
             {
+                // The page is left without its content; the failure goes to the error storage.
+                ErrorService.CreateError("RootPage", string.Empty, string.Empty, string.Empty, ex.Message + " - " + (ex.InnerException != null ? ex.InnerException.Message : string.Empty));
             }
         }
 
@@ -118,6 +123,9 @@ namespace BolsaSanidadCValenciana.Views.MasterDetailPage
                     }
                     catch (Exception ex)
                     {
+                        // The old content stays; the user is told and the failure is recorded.
+                        await DisplayAlert("Error", "Se ha producido un error al cargar los datos", "Ok");
+                        ErrorService.CreateError("RootPage", string.Empty, string.Empty, string.Empty, menu.TargetType.Name + ": " + ex.Message + " - " + (ex.InnerException != null ? ex.InnerException.Message : string.Empty));
                     }
                 }
             });

@@ -104,8 +104,10 @@ namespace BolsaSanidadCValenciana.Droid.Firebase
                 intent.PutExtra(key, data[key]);
             }
 
-            // Immutable satisfies the mutability flag that Android 12 and later require.
-            var pendingIntent = PendingIntent.GetActivity(this, MainActivity.NOTIFICATION_ID, intent, PendingIntentFlags.Immutable);
+            // Immutable satisfies the mutability flag that Android 12 and later require. A request
+            // code of its own keeps this message's extras apart from an earlier notification's, and
+            // UpdateCurrent puts this message's extras in the pending intent.
+            var pendingIntent = PendingIntent.GetActivity(this, (int)Java.Lang.JavaSystem.CurrentTimeMillis(), intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
 
             // Vibration pattern {0, 500, 1000}: start at once, vibrate 500 ms, then pause 1000 ms.
             var notificationBuilder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID)
@@ -135,7 +137,8 @@ namespace BolsaSanidadCValenciana.Droid.Firebase
                 intent.PutExtra(key, data[key]);
             }
 
-            var pendingIntent = PendingIntent.GetActivity(this, MainActivity.NOTIFICATION_ID, intent, PendingIntentFlags.Immutable);
+            // Each notification stays, so each gets its own request code and so its own extras.
+            var pendingIntent = PendingIntent.GetActivity(this, (int)Java.Lang.JavaSystem.CurrentTimeMillis(), intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
 
             var notificationBuilder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID)
                                 .SetSmallIcon(Resource.Drawable.icon)
@@ -164,7 +167,7 @@ namespace BolsaSanidadCValenciana.Droid.Firebase
                 intent.PutExtra(key, data[key]);
             }
 
-            var pendingIntent = PendingIntent.GetActivity(this, MainActivity.NOTIFICATION_ID, intent, PendingIntentFlags.Immutable);
+            var pendingIntent = PendingIntent.GetActivity(this, MainActivity.NOTIFICATION_ID, intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
 
             var notificationBuilder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID)
                                 .SetSmallIcon(Resource.Drawable.icon)
@@ -177,7 +180,8 @@ namespace BolsaSanidadCValenciana.Droid.Firebase
                                 .SetContentIntent(pendingIntent);
 
             var notificationManager = NotificationManagerCompat.From(this);
-            // Fixed id 100, so a new call-up notification replaces the previous one.
+            // Fixed id 100, so a new call-up notification replaces the previous one, and
+            // UpdateCurrent above gives the shared pending intent the new category and department.
             notificationManager.Notify(MainActivity.NOTIFICATION_ID, notificationBuilder.Build());
         }
         public string GetUserName()
