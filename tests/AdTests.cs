@@ -71,6 +71,9 @@ namespace BolsaSanidadCV.Tests
             CrossMTAdmob.Current.LoadRewarded("unit");
             CrossMTAdmob.Current.ShowRewarded();
             Assert.Equal(2, Shown("Oposiciones"));
+            // Settings that can't be read show no ad.
+            WithSiteDown(() => AdManager.Instance.ShowAd("Oposiciones").Wait());
+            Assert.Equal(2, Shown("Oposiciones"));
         }
     }
 }

@@ -234,6 +234,26 @@ namespace BolsaSanidadCV.Tests
         }
 
         [Fact]
+        public void PostThatCantBeRemovedGivesTheErrorAlert()
+        {
+            LogIn();
+            string title = NewTitle();
+            new PostForoViewModel("General").Post(title).Wait();
+            var page = (PostForoPage)Host.Show(new PostForoPage("General"));
+            var vm = (PostForoViewModel)page.BindingContext;
+            WaitUntil(() => vm.Posts?.Any(p => p.Title == title) == true);
+            var lista = (Xamarin.Forms.ListView)page.FindByName("lstPosts");
+            var cell = ((Xamarin.Forms.ITemplatedItemsView<Xamarin.Forms.Cell>)lista).TemplatedItems[vm.Posts.IndexOf(vm.Posts.First(p => p.Title == title))];
+            var logs = CaptureLog();
+            WithSiteDown(() =>
+            {
+                ((Xamarin.Forms.IMenuItemController)cell.ContextActions.First(m => m.Text == "Eliminar")).Activate();
+                WaitFor(logs, "alert: Error: Se ha producido un error al eliminar la pregunta");
+            });
+            Assert.Equal("popup hidden", logs.Reverse().Skip(1).First());
+        }
+
+        [Fact]
         public void SeleccionarUsuarioFindsTheEd16List()
         {
             Host.Start(null);

@@ -122,9 +122,9 @@ namespace BolsaSanidadCVXamarin.Ad
             // The page argument, not the field, is read below: another call may set the field
             // while this one awaits the settings.
             var settings = await SettingsAdScrapper.GetSettingsAd();
-            // The limit for the page is found case-insensitively. A page with no entry never shows
-            // an ad.
-            var pageNumTimes = settings.PageNumTimes.FirstOrDefault(x => x.Page.ToLower() == page.ToLower());
+            // The limit for the page is found case-insensitively. A page with no entry, or settings
+            // that can't be read (null), never shows an ad.
+            var pageNumTimes = settings?.PageNumTimes.FirstOrDefault(x => x.Page.ToLower() == page.ToLower());
 
             if (pageNumTimes == null)
             {
