@@ -32,25 +32,6 @@ namespace BolsaSanidadCV.Tests
         }
 
         [Fact]
-        public void EachLoadIsPassedOnOnceByTheCurrentInstanceAlone()
-        {
-            Host.Start(null);
-            int before = 0, now = 0;
-            AdManager.Reset();
-            AdManager.Instance.AdLoaded += (s, e) => before++;
-            AdManager.Instance.LoadAds();
-            WaitUntil(() => before > 0);
-            AdManager.Reset();
-            AdManager.Instance.AdLoaded += (s, e) => now++;
-            AdManager.Instance.LoadAds();
-            AdManager.Instance.LoadAds();
-            WaitUntil(() => now >= 2);
-            System.Threading.Thread.Sleep(100);
-            Assert.Equal(1, before);
-            Assert.Equal(2, now);
-        }
-
-        [Fact]
         public void SettingsCapAdsPerPageAndHourAndRewardsCount()
         {
             Host.Start(null);

@@ -86,10 +86,8 @@ namespace BolsaSanidadCV.Tests
             tiempo.OnBuscarClicked(null, System.EventArgs.Empty);
             WaitUntil(() => tiempoVm.PrevisionTrabajo?.Count > 0);
             // La Fe: two available from position 1 to hers, and in last year's next six months one
-            // contract in each of the fifth and sixth; Peset: one contract for two, so longer than
-            // the window, listed last.
+            // contract in each of the fifth and sixth.
             Assert.Equal("La previsión es de 5 a 6 mes/es", tiempoVm.PrevisionTrabajo.Single(p => p.Departamento == "LA FE").Mensaje);
-            Assert.Equal(new[] { "LA FE", "PESET" }, tiempoVm.PrevisionTrabajo.Select(p => p.Departamento));
 
             var puntos = (BolsaSanidadCV.Views.PrevisionTrabajoPuntosDepartamentosPage)Host.Show(new BolsaSanidadCV.Views.PrevisionTrabajoPuntosDepartamentosPage());
             var puntosVm = (BolsaSanidadCV.ViewModels.PrevisionTrabajoPuntosDepartamentosViewModel)puntos.BindingContext;

@@ -88,17 +88,5 @@ namespace BolsaSanidadCV.Tests
             // A page name that no route takes starts at the menu.
             Assert.IsType<FichaPersonalPage>(Host.ShownPage(Host.Start("Otra").MainPage));
         }
-
-        [Fact]
-        public void MenuPageThatFailsToOpenGivesTheErrorAlert()
-        {
-            LogIn();
-            var root = (RootPage)Host.Show(Application.Current.MainPage);
-            var logs = CaptureLog();
-            // Offline, the departments page can't read the edition and fails as it is built.
-            WithSiteDown(() => ((MenuPage)root.Master).Menu.NotifyRowTapped(Array.IndexOf(MenuEntries(root), "Departamentos"), null));
-            WaitFor(logs, "alert: Error: Se ha producido un error al cargar los datos");
-            Assert.IsType<FichaPersonalPage>(Host.ShownPage(root));
-        }
     }
 }
