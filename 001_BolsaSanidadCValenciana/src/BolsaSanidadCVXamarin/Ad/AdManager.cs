@@ -83,16 +83,16 @@ namespace BolsaSanidadCVXamarin.Ad
         public void LoadAds()
         {
             Unsubscribe();
-            CrossMTAdmob.Current.OnInterstitialLoaded += Current_OnRewardedLoaded;
+            CrossMTAdmob.Current.OnInterstitialLoaded += Current_OnInterstitialLoaded;
             CrossMTAdmob.Current.OnUserEarnedReward += Current_OnUserEarnedReward;
-             CrossMTAdmob.Current.OnInterstitialFailedToLoad += Current_OnInterstitialFailedToLoad; ;
+            CrossMTAdmob.Current.OnInterstitialFailedToLoad += Current_OnInterstitialFailedToLoad;
             CrossMTAdmob.Current.LoadInterstitial("YOUR_ADMOB_INTERSTITIAL_UNIT_ID");
             
         }
 
         private void Unsubscribe()
         {
-            CrossMTAdmob.Current.OnInterstitialLoaded -= Current_OnRewardedLoaded;
+            CrossMTAdmob.Current.OnInterstitialLoaded -= Current_OnInterstitialLoaded;
             CrossMTAdmob.Current.OnUserEarnedReward -= Current_OnUserEarnedReward;
             CrossMTAdmob.Current.OnInterstitialFailedToLoad -= Current_OnInterstitialFailedToLoad;
         }
@@ -111,7 +111,7 @@ namespace BolsaSanidadCVXamarin.Ad
             AdLoadedError?.Invoke(this, e);
         }
 
-        private void Current_OnRewardedLoaded(object sender, EventArgs e)
+        private void Current_OnInterstitialLoaded(object sender, EventArgs e)
         {
             OnAdLoaded(new EventArgs());
         }
