@@ -64,7 +64,7 @@ namespace BolsaSanidadCV.DataSource
         public async Task<User> GetUser(string username)
         {
             var tableClient = _cloudStorageAccount.CreateCloudTableClient();
-            var noticiaReplyTable = tableClient.GetTableReference("User");
+            var userTable = tableClient.GetTableReference("User");
 
             // The filter is an equality test on RowKey alone, with no PartitionKey, so the query
             // can look across every partition; its pages, the first ones possibly empty, are read
@@ -76,7 +76,7 @@ namespace BolsaSanidadCV.DataSource
             User user;
             do
             {
-                var segment = await noticiaReplyTable.ExecuteQuerySegmentedAsync(query, token);
+                var segment = await userTable.ExecuteQuerySegmentedAsync(query, token);
                 token = segment.ContinuationToken;
                 user = segment.FirstOrDefault();
             } while (user == null && token != null);

@@ -95,7 +95,7 @@ namespace BolsaSanidadCV.DataSource
         {
             Noticia noticia = null;
             var tableClient = _cloudStorageAccount.CreateCloudTableClient();
-            var noticiaReplyTable = tableClient.GetTableReference("Noticias");
+            var noticiasTable = tableClient.GetTableReference("Noticias");
 
             TableQuery<Noticia> query = new TableQuery<Noticia>()
             .Where(TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.Equal, titleCodified));
@@ -104,7 +104,7 @@ namespace BolsaSanidadCV.DataSource
             // Null when no news item has that RowKey; later pages are read while nothing is found.
             do
             {
-                var segment = await noticiaReplyTable.ExecuteQuerySegmentedAsync(query, token);
+                var segment = await noticiasTable.ExecuteQuerySegmentedAsync(query, token);
                 token = segment.ContinuationToken;
                 noticia = segment.FirstOrDefault();
             } while (noticia == null && token != null);

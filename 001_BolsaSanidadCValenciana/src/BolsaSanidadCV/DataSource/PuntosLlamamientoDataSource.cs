@@ -45,9 +45,9 @@ namespace BolsaSanidadCV.DataSource
             {
                 var segment = await puntosLlamamientoTable.ExecuteQuerySegmentedAsync(query, token);
                 token = segment.ContinuationToken;
-                foreach (var noticiaReply in segment.Results)
+                foreach (var puntosLlamamiento in segment.Results)
                 {
-                    result.Add(noticiaReply);
+                    result.Add(puntosLlamamiento);
                 }
             } while (token != null);
 

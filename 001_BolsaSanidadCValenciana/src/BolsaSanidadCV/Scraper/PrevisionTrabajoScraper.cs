@@ -67,9 +67,6 @@ namespace BolsaSanidadCV.Scraper
         public static async Task<List<PrevisionTrabajoPuntos>> PrevisionTrabajoPuntos(int meses, FichaPersonal fichaPersonal, string categoriaSelected, string departamentoSelected)
         {
             var result = new List<PrevisionTrabajoPuntos>();
-            var categorias = CategoriasConstantes.Get();
-            var departamentos = DepartamentosConstantes.Get();
-            var turnos = TurnosConstantes.Get();
             var edicionesActuales = await GetEdiciones(meses);
             // If no post has this category, puesto is null and the next line throws outside any
             // try, so the call fails.
@@ -138,9 +135,6 @@ namespace BolsaSanidadCV.Scraper
         public static async Task<List<PrevisionTrabajoPuntos>> PrevisionTrabajoTodosDepartamentosPuntos(int meses, FichaPersonal fichaPersonal, string categoriaSelected, string departamentoSelected)
         {
             var result = new List<PrevisionTrabajoPuntos>();
-            var categorias = CategoriasConstantes.Get();
-            var departamentos = DepartamentosConstantes.Get();
-            var turnos = TurnosConstantes.Get();
             var edicionesActuales = await GetEdiciones(meses);
             var puesto = fichaPersonal.Puestos.FirstOrDefault(x => x.Categoria == categoriaSelected);
             var codCategoria = CategoriasConstantes.Get().FirstOrDefault(x => x.Value == puesto.Categoria).Key;
@@ -195,9 +189,6 @@ namespace BolsaSanidadCV.Scraper
         public static async Task<List<PrevisionTrabajo>> PrevisionTrabajo(FichaPersonal fichaPersonal, string categoriaSelected, string departamentoSelected)
         {
             var result = new List<PrevisionTrabajo>();
-            var categorias = CategoriasConstantes.Get();
-            var departamentos = DepartamentosConstantes.Get();
-            var turnos = TurnosConstantes.Get();
             var edicionesActuales = await GetEdiciones(6);
             var puesto = fichaPersonal.Puestos.FirstOrDefault(x => x.Categoria == categoriaSelected);
             var codCategoria = CategoriasConstantes.Get().FirstOrDefault(x => x.Value == puesto.Categoria).Key;
@@ -280,9 +271,6 @@ namespace BolsaSanidadCV.Scraper
         public static async Task<List<PrevisionTrabajo>> PrevisionTrabajoTodosDepartamentos(FichaPersonal fichaPersonal, string categoriaSelected, string departamentoSelected)
         {
             var result = new List<PrevisionTrabajo>();
-            var categorias = CategoriasConstantes.Get();
-            var departamentos = DepartamentosConstantes.Get();
-            var turnos = TurnosConstantes.Get();
             var edicionesActuales = await GetEdiciones(6);
             var puesto = fichaPersonal.Puestos.FirstOrDefault(x => x.Categoria == categoriaSelected);
             var codCategoria = CategoriasConstantes.Get().FirstOrDefault(x => x.Value == puesto.Categoria).Key;

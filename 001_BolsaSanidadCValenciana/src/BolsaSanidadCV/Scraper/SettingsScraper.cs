@@ -19,9 +19,7 @@ namespace BolsaSanidadCV.Scraper {
                     "https://storage.example/data/SettingsForo.txt");
                 // A failed download or parse ends in the catch below, so callers such as User must
                 // expect null here.
-                var settingsForocs = JsonConvert.DeserializeObject<Settings>(json.Replace("\n", ""));
-
-                return settingsForocs;
+                return JsonConvert.DeserializeObject<Settings>(json.Replace("\n", ""));
             }
             catch (Exception) {
                 return null;

@@ -17,9 +17,7 @@ namespace BolsaSanidadCV.Scraper {
             var json = await httpClient.GetStringAsync(
                 "https://storage.example/data/videos.txt");
 
-            var categorias = JsonConvert.DeserializeObject<Video[]>(json.Replace("\n", ""));
-
-            return categorias;
+            return JsonConvert.DeserializeObject<Video[]>(json.Replace("\n", ""));
         }
     }
 }

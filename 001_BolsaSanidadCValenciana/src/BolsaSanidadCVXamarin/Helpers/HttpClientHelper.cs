@@ -94,11 +94,8 @@ namespace BolsaSanidadCVXamarin.Helpers
             var response = await _httpClient.GetAsync("es/web/recursos-humans/consultas");
             string content = await response.Content.ReadAsStringAsync();            
 
-            var html = content;
-            
-
             var doc = new HtmlAgilityPack.HtmlDocument();
-            doc.Load(new StringReader(html));
+            doc.Load(new StringReader(content));
 
             // The XPath below starts with //, so although it is run on the body node it searches
             // the whole document.

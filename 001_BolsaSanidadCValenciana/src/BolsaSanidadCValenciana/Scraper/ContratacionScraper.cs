@@ -79,9 +79,9 @@ namespace BolsaSanidadCValenciana.Scraper
             try
             {
                 List<Contratacion> contrataciones = new List<Contratacion>();
-                var respose = await HttpClientHelper.GetContratos(codCategoria, codedicion, mes, anyo);
+                var response = await HttpClientHelper.GetContratos(codCategoria, codedicion, mes, anyo);
                 HtmlDocument doc = new HtmlDocument();
-                doc.Load(new StringReader(respose));
+                doc.Load(new StringReader(response));
 
                 var table = doc.DocumentNode.Descendants("table").FirstOrDefault();
                 // A page without any table gives an empty list, while a failure to fetch or parse

@@ -50,13 +50,13 @@ namespace BolsaSanidadCValenciana.Scraper
                         string procesoSelectivo = row.Descendants("div").ToList()[5].Descendants("span").ToList()[1].InnerText;
                         string organismo = row.Descendants("div").ToList()[4].Descendants("span").ToList()[1].InnerText;
                         string plazas = row.Descendants("div").ToList()[7].Descendants("span").ToList()[1].InnerText;
-                        string titulo = row.Descendants("div").ToList()[3].Descendants("h3").FirstOrDefault().Descendants("a").FirstOrDefault().InnerText; ;
+                        string titulo = row.Descendants("div").ToList()[3].Descendants("h3").FirstOrDefault().Descendants("a").FirstOrDefault().InnerText;
                         // An item is marked closed when its status div's class contains
                         // "no-vigente"; any other class counts as open.
                         string estado = row.Descendants("div").ToList()[2].Attributes["class"].Value.Contains("no-vigente") ? "Cerrado" : "Abierto";
                         // The link's href is stored as the identifier, exactly as written in the
                         // page.
-                        string id = row.Descendants("div").ToList()[3].Descendants("h3").FirstOrDefault().Descendants("a").FirstOrDefault().Attributes["href"].Value; ;
+                        string id = row.Descendants("div").ToList()[3].Descendants("h3").FirstOrDefault().Descendants("a").FirstOrDefault().Attributes["href"].Value;
 
                         empleoPublico.TipoPrueba = tipoPrueba;
                         empleoPublico.Organismo = organismo;
@@ -113,9 +113,9 @@ namespace BolsaSanidadCValenciana.Scraper
                         string procesoSelectivo = row.Descendants("div").ToList()[5].Descendants("span").ToList()[1].InnerText;
                         string organismo = row.Descendants("div").ToList()[4].Descendants("span").ToList()[1].InnerText;
                         string plazas = row.Descendants("div").ToList()[7].Descendants("span").ToList()[1].InnerText;
-                        string titulo = row.Descendants("div").ToList()[3].Descendants("h3").FirstOrDefault().Descendants("a").FirstOrDefault().InnerText; ;
+                        string titulo = row.Descendants("div").ToList()[3].Descendants("h3").FirstOrDefault().Descendants("a").FirstOrDefault().InnerText;
                         string estado = row.Descendants("div").ToList()[2].Attributes["class"].Value.Contains("no-vigente") ? "Cerrado" : "Abierto";
-                        string id = row.Descendants("div").ToList()[3].Descendants("h3").FirstOrDefault().Descendants("a").FirstOrDefault().Attributes["href"].Value; ;
+                        string id = row.Descendants("div").ToList()[3].Descendants("h3").FirstOrDefault().Descendants("a").FirstOrDefault().Attributes["href"].Value;
 
                         empleoPublico.TipoPrueba = tipoPrueba;
                         empleoPublico.Organismo = organismo;

@@ -34,7 +34,7 @@ namespace BolsaSanidadCValenciana.Scraper
                 var codEdicionBolsa = await ContratacionScraper.GetCodEdicionBolsa();
                 var codEdicionBolsaProv = await ContratacionScraper.GetCodEdicionBolsaProvisional();
 
-                var codEdicionBolsaBueno = definitiva == true ? codEdicionBolsa : codEdicionBolsaProv;
+                var codEdicionBolsaBueno = definitiva ? codEdicionBolsa : codEdicionBolsaProv;
 
                 FichaPersonal fichaPersonal = new FichaPersonal();
                 var html = await HttpClientHelper.GetFichaPersonal(codEdicionBolsaBueno, dni, apellido);
@@ -103,7 +103,6 @@ namespace BolsaSanidadCValenciana.Scraper
                         // rows.
                         fichaPersonal.Puestos.Add(puesto);
                         contador = contador + 3;
-                        var cantidad = body.Descendants("table").Count();
                         var primeraTabla = body.Descendants("table").ToList()[contador];
                         var segundaTabla = body.Descendants("table").ToList()[contador + 1];
                         // Each score row is a label cell and a value cell with tabs and newlines
@@ -255,7 +254,6 @@ namespace BolsaSanidadCValenciana.Scraper
                         }
                         fichaPersonal.Puestos.Add(puesto);
                         contador = contador + 3;
-                        var cantidad = body.Descendants("table").Count();
                         var primeraTabla = body.Descendants("table").ToList()[contador];
                         var segundaTabla = body.Descendants("table").ToList()[contador + 1];
                         foreach (var tr in primeraTabla.Descendants("tr"))

@@ -29,15 +29,15 @@ namespace BolsaSanidadCValenciana.Scraper
                 HttpClient client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
                 string str = await client.GetStringAsync("https://storage.example/feeds/" + codCategoria + ".txt");
                 str = str.Replace("\n", "");
-                PuntosCorte[] notis = JsonConvert.DeserializeObject<PuntosCorte[]>(str);
-                foreach (var corte in notis)
+                PuntosCorte[] cortes = JsonConvert.DeserializeObject<PuntosCorte[]>(str);
+                foreach (var corte in cortes)
                 {
                     if (corte.Puntos.StartsWith("."))
                     {
                         corte.Puntos = "0" + corte.Puntos;
                     }
                 }
-                return notis;
+                return cortes;
             }
             catch
             {
@@ -55,15 +55,15 @@ namespace BolsaSanidadCValenciana.Scraper
             HttpClient client = new HttpClient(BolsaSanidadCVXamarin.Helpers.ServerSettings.Handler());
             string str = await client.GetStringAsync("https://storage.example/feeds/" + codCategoria + "Vacantes.txt");
             str = str.Replace("\n", "");
-            var notis = JsonConvert.DeserializeObject<List<List<PuntosCorte>>>(str).SelectMany(x => x).Distinct().ToList();
-            foreach(var corte in notis)
+            var cortes = JsonConvert.DeserializeObject<List<List<PuntosCorte>>>(str).SelectMany(x => x).Distinct().ToList();
+            foreach(var corte in cortes)
             {
                 if (corte.Puntos.StartsWith("."))
                 {
                     corte.Puntos = "0" + corte.Puntos;
                 }
             }
-            return notis;
+            return cortes;
         }
 
         public static async Task<List<PuntosCorte>> GetPuntosCorte(string turnoCod, string categoriaCod, string departamentoCod, string turnoDesc, string categoriaDesc, string departamentoDesc, string posicionInicial, string posicionFinal)

@@ -38,8 +38,7 @@ namespace BolsaSanidadCValenciana.Scraper
                     SituacionLaboral situacionLaboral = new SituacionLaboral();
                     // A row without any td cell, such as a row of heading cells, passes this check
                     // and is skipped by the inner try below.
-                    if (tr.Descendants("td").FirstOrDefault()?.InnerText.Contains("Baremaci" +
-                        "") == true)
+                    if (tr.Descendants("td").FirstOrDefault()?.InnerText.Contains("Baremaci") == true)
                     {
                         continue;
                     }
@@ -106,8 +105,8 @@ namespace BolsaSanidadCValenciana.Scraper
                     // GetSituacionLaboral returns null on failure, which makes the foreach below
                     // throw, so this method returns null. A non-numeric position does the same
                     // through int.Parse.
-                    var tasks = await GetSituacionLaboral(turnoCod, categoriaCod, departamentoCod, turnoDesc, categoriaDesc, departamentoDesc, System.Math.Max(i - 1500, int.Parse(posicionInicial)).ToString(), i.ToString(), codEdicion);
-                    foreach (var p in tasks)
+                    var situaciones = await GetSituacionLaboral(turnoCod, categoriaCod, departamentoCod, turnoDesc, categoriaDesc, departamentoDesc, System.Math.Max(i - 1500, int.Parse(posicionInicial)).ToString(), i.ToString(), codEdicion);
+                    foreach (var p in situaciones)
                     {
                         // Situacion is compared with estado exactly, including case and spacing.
                         if (p.Situacion == estado)
@@ -152,8 +151,8 @@ namespace BolsaSanidadCValenciana.Scraper
                 int disponiblesArriba = 0;
                 for (int i = int.Parse(posicionFinal); i >= int.Parse(posicionInicial); i = i - 1500)
                 {
-                    var tasks = await GetSituacionLaboral(turnoCod, categoriaCod, departamentoCod, turnoDesc, categoriaDesc, departamentoDesc, System.Math.Max(i - 1500, int.Parse(posicionInicial)).ToString(), i.ToString(), codEdicion);
-                    foreach (var p in tasks)
+                    var situaciones = await GetSituacionLaboral(turnoCod, categoriaCod, departamentoCod, turnoDesc, categoriaDesc, departamentoDesc, System.Math.Max(i - 1500, int.Parse(posicionInicial)).ToString(), i.ToString(), codEdicion);
+                    foreach (var p in situaciones)
                     {
                         if (p.Situacion == estado)
                         {
