@@ -95,7 +95,6 @@ namespace BolsaSanidadCV.ViewModels
         {
             var departamentos = DepartamentosConstantes.Get().Select(x => x.Value).ToList();
             this.Departamentos = new ObservableCollection<string>(departamentos);
-            var departamentoSelected = departamentos.FirstOrDefault();
             // Inserted after the collection is built, so it becomes item 0 and does not come from
             // the constants; CargarPrevision compares against this exact text.
             this.Departamentos.Insert(0, "MIS DEPARTAMENTOS");

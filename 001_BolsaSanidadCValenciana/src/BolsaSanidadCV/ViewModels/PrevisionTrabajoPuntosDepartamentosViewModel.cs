@@ -91,7 +91,6 @@ namespace BolsaSanidadCV.ViewModels
             var departamentos = DepartamentosConstantes.Get().Select(x => x.Value).ToList();
 
             Departamentos = new ObservableCollection<string>(departamentos);
-            var first = departamentos.FirstOrDefault();
             Departamentos.Insert(0, "MIS DEPARTAMENTOS");
         }
 

@@ -155,9 +155,9 @@ namespace BolsaSanidadCValenciana.ViewModels
 
             // Every result passed the category filter in NumActivos with the same category, so
             // this yields one group, or none when nothing was found.
-            var grouped = from ctry in Activos
-                          group ctry by ctry.Categoria into ctryGroup
-                          select new Grouping<string, SituacionLaboral>(ctryGroup.Key, ctryGroup);
+            var grouped = from activo in Activos
+                          group activo by activo.Categoria into grupo
+                          select new Grouping<string, SituacionLaboral>(grupo.Key, grupo);
 
             ActivosGrouped = new ObservableCollection<Grouping<string, SituacionLaboral>>(grouped);
         }

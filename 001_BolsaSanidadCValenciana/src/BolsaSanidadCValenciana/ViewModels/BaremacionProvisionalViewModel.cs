@@ -77,9 +77,9 @@ namespace BolsaSanidadCValenciana.ViewModels
             // Grouping uses each score's Categoria rather than its position. Scores of the same
             // category from different positions merge into one group, and groups appear in the
             // order their category first occurs.
-            var grouped = from ctry in Baremaciones
-                          group ctry by ctry.Categoria into ctryGroup
-                          select new Grouping<string, Baremacion>(ctryGroup.Key, ctryGroup);
+            var grouped = from baremacion in Baremaciones
+                          group baremacion by baremacion.Categoria into grupo
+                          select new Grouping<string, Baremacion>(grupo.Key, grupo);
 
             BaremacionesGrouped = new ObservableCollection<Grouping<string, Baremacion>>(grouped);
         }

@@ -68,12 +68,12 @@ namespace BolsaSanidadCValenciana.ViewModels
         {
             //Cargo baremacion
             var ficha = JsonConvert.DeserializeObject<FichaPersonal>(Xamarin.Forms.Application.Current.Properties["fichaPersonal"].ToString());
-            List<Baremacion> trinolist = new List<Baremacion>();
+            List<Baremacion> baremaciones = new List<Baremacion>();
             foreach (Puesto p in ficha.Puestos)
             {
-                trinolist.AddRange(p.Baremaciones);
+                baremaciones.AddRange(p.Baremaciones);
             }
-            Baremaciones = new ObservableCollection<Baremacion>(trinolist);
+            Baremaciones = new ObservableCollection<Baremacion>(baremaciones);
             CodEdicion = AsyncHelper.RunSync(() => ContratacionScraper.GetCodEdicionBolsa());
             // Keeps only the text before the first dot, so a code "X.Y" becomes "X". A code with
             // no dot is kept whole, because Split always returns at least one element.

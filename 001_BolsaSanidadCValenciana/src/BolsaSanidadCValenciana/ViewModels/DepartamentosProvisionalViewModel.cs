@@ -64,18 +64,18 @@ namespace BolsaSanidadCValenciana.ViewModels
             //Cargo departamentos
             var fichaPersonal = JsonConvert.DeserializeObject<FichaPersonal>(Xamarin.Forms.Application.Current.Properties["fichaPersonal"].ToString());
             //Cojo fichaPersonal de la applicacion y hago un scraping la lista de valenciano
-            var fichaPersonalValenciano = AsyncHelper.RunSync(() => FichaPersonalScraper.GetFichaPersonal(
+            var fichaPersonalProvisional = AsyncHelper.RunSync(() => FichaPersonalScraper.GetFichaPersonal(
                                                                                                 fichaPersonal.Dni.ToUpper().Trim(),
                                                                                                 fichaPersonal.Apellido.ToUpper().Trim(),
                                                                                                 false)) ?? new FichaPersonal();
-            List<Departamento> trinolist = new List<Departamento>();
+            List<Departamento> departamentos = new List<Departamento>();
             // Each Puesto adds all its Departamento entries in order, so the flat list keeps the
             // positions in the order the scraper returned them.
-            foreach (Puesto p in fichaPersonalValenciano.Puestos)
+            foreach (Puesto p in fichaPersonalProvisional.Puestos)
             {
-                trinolist.AddRange(p.Departamentos);
+                departamentos.AddRange(p.Departamentos);
             }
-            Departamentos = new ObservableCollection<Departamento>(trinolist);
+            Departamentos = new ObservableCollection<Departamento>(departamentos);
 
             //Agrupo 
             var detailsInGroups =

@@ -68,12 +68,12 @@ namespace BolsaSanidadCValenciana.ViewModels
         {
             //Cargo departamentos
             var ficha = JsonConvert.DeserializeObject<FichaPersonal>(Xamarin.Forms.Application.Current.Properties["fichaPersonal"].ToString());
-            List<Departamento> trinolist = new List<Departamento>();
+            List<Departamento> departamentos = new List<Departamento>();
             foreach (Puesto p in ficha.Puestos)
             {
-                trinolist.AddRange(p.Departamentos);
+                departamentos.AddRange(p.Departamentos);
             }
-            Departamentos = new ObservableCollection<Departamento>(trinolist);
+            Departamentos = new ObservableCollection<Departamento>(departamentos);
             CodEdicion = AsyncHelper.RunSync(() => ContratacionScraper.GetCodEdicionBolsa());
             // A code "X.Y" becomes "X". A code without a dot is kept whole, because Split on a
             // non-null string always yields at least one element.

@@ -58,25 +58,25 @@ namespace BolsaSanidadCValenciana.ViewModels
                 {
                     try
                     {
-                        string categoria = CategoriasConstantes.GetCodByDesc(puesto.Categoria);
-                        if (categoria == null)
+                        string codCategoria = CategoriasConstantes.GetCodByDesc(puesto.Categoria);
+                        if (codCategoria == null)
                         {
                             // When the current description has no code, the lookup is retried
                             // against the older category descriptions.
-                            categoria = CategoriasConstantes.GetCodByOldDesc(puesto.Categoria);
+                            codCategoria = CategoriasConstantes.GetCodByOldDesc(puesto.Categoria);
 
                         }
-                        string tipoEdicion = TurnosConstantes.GetCodByDesc(puesto.Turno);
+                        string codTurno = TurnosConstantes.GetCodByDesc(puesto.Turno);
                         // Total holds a value like "1234/5000"; only the part before the slash is
                         // parsed, and the search window becomes 234 to 2234. A non-numeric part
                         // throws and skips this department.
                         int total = int.Parse(departamento.Total.Split('/')[0]);
-                        List<SituacionLaboral> Lista = await SituacionLaboralScraper.GetSituacionLaboral(tipoEdicion, categoria, departamento.Puesto, puesto.Turno, puesto.Categoria, departamento.PuestoCompleto, (total - 1000).ToString(), (total + 1000).ToString(), codEdicion);
+                        List<SituacionLaboral> lista = await SituacionLaboralScraper.GetSituacionLaboral(codTurno, codCategoria, departamento.Puesto, puesto.Turno, puesto.Categoria, departamento.PuestoCompleto, (total - 1000).ToString(), (total + 1000).ToString(), codEdicion);
                         // The match is exact string equality with the profile name, so any
                         // difference in spacing or accents finds nothing and the department is
                         // skipped.
-                        SituacionLaboral situacionLaboral = Lista.FirstOrDefault(x => x.Nombre == nombreCompleto);
-                        if (Lista == null || situacionLaboral == null) continue;
+                        SituacionLaboral situacionLaboral = lista.FirstOrDefault(x => x.Nombre == nombreCompleto);
+                        if (lista == null || situacionLaboral == null) continue;
                         if (!string.IsNullOrEmpty(situacionLaboral.Departamento))
                             situacionLaboral.Situacion = $"{situacionLaboral.Situacion} ({situacionLaboral.Departamento})";
                         var model = SituacionLaboralModel.Create(situacionLaboral, puesto.Categoria, departamento.PuestoCompleto);
