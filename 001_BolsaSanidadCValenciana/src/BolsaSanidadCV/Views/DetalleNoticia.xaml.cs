@@ -146,10 +146,10 @@ namespace BolsaSanidadCV.Views
                 DependencyService.Get<IAnalyticsService>().LogEvent("MeGustaReply");
                 // The template binds CommandParameter to the whole row item, so this yields the
                 // tapped reply, or null if the cast fails.
-                var noticiaReplies = ((Button)sender).CommandParameter as NoticiaReply;
+                var noticiaReply = ((Button)sender).CommandParameter as NoticiaReply;
 
                 DependencyService.Get<IModalPopup>().Show("Cargando..");
-                await _detalleNoticiaViewModel.MeGusta(noticiaReplies);
+                await _detalleNoticiaViewModel.MeGusta(noticiaReply);
                 DependencyService.Get<IModalPopup>().Hidden();
             }
             catch

@@ -164,9 +164,9 @@ namespace BolsaSanidadCV.Views
         private void CmbCategorias_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
         {
             // Filter the data here and set it to the ItemsSource of the AutoSuggestBox.
-            var filterDataPlaceholder = (AutoSuggestBox)sender;
-            var textFilter = filterDataPlaceholder.Text;
-            filterDataPlaceholder.ItemsSource = _listadoPuntosLlamamientoViewModel.Categorias.Where(x=>StringHelper.RemoveDiacritics(x.ToLower()).Contains(StringHelper.RemoveDiacritics(textFilter.ToLower()))).ToList();
+            var autoSuggestBox = (AutoSuggestBox)sender;
+            var textFilter = autoSuggestBox.Text;
+            autoSuggestBox.ItemsSource = _listadoPuntosLlamamientoViewModel.Categorias.Where(x=>StringHelper.RemoveDiacritics(x.ToLower()).Contains(StringHelper.RemoveDiacritics(textFilter.ToLower()))).ToList();
         }
 
         /// <summary>
@@ -191,9 +191,9 @@ namespace BolsaSanidadCV.Views
         private void CmbDepartamentos_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
         {
             // Filter the data here and set it to the ItemsSource of the AutoSuggestBox.
-            var filterDataPlaceholder = (AutoSuggestBox)sender;
-            var textFilter = filterDataPlaceholder.Text;
-            filterDataPlaceholder.ItemsSource = _listadoPuntosLlamamientoViewModel.Departamentos.Where(x => StringHelper.RemoveDiacritics(x.ToLower()).Contains(StringHelper.RemoveDiacritics(textFilter.ToLower()))).ToList();
+            var autoSuggestBox = (AutoSuggestBox)sender;
+            var textFilter = autoSuggestBox.Text;
+            autoSuggestBox.ItemsSource = _listadoPuntosLlamamientoViewModel.Departamentos.Where(x => StringHelper.RemoveDiacritics(x.ToLower()).Contains(StringHelper.RemoveDiacritics(textFilter.ToLower()))).ToList();
         }
 
         /// <summary>

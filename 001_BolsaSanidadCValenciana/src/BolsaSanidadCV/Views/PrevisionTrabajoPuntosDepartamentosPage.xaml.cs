@@ -34,14 +34,14 @@ namespace BolsaSanidadCV.Views
             DependencyService.Get<IAnalyticsService>().LogEvent("PrevisionTrabajoPuntos");
 
             // añade el botón de ayuda
-            var ButtonEnCalculadora = new ToolbarItem
+            var ayuda = new ToolbarItem
             {
                 Text = "Ayuda",
                 Order = ToolbarItemOrder.Primary,
                 Priority = 0
             };
-            ButtonEnCalculadora.Clicked += OnAyudaClicked;
-            ToolbarItems.Add(ButtonEnCalculadora);
+            ayuda.Clicked += OnAyudaClicked;
+            ToolbarItems.Add(ayuda);
         }
 
         protected override async void OnAppearing()
@@ -52,7 +52,7 @@ namespace BolsaSanidadCV.Views
         public async void OnAyudaClicked(object sender, EventArgs e)
         {
             await DisplayAlert("Información", "En base al algoritmo aplicado realiza una predición de cuántos puntos deberías tener para que en los próximos 6 meses " +
-                "podrías tener acceso a un contrato.\n\nMUY IMPORTANTE\nLos resultados son una simulación o predicción por lo que tienen un margen de error que hay que tener en cuenta." + "", "OK");
+                "podrías tener acceso a un contrato.\n\nMUY IMPORTANTE\nLos resultados son una simulación o predicción por lo que tienen un margen de error que hay que tener en cuenta.", "OK");
         }
 
         public async void OnBuscarClicked(object sender, EventArgs e)

@@ -76,11 +76,11 @@ namespace BolsaSanidadCV.Views
             var usuarioAgrupadoSelected = (UsuarioCategoriaDepartamentoPuntosAgrupados)lstCategoriasDepartamentos.SelectedItem;
             // The list shows grouped entries, so the flat rows behind the selection are found
             // again by matching the full-name text.
-            IEnumerable<UsuarioCategoriaDepartamentoPuntos> usuariosFiltradosz = _viewModel.UsuariosFiltrados.Where(x => x.NombreCompleto == usuarioAgrupadoSelected.NombreCompleto);
+            IEnumerable<UsuarioCategoriaDepartamentoPuntos> usuariosFiltrados = _viewModel.UsuariosFiltrados.Where(x => x.NombreCompleto == usuarioAgrupadoSelected.NombreCompleto);
             ficha.NombreCompleto = usuarioAgrupadoSelected.NombreCompleto;
             // Each category code yields one new position, appended to any positions the stored
             // record already holds.
-            foreach (var items in usuariosFiltradosz.GroupBy(x => x.CodCategoria))
+            foreach (var items in usuariosFiltrados.GroupBy(x => x.CodCategoria))
             {
                 Puesto puesto = new Puesto();
                 ficha.Puestos.Add(puesto);
