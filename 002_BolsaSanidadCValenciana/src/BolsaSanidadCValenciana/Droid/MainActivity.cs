@@ -269,69 +269,68 @@ namespace BolsaSanidadCValenciana.Droid
         {
             /// <summary>
             /// Each listener wraps a C# delegate in a Java.Lang.Object so UMP can call it through
-            /// its Java listener interface. Whatever delegate is passed runs, regardless of the
-            /// parameter name.
+            /// its Java listener interface.
             /// </summary>
-            private Action<FormError> a;
-            public GoogleUMPConsentFormDismissedListener(Action<FormError> failureAction)
+            private Action<FormError> action;
+            public GoogleUMPConsentFormDismissedListener(Action<FormError> dismissedAction)
             {
-                this.a = failureAction;
+                this.action = dismissedAction;
             }
             public void OnConsentFormDismissed(FormError f)
             {
-                this.a(f);
+                this.action(f);
             }
         }
 
         public class GoogleUMPConsentUpdateFailureListener : Java.Lang.Object, IConsentInformationOnConsentInfoUpdateFailureListener
         {
-            private Action<FormError> a;
+            private Action<FormError> action;
             public GoogleUMPConsentUpdateFailureListener(Action<FormError> failureAction)
             {
-                this.a = failureAction;
+                this.action = failureAction;
             }
             public void OnConsentInfoUpdateFailure(FormError f)
             {
-                this.a(f);
+                this.action(f);
             }
         }
 
         public class GoogleUMPConsentUpdateSuccessListener : Java.Lang.Object, IConsentInformationOnConsentInfoUpdateSuccessListener
         {
-            private Action a;
+            private Action action;
             public GoogleUMPConsentUpdateSuccessListener(Action successAction)
             {
-                this.a = successAction;
+                this.action = successAction;
             }
             public void OnConsentInfoUpdateSuccess()
             {
-                this.a();
+                this.action();
             }
         }
 
         public class GoogleUMPFormLoadFailureListener : Java.Lang.Object, UserMessagingPlatform.IOnConsentFormLoadFailureListener
         {
-            private Action<FormError> a;
+            private Action<FormError> action;
             public GoogleUMPFormLoadFailureListener(Action<FormError> failureAction)
             {
-                this.a = failureAction;
+                this.action = failureAction;
             }
             public void OnConsentFormLoadFailure(FormError e)
             {
-                this.a(e);
+                this.action(e);
             }
         }
 
         public class GoogleUMPFormLoadSuccessListener : Java.Lang.Object, UserMessagingPlatform.IOnConsentFormLoadSuccessListener
         {
-            private Action<IConsentForm> a;
+            private Action<IConsentForm> action;
             public GoogleUMPFormLoadSuccessListener(Action<IConsentForm> successAction)
             {
-                this.a = successAction;
+                this.action = successAction;
             }
             public void OnConsentFormLoadSuccess(IConsentForm f)
             {
-                this.a(f);
+                this.action(f);
             }
         }
 

@@ -27,58 +27,58 @@ namespace BolsaSanidadCValenciana.Droid.Firebase
             {
                 // Reads the data payload. A missing key throws, and the empty catch drops the
                 // message with no notification.
-                string messageBody = message.Data["body"].ToString();
-                string title = message.Data["title"].ToString();
+                string messageBody = message.Data["body"];
+                string title = message.Data["title"];
 
                 // The title picks the handler: "Foro", "Puntos Llamamiento", or any other title as
                 // general news.
                 switch (title)
                 {
                     case "Foro":
-                        // Tag and user reference are lowercased and compared with the lowercased
+                        // Tag and userPost are lowercased and compared with the lowercased
                         // username, so matching ignores case.
-                        string tag = message.Data["tag"].ToString().ToLower();
-                        string to = message.Data["to"].ToString();
-                        string referenceNumber = message.Data["userPost"].ToString().ToLower();
+                        string tag = message.Data["tag"].ToLower();
+                        string to = message.Data["to"];
+                        string userPost = message.Data["userPost"].ToLower();
                         string username = this.GetUserName().ToLower();
 
                         // Net effect of the four checks: notify exactly when tag differs from the
                         // user, whatever userPost holds. E.g. user "u1" with tag "U1" gets
                         // nothing; with tag "u2" it is notified.
-                        if (referenceNumber == username && tag == username)
+                        if (userPost == username && tag == username)
                             return;
 
-                        if (referenceNumber == username && tag != username)
+                        if (userPost == username && tag != username)
                         {
                             // The page becomes "Foro/{to}", e.g. to "42" gives "Foro/42".
                             SendNotificationForo($"{title}/{to}", messageBody, message.Data);
                         }
-                        if (referenceNumber != username && tag == username)
+                        if (userPost != username && tag == username)
                         {
                             return;
                         }
-                        else if (referenceNumber != username && tag != username)
+                        else if (userPost != username && tag != username)
                         {
                             SendNotificationForo($"{title}/{to}", messageBody, message.Data);
                         }
                         break;
                     case "Puntos Llamamiento":
-                        tag = message.Data["tag"].ToString().ToLower();
-                        to = message.Data["to"].ToString();
-                        string referenceNumberPuntosLlamamiento = message.Data["userPuntosLlamamiento"].ToString().ToLower();
-                        string categoriaSelected = message.Data["categoriaSelected"].ToString();
-                        string departamentoSelected = message.Data["departamentoSelected"].ToString();
+                        tag = message.Data["tag"].ToLower();
+                        to = message.Data["to"];
+                        string userPuntosLlamamiento = message.Data["userPuntosLlamamiento"].ToLower();
+                        string categoriaSelected = message.Data["categoriaSelected"];
+                        string departamentoSelected = message.Data["departamentoSelected"];
 
                         username = this.GetUserName().ToLower();
 
                         // Notifies only when neither userPuntosLlamamiento nor tag is the current
                         // user.
-                        if (referenceNumberPuntosLlamamiento == username && tag == username)
+                        if (userPuntosLlamamiento == username && tag == username)
                             return;
 
-                        if (referenceNumberPuntosLlamamiento != username && tag != username)
+                        if (userPuntosLlamamiento != username && tag != username)
                         {
-                            SendNotification($"{title}", messageBody, message.Data, categoriaSelected, departamentoSelected);
+                            SendNotification(title, messageBody, message.Data, categoriaSelected, departamentoSelected);
                         }
                         break;
                     default:
@@ -172,9 +172,9 @@ namespace BolsaSanidadCValenciana.Droid.Firebase
             var notificationBuilder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID)
                                 .SetSmallIcon(Resource.Drawable.icon)
                                 .SetContentTitle("Puntos Llamamiento")
-                                .SetContentText($"{messageBody}")
+                                .SetContentText(messageBody)
                                 .SetStyle(new NotificationCompat.BigTextStyle()
-                                .BigText($"{messageBody}"))
+                                .BigText(messageBody))
                                 .SetAutoCancel(true)
                                 .SetVibrate(new long[] { 0, 500, 1000 })
                                 .SetContentIntent(pendingIntent);
