@@ -36,7 +36,7 @@ namespace BolsaSanidadCV.Entity
         /// </summary>
         public string Sha256Hash(string value)
         {
-            StringBuilder Sb = new StringBuilder();
+            StringBuilder sb = new StringBuilder();
 
             using (SHA256 hash = SHA256Managed.Create())
             {
@@ -44,10 +44,10 @@ namespace BolsaSanidadCV.Entity
                 Byte[] result = hash.ComputeHash(enc.GetBytes(value));
 
                 foreach (Byte b in result)
-                    Sb.Append(b.ToString("x2"));
+                    sb.Append(b.ToString("x2"));
             }
 
-            return Sb.ToString();
+            return sb.ToString();
 
         }
 

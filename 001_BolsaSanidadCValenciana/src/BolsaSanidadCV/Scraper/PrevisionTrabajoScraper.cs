@@ -28,8 +28,8 @@ namespace BolsaSanidadCV.Scraper
             var cont = 0;
             foreach (var codEdicion in ediciones)
             {
-                var situacionLaboral = await ContratacionScraper.GetSituacionLaboral(codCategoria, codEdicion.Valor, codEdicion.Mes, codEdicion.Anyo);
-                contratos.AddRange(situacionLaboral.Select(x => new ContratacionEdicion() { CodEdicion = codEdicion, Contratacion = x }));
+                var contrataciones = await ContratacionScraper.GetContrataciones(codCategoria, codEdicion.Valor, codEdicion.Mes, codEdicion.Anyo);
+                contratos.AddRange(contrataciones.Select(x => new ContratacionEdicion() { CodEdicion = codEdicion, Contratacion = x }));
                 // Integer division keeps the percentage whole. With 6 editions, the steps are 16,
                 // 33, 50, 66, 83 and 100.
                 DependencyService.Get<IModalPopup>().Show((++cont * 100 / ediciones.Count()) + "% completado\nCargando los datos necesarios..");

@@ -47,11 +47,11 @@ namespace BolsaSanidadCV.ViewModels
 
             // Added after the service call, so this extra entry always sits last in the list; it
             // is built with only a name.
-            var categoriaCutre = new Category
+            var categoriaPuntosLlamamiento = new Category
             {
                 Name = "Puntos llamamiento actuales",
             };
-            categories.Add(categoriaCutre);
+            categories.Add(categoriaPuntosLlamamiento);
             this.Categories = new ObservableCollection<Category>(categories);
 
             foreach (var category in this.Categories)

@@ -74,7 +74,7 @@ namespace BolsaSanidadCValenciana.Scraper
             }
         }
 
-        public static async Task<IList<Contratacion>> GetSituacionLaboral(string codCategoria, string codedicion, string mes, string anyo)
+        public static async Task<IList<Contratacion>> GetContrataciones(string codCategoria, string codedicion, string mes, string anyo)
         {
             try
             {

@@ -160,8 +160,8 @@ namespace BolsaSanidadCValenciana.ViewModels
 
             string message = "Cargando contratos: \n" + CategoriaSelected + "\n" + codEdicionSelected.Mes + " - " + codEdicionSelected.Anyo;
             DependencyService.Get<IModalPopup>().Show(message);
-            var contratacionesCS = await ContratacionScraper.GetSituacionLaboral(codCategoria, codEdicionSelected.Valor, codEdicionSelected.Mes, codEdicionSelected.Anyo);
-            if (contratacionesCS == null)
+            var contrataciones = await ContratacionScraper.GetContrataciones(codCategoria, codEdicionSelected.Valor, codEdicionSelected.Mes, codEdicionSelected.Anyo);
+            if (contrataciones == null)
             {
                 DependencyService.Get<IModalPopup>().Show("No se puede acceder porque la web de la GVA está caída, intente más tarde");
                 // Keeps the message on screen for five seconds before returning; Contratos keeps
@@ -171,8 +171,8 @@ namespace BolsaSanidadCValenciana.ViewModels
             }
             // The department filter is an exact, case-sensitive text match; a department absent
             // from the month's results leaves an empty list.
-            contratacionesCS = contratacionesCS.Where(x => x.Departamento.Equals(DepartamentoSelected)).ToList();
-            auxContratos.AddRange(contratacionesCS);
+            contrataciones = contrataciones.Where(x => x.Departamento.Equals(DepartamentoSelected)).ToList();
+            auxContratos.AddRange(contrataciones);
 
             Contratos = new ObservableCollection<Contratacion>(auxContratos);
         }
@@ -193,7 +193,7 @@ namespace BolsaSanidadCValenciana.ViewModels
                 // The search window spans 10000 positions on either side of the contract, so
                 // Posicion "25000" asks for "15000" to "35000". The result is then matched to the
                 // contract by Nombre.
-                var pc = AsyncHelper.RunSync(() => PuntosCorteScraper.GetPuntosCorte(item.Turno, codCategoria, codDepartamento,
+                var puntosCorte = AsyncHelper.RunSync(() => PuntosCorteScraper.GetPuntosCorte(item.Turno, codCategoria, codDepartamento,
                                                                                  item.TurnoCompleto, item.Categoria, item.Departamento,
                                                                                  (Int32.Parse(item.Posicion)-10000).ToString(), 
                                                                                  (Int32.Parse(item.Posicion) + 10000).ToString())).
@@ -201,8 +201,8 @@ namespace BolsaSanidadCValenciana.ViewModels
 
                 // When no row in the window has the contract's Nombre, Puntos gets a text message
                 // instead of a score.
-                item.Puntos = pc != null && item.Nombre == pc.Nombre
-                    ? pc.Puntos
+                item.Puntos = puntosCorte != null && item.Nombre == puntosCorte.Nombre
+                    ? puntosCorte.Puntos
                     : "No se ha podido recuperar";
                 DependencyService.Get<IModalPopup>().Hidden();
             }

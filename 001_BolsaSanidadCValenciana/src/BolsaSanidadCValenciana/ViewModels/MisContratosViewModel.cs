@@ -158,7 +158,7 @@ namespace BolsaSanidadCValenciana.ViewModels
                 // Each month gets its own progress popup naming the category and month.
                 DependencyService.Get<IModalPopup>().Show(modal);
 
-                var listContratos = await ContratacionScraper.GetSituacionLaboral(codCategoria, codEdicion.Valor,
+                var listContratos = await ContratacionScraper.GetContrataciones(codCategoria, codEdicion.Valor,
                     codEdicion.Mes, codEdicion.Anyo);
 
                 // A null result for any month abandons the whole load after showing the error for
